@@ -1,0 +1,9 @@
+namespace ElneLia
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    class UartCmdHandler
+    {
+    }
+}

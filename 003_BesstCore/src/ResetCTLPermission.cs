@@ -1,0 +1,11 @@
+namespace Besst.Core
+{
+    /// <summary>
+    /// One code per role, separate from the codes in WriteReaCTLdPermission.
+    /// </summary>
+    public class ResetCTLPermission
+    {
+        public const string CustomerPermission = "1097";
+        public const string DealerPermission = "1628";
+    }
+}

@@ -1,0 +1,39 @@
+namespace Besst.Core.Services.Abstractions.Models.SystemDiagnosis
+{
+    /// <summary>
+    /// Shared Code and Message of a server reply; subclasses add a typed Data payload.
+    /// </summary>
+    public class ReturnResult
+    {
+        public int Code { get; set; }
+        public string Message { get; set; }
+    }
+
+    public class ReturnSaveReportResult : ReturnResult
+    {
+        public SaveReportData Data { get; set; }
+    }
+
+    public class SaveReportData
+    {
+        /// <summary>
+        /// Ids are long, so they can hold values beyond the int range.
+        /// </summary>
+        public long Report_Id { get; set; }
+    }
+
+    public class ReturnBikeResult : ReturnResult
+    {
+        public BikeData Data { get; set; }
+    }
+    public class BikeData
+    {
+        public BikeInfo Vehicle { get; set; }
+    }
+    public class BikeInfo
+    {
+        public long Id { get; set; }
+        public long Brand_Id { get; set; }
+        public string SN { get; set; }
+    }
+}

@@ -1,0 +1,345 @@
+using Avalonia.Controls;
+using Avalonia.Controls.Primitives;
+using Avalonia.Threading;
+using Velrivel.Avalonia.Base;
+using Velrivel.Core.Business.Mock;
+using Velrivel.Core.Services.Abstractions.Models;
+using Velrivel.Core.Services.Abstractions.Models.Enums;
+using Velrivel.Core.Services.Models.Users;
+using Velrivel.Core.ViewModels.Interfaces;
+using Velrivel.Events;
+using Common.Logging;
+using DynamicData;
+using NetSparkle;
+using ParameterSetting;
+using ReactiveUI;
+using ReactiveUI.Fody.Helpers;
+using ReactiveUI.Validation.Contexts;
+using ReactiveUI.Validation.Extensions;
+using ReactiveUI.Validation.Helpers;
+using ReactiveUI.Validation.Abstractions;
+using Splat;
+using System;
+using System.Reactive;
+using System.Reactive.Linq;
+using System.Reactive.Subjects;
+using System.Reactive.Threading.Tasks;
+using System.Threading.Tasks;
+using System.IO;
+using Avalonia;
+using DialogHost;
+using Velrivel.Device.Enums;
+using Avalonia.Controls.ApplicationLifetimes;
+using System.Collections.ObjectModel;
+using System.Collections.Concurrent;
+using Avalonia.Input;
+using Newtonsoft.Json;
+using Microsoft.Extensions.Logging;
+using System.Linq;
+using Velrivel.Device.Enums.PublicModel;
+using Avalonia.Media;
+
+namespace Velrivel.Core.ViewModels.Implementations {
+    public partial class MainWindowViewModel : ReactiveValidationObject,IValidatableViewModel, Interfaces.IMainWindowViewModel {
+        public MainWindowViewModel()
+        {
+            #region ..
+            #if MOCK_DESIGN
+            ParameterSetting = new PARAMETERSETTING();
+            SystemDiagnosis = new SYSTEMDIAGNOSIS();
+            SpecialFunctions = new SPECIALFUNCTIONS();
+            FirmWareUpdate = new FIRMWAREUPDATE();
+            SplashState = MockData.GetMockSplashState();
+            AppUpdate = MockData.GetMockAppUpdate();
+            AppInformation = MockData.GetMockAppInformation();
+            DeniedPrecautions = MockData.DeniedPrecautions();
+            InfoItemCollection = MockData.GetMockInfoItemCollection();
+
+
+            DeviceDisConnected = MockData.GetMockDevice();
+
+            return;
+            #endif
+            #endregion
+            #region 变量赋值
+
+            _firmWareService = Splat.Locator.Current.GetService<Info.IFirmWareInformation>();
+            _appSession = Splat.Locator.Current.GetService<Api.Interfaces.Accounts.IAppSession>();
+            _deviceListSession = Splat.Locator.Current.GetService<Device.Interfaces.IDeviceListSession>();
+
+            
+            InfoItemCollection = new ObservableCollection<InforItem>(DbProvider.ReadAsync<InforItem>(Enum.GetName(DataBase.TableDebugInformation)).Result);
+            _firmWareService.RegisterSupportModelFirmware();
+             _deviceListSession.DeviceSelected += _deviceListSession_DeviceSelected;
+            _deviceListSession.DeviceConnected += _deviceListSession_DeviceConnected;
+            _deviceListSession.DeviceDisconnected += _deviceListSession_DeviceDisconnected;
+            _deviceListSession.RefreshUI += _deviceListSession_RefreshUI;
+            _deviceListSession.DeviceStateChanged += _deviceListSession_DeviceStateChanged;
+            _deviceListSession.SipnnerControl += _deviceListSession_SipnnerControl;
+            _deviceListSession.GetWifiBandWidth();
+            _appSession.SessionExpired += _appSession_SessionExpired;
+            SplashState = new SplashViewModel();
+            AppInformation = AppInformationViewModel.GetInstance(_logger);
+            ToolBar = new ToolBarControlViewModel();
+            MainTabControl = new MainTabControlViewModel();
+
+            _devices = _deviceListSession.DeviceList;
+            _device_connect = _deviceListSession.ConnectedDevice;
+            _device_selected = _deviceListSession.SelectedDevice;
+
+            _isshowta = _deviceListSession.ShowTa_Btn;
+            _isshowwifiscan = _deviceListSession.ShowWIfiScan_Btn;
+
+            DeniedPrecautions = Locator.Current.GetService<Api.Interfaces.Applications.IPrecautionsSession>().AllAreFalse();
+            #endregion   
+
+            #region 命令
+            
+            SelectedTabIndex = 0;
+
+            WindoClosedCommand = ReactiveCommand.CreateFromTask(async () =>
+            {
+                // 当前的设备状态为烧录中、正在升级，提示是否确认关闭程序   
+                if (UpdateProcessValue > 0 || !IsUpdateDownloadFinished)
+                {
+                    _sparkle.CancelFileDownload();
+                    return;
+                }
+                await OnCloseDialog(this, new VelrivelEventArgs<Core.Services.Abstractions.Models.Dialogs.MainDialogModel>(new Core.Services.Abstractions.Models.Dialogs.MainDialogModel()));
+            });
+            CancelUpdateCommand = ReactiveCommand.Create(() =>
+            {
+                _deviceListSession.ConnectedDevice = null;
+            });
+
+            DevicesCancelCommand = ReactiveCommand.Create(() =>
+            {
+                _deviceListSession.ConnectedDevice = null;
+            });
+
+            AutoCloseDialogCommand = ReactiveCommand.CreateFromTask(async () =>
+            {
+                try
+                {
+                    var dialogName = await _openMainWindowDialog.Handle((false, ""));
+
+                    if (ResetType == 1)
+                    {
+                        ResetType = 0;
+
+                        if(LoginState == LoginState.OnLine)
+                        {
+                            await _appSession.LogoutAsync();
+                        }
+                        await SetUserLoginInfoWhenReset();
+
+                        var user = await _openMainWindowDialog.Handle((true, "UserLoginDialog"));
+                        return;
+                    }
+                    else if (ResetType == 2)
+                    {
+                        ResetType = 0;
+                        await ShowOffLineDialogCommand.Execute();
+                        return;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    (_logger).LogError($"【AutoCloseDialogCommand】Error：{ex.Message}");
+                }
+
+
+            });
+
+            BackItemCommand = ReactiveCommand.CreateFromTask(async () =>
+            {
+                var dialogName = await _openMainWindowDialog.Handle((false, ""));
+                ((IObserver<Unit>)_cancel).OnNext(default(Unit));
+            });
+
+
+
+            SpecialFunctionsCancelCommand = ReactiveCommand.CreateFromTask(async () =>
+            {
+                    var dialogName = await _openMainWindowDialog.Handle((false, ""));
+
+                    if (Model == "SpecialFunction")
+                    {
+                        await SpecialFunctions.CancelCommand.Execute();
+                    }
+                    else if (Model == "ParameterSetting")
+                    {
+                        await ParameterSetting.CancelCommand.Execute();
+                    }
+                    else if (Model == "SystemDiagnosis")
+                    {
+                        await SystemDiagnosis.CancelCommand.Execute();
+                    }
+                    else if (Model == "FirmWareUpdate")
+                    {
+                        await FirmWareUpdate.CancelCommand.Execute();
+                    }
+            });
+            #endregion
+
+            ShowPrecautionsDialogCommand = ReactiveCommand.CreateFromTask(async () =>
+            {
+
+                var dialogName = await _openMainWindowDialog.Handle((false, ""));
+
+                var name = await _openMainWindowDialog.Handle((true, "PrecautionsDialog"));
+            });
+
+            ShowRegisterDialogCommand = ReactiveCommand.CreateFromTask(async () =>
+            {
+                var dialogName = await _openMainWindowDialog.Handle((true, "RegisterDialog"));
+            });
+            ShowOnLineDialogCommand = ReactiveCommand.CreateFromTask(async () =>
+            {
+                var dialogName = await _openMainWindowDialog.Handle((true, "OnLineDialog"));
+            });
+
+            
+            RegisterInfoInfo.WhenAnyValue(x => x.InviteCode)
+              .Subscribe(code =>
+              {
+                  if (string.IsNullOrWhiteSpace(code) || code.Length < 6)
+                  {
+                      RegisterInfoInfo.Email = null;
+                      return;
+                  }
+                  var result = _appSession.CheckInviteCode(RegisterInfoInfo.InviteCode).Result;
+
+                  if (result.Code != 0 || result.Data is null || result.Data.Invite is null)
+                  {
+                      RegisterInfoInfo.InviteCodeValidation = _textInviteValidation;
+                      RegisterInfoInfo.InviteCodeError = true;
+                      RegisterInfoInfo.Email = null;
+                      return;
+                  }
+
+                  if (result.Data.Invite.Invalid())
+                  {
+                      RegisterInfoInfo.InviteCodeValidation = _textInviteUsedValidation;
+                      RegisterInfoInfo.InviteCodeError = true;
+                      RegisterInfoInfo.Email = null;
+                      return;
+                  }
+
+                  RegisterInfoInfo.Email = result.Data.Invite.TargetOrgEmail;
+              });
+            RegisterInfoInfo.WhenAnyValue(x => x.InviteCode)
+                .Where(val => RegisterInfoInfo.InviteCodeError == true)
+                .Subscribe(val =>
+                {
+                    if (RegisterInfoInfo.InviteCodeError == true)
+                    {
+                        RegisterInfoInfo.InviteCodeValidation = "";
+                        RegisterInfoInfo.InviteCodeError = false;
+                    }
+                });
+
+            RegisterInfoInfo.WhenAnyValue(x => x.Name)
+                .Where(val => RegisterInfoInfo.NameError == true)
+                .Subscribe(val =>
+                {
+                    if (RegisterInfoInfo.NameError == true)
+                    {
+                        RegisterInfoInfo.NameValidation = "";
+                        RegisterInfoInfo.NameError = false;
+                    }
+                });
+
+            RegisterInfoInfo.WhenAnyValue(x => x.Country)
+                .Where(val => RegisterInfoInfo.CountryError == true)
+                .Subscribe(val =>
+                {
+                    if (RegisterInfoInfo.CountryError == true)
+                    {
+                        RegisterInfoInfo.CountryValidation = "";
+                        RegisterInfoInfo.CountryError = false;
+                    }
+                });
+
+            RegisterInfoInfo.WhenAnyValue(x => x.Address)
+                .Where(val => RegisterInfoInfo.AddressError == true)
+                .Subscribe(val =>
+                {
+                    if (RegisterInfoInfo.AddressError == true)
+                    {
+                        RegisterInfoInfo.AddressValidation = "";
+                        RegisterInfoInfo.AddressError = false;
+                    }
+                });
+
+            RegisterInfoInfo.WhenAnyValue(x => x.Postcode)
+                .Where(val => RegisterInfoInfo.PostcodeError == true)
+                .Subscribe(val =>
+                {
+                    if (RegisterInfoInfo.PostcodeError == true)
+                    {
+                        RegisterInfoInfo.PostcodeValidation = "";
+                        RegisterInfoInfo.PostcodeError = false;
+                    }
+                });
+
+            RegisterInfoInfo.WhenAnyValue(x => x.Email)
+                .Where(val => RegisterInfoInfo.EmailError == true)
+                .Subscribe(val =>
+                {
+                    if (RegisterInfoInfo.EmailError == true)
+                    {
+                        RegisterInfoInfo.EmailValidation = "";
+                        RegisterInfoInfo.EmailError = false;
+                    }
+                });
+
+            RegisterCommand = ReactiveCommand.CreateFromTask(async () =>
+            {
+                RegisterInfoInfo.Email ??= RegisterInfoInfo.InviteCode;
+            });
+
+            SendCodeCommand = ReactiveCommand.CreateFromTask(async () =>
+            {
+                await _firmWareService.SendEmailByFirmwareApply();
+            });
+            _appSession.AskCodeCountDown += _appSession_AskCodeCountDown; ;
+            _appSession.BuyCodeCountDown += _appSession_BuyCodeCountDown;
+        }
+
+        public async Task SetUserLoginInfoWhenReset()
+        {
+            // 更新界面状态
+            ActinveTab = TabName.Home;
+            LoginState = LoginState.OnLine;
+            IsTemporary = false;
+
+            // 登录后：
+            //     如果权限不够
+            //           不弹出用户登录界面
+            //     如果权限已经过期
+            //           弹出用户登录界面
+            Role = _appSession.CurrenUser.Role;
+            if (Role >= 0 && _appSession.CurrenUser.Date >= DateTime.Now)
+            {
+                await FirmWareUpdate.GetFirmwareList();
+            }
+            else
+            {
+                        if (RefreshTimer is not null)
+                            RefreshTimer.Elapsed += On_TimedEvent;
+                        if (!RefreshTimer.Enabled)
+                            RefreshTimer.Start();
+
+                if (LoginState == LoginState.OnLine)
+                {
+                    var dialogName = await _openMainWindowDialog.Handle((true, "OnLineDialog"));
+                }
+            }
+            ParameterSetting ??= new PARAMETERSETTING();
+            await ParameterSetting.AdjustRateLimitingAsync();
+            // 更改欢迎内容
+            await MainTabControl.ShowHome();
+        }
+    }
+}

@@ -1,0 +1,59 @@
+using Besst.Core.Services.Abstractions.Interfaces;
+using Besst.Core.Services.Abstractions.Models.ParameterSetting;
+using Besst.Core.ViewModels.Events;
+using Besst.Core.ViewModels.Interfaces.MainWindow.ParameterSettings;
+using DynamicData;
+using ReactiveUI;
+using ReactiveUI.Validation.Abstractions;
+using ReactiveUI.Validation.Contexts;
+using ReactiveUI.Validation.Helpers;
+using System;
+using System.Reactive.Disposables;
+using System.Reactive.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
+{
+    public partial class ParameterSettingViewModel : ViewModelBase, IValidatableViewModel, IParameterSettingViewModel
+    {
+        /// <summary>
+        /// Reads the global parameters, start angle and wheel settings, then the customer read when
+        /// SelectedParamNum is 0. IsSuccess covers only the first three reads and ignores the
+        /// customer read.
+        /// </summary>
+        public async Task<ReadOrWriteParameterResult> ReadAllParamInfo2(CancellationToken ct)
+        {
+            await this.InitParameterSettingForRead();
+            bool getGlobalParamN = await this.GetParamInfo1(ct);
+            bool getStartAngle = await this.GetStartAngleAsync(ct);
+            // A wheel write within the last 4500 ms makes GetWheel run with useRdWhole true. Older
+            // or absent writes pass false, e.g. a write 5000 ms ago gives span1 5000 and false.
+            double span1 = (DateTime.Now - this.LastWriteWeelTime).TotalMilliseconds;
+            bool useRdWhole = true;
+            if (span1 > 4500)
+            {
+                useRdWhole = false;
+            }
+            bool getWeelC = await this.GetWheel(useRdWhole, ct);
+            if ((this.SelectedParamNum == 0) && (!ct.IsCancellationRequested) && (this.IsShowIndependentControl))
+            {
+                // TakeUntil(_cancel) ends the wait when _cancel fires, separately from ct.
+                await this.ReadCustomerParamCommand.Execute().TakeUntil(this._cancel);
+            }
+            this.readOrWriteParameterResult.IsSuccess = getGlobalParamN && getStartAngle && getWeelC;
+            return readOrWriteParameterResult;
+        }
+        public async Task<ReadOrWriteParameterResult> ReadAllParamInfo1(CancellationToken ct)
+        {
+            // GetCustomerParamInfo gets default instead of ct, so cancelling does not stop this
+            // read.
+            this.readOrWriteParameterResult.IsSuccess = await GetCustomerParamInfo(default);
+            if ((this.SelectedParamNum == 1) && (!ct.IsCancellationRequested))
+            {
+                await this.ReadCommand.Execute().TakeUntil(this._cancel);
+            }
+            return readOrWriteParameterResult;
+        }
+    }
+}
