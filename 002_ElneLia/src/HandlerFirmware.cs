@@ -5,8 +5,8 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Timers;
-using static ElneLia.BasePacket;
-using static Common;
+using ElneLia.BasePacket;
+using ElneLia.Common;
 
 namespace ElneLia
 {

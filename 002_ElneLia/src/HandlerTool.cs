@@ -4,8 +4,8 @@ using System.Collections.Concurrent;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Timers;
-using static ElneLia.BasePacket;
-using static Common;
+using ElneLia.BasePacket;
+using ElneLia.Common;
 
 namespace ElneLia
 {
@@ -103,7 +103,7 @@ namespace ElneLia
                     tagetvalue = ((int)request.UsbCommand).ToString("X2");
                     System.Threading.Thread.Sleep(5);
                     int size = 0;
-                    byte[] reqStrCommond = MyConverts.GetBytes(command, out size);
+                    byte[] reqStrCommond = MyConverts.GetBytes(command, ref size);
                     String hexstr = string.Empty;
                     while (packetCurrentQueue.TryDequeue(out hexstr)) ;
                     if (device.BytesWrite(reqStrCommond) == false)

@@ -1,8 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using static ElneLia.BasePacket;
-using static Common;
+using ElneLia.BasePacket;
+using ElneLia.Common;
+using static ElneLia.Common.HexHelper;
 
 namespace ElneLia
 {
@@ -120,10 +121,10 @@ namespace ElneLia
             var code = request.Code;
             var subCode = request.SubCode;
             var payLoad = request.Payload;
-            var cmdHexStr = Common.buildHexStringCommand(request.SourceCode, request.TargetCode, request.CanCode, code, subCode);
+            var cmdHexStr = buildHexStringCommand(request.SourceCode, request.TargetCode, request.CanCode, code, subCode);
             var reqString = buildRequestData((0).ToString("X2"), ((int)usbCmd).ToString("X2"), (0).ToString("X2"), cmdHexStr, payLoad);
             int size = 0;
-            return Utils.MyConverts.GetBytes(reqString, out size);
+            return Utils.MyConverts.GetBytes(reqString, ref size);
         }
 
 

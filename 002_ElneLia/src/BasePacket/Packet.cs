@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using static ElneLia.Common;
+using ElneLia.Common;
 
 namespace ElneLia.BasePacket
 {
@@ -266,12 +266,12 @@ namespace ElneLia.BasePacket
 
         /// <summary>
         /// Parses codeAndSubcode the same way as the constructor above, with the same separator
-        /// rules. newvalue is not assigned to any member.
+        /// rules; newvalue is the payload.
         /// </summary>
         public RequsetPacket(string codeAndSubcode, string newvalue, USB_CMD usbCommand, DEVICE source, DEVICE target, CAN can)
         {
             bool _doNotWait = false;
-            string _payload = string.Empty;
+            string _payload = newvalue;
             string _deferred = string.Empty;
 
             string[] codes = (codeAndSubcode.Split(',', ';'));
@@ -293,7 +293,7 @@ namespace ElneLia.BasePacket
         }
 
         /// <summary>
-        /// The only constructor that sets Payload from an argument; the others leave it empty.
+        /// Sets Payload from an argument, as the newvalue constructor does; the others leave it empty.
         /// </summary>
         public RequsetPacket(USB_CMD usbCommand, DEVICE source, DEVICE target, CAN can , 
                     string code, string subcode, string payload)

@@ -36,6 +36,7 @@ namespace ElneLia.Utils
                     objectInfo += " " + proper.Name + ":" + proper.GetValue(obj, null)?.ToString();
                 }
             }
+            Console.WriteLine(objectInfo);
         }
     }
 }
