@@ -1,4 +1,4 @@
-using Common;
+using ElneLia.Common;
 using ElneLia.Utils;
 using ElneLia.BasePacket;
 

@@ -1,7 +1,8 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using Common;
+using ElneLia.Common;
+using Besst.Core.Services.Abstractions.Models.Enums;
 using ElneLia.Utils;
 
 namespace ElneLia
@@ -14,7 +15,7 @@ namespace ElneLia
 		/// <summary>
 		/// 校验固件文件头
 		/// </summary>
-		public static BIN_CHECK_RESULT binFileCheck(byte[] buffer)
+		public static BinFileCheckResult binFileCheck(byte[] buffer)
 		{
 			// Byte 2 selects the header type. 0x81–0x87 means extended; 0x01–0x07 or 0xFC means
 			// standard; anything else is a format error. The buffer needs at least 16 bytes, or 32
@@ -40,7 +41,7 @@ namespace ElneLia
 				bool hasReservedData = false;
 				for (int index = 18; index < 32; index++)
 				{
-					hasReservedData = buffer[index] != 0;
+					hasReservedData |= buffer[index] != 0;
 				}
 				if (!hasReservedData)
 				{
@@ -51,7 +52,7 @@ namespace ElneLia
 					string headerCrc = MyConverts.ToHexString(buffer.Skip(16).Take(2).ToArray());
 					if (!crc.Equals(headerCrc))
 					{
-						return BIN_CHECK_RESULT.CRC_ERROR;
+						return BinFileCheckResult.ERROR_CRC;
 					}
 				}
 			}
@@ -69,9 +70,9 @@ namespace ElneLia
 
 			if (reservedNotEmpty | invalidType)
 			{
-				return BIN_CHECK_RESULT.FORMAT_ERROR;
+				return BinFileCheckResult.ERROR_BIN_DATA;
 			}
-			return BIN_CHECK_RESULT.SUCCESS;
+			return BinFileCheckResult.SUCCESS;
 		}
 
 		/// <summary>

@@ -15,7 +15,6 @@ using System.Threading.Tasks;
 using Besst.Core.DataAccess.Models;
 using Besst.Core.Services.Abstractions;
 using Besst.Core.Services.Abstractions.Models.Enums;
-using Besst.Core.Services.Abstractions.Models.Records;
 using Besst.Core.Services.Abstractions.Models.Users;
 using Besst.DataAccess.Repositories;
 using Besst.DataAccess.UnitOfWork;
@@ -67,6 +66,7 @@ public class LoginService : ILoginService
     public IObservable<bool> IsClosed => _isClosed;
     public IObservable<bool> IsConnected => _isConnected;
     public IObservable<bool> IsIndependent => _isIndependent;
+    public UserInfo CurrenUser { get; private set; } = new UserInfo();
 
     public async Task<LoginResultModel> LoginAsync(string userName, string password)
     {
@@ -107,11 +107,12 @@ public class LoginService : ILoginService
                         Token = userData != null ? userData.Token : Guid.NewGuid().ToString(),
                         User = userData?.User
                     });
-                    _loginState.OnNext(Besst.Core.Services.Abstractions.Models.Enums.LoginState.Login);
+                    _loginState.OnNext(Besst.Core.Services.Abstractions.Models.Enums.LoginState.OnLine);
 
                     loginResult.IsSuccess = true;
                     loginResult.Message = _textLoginSuccessfully;
                     loginResult.Data = userData;
+                    CurrenUser = userData?.User ?? new UserInfo();
 
                     //是否是继续使用   1 继续使用，2 新app，0 更新付费,
                     var accountTypes = userData?.Account_Type ?? new List<long>();
@@ -145,8 +146,9 @@ public class LoginService : ILoginService
 
     public Task LogoutAsync()
     {
-        _loginState.OnNext(Besst.Core.Services.Abstractions.Models.Enums.LoginState.LogOut);
+        _loginState.OnNext(Besst.Core.Services.Abstractions.Models.Enums.LoginState.OffLine);
         _authInfoModel.OnNext(new AuthInfoModel());
+        CurrenUser = new UserInfo();
 
         return Task.CompletedTask;
     }

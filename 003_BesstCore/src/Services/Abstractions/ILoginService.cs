@@ -44,6 +44,11 @@ namespace Besst.Core.Services.Abstractions
         IObservable<bool> IsConnected { get; }
 
         /// <summary>
+        /// 当前登录用户 (权限和有效期)
+        /// </summary>
+        UserInfo CurrenUser { get; }
+
+        /// <summary>
         /// 登录请求方法
         /// </summary>
         /// <param name="userName"></param>

@@ -18,8 +18,6 @@ using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 
-using NullFX.CRC;
-
 using RestSharp;
 using RestSharp.Serializers.NewtonsoftJson;
 
@@ -119,15 +117,11 @@ namespace Besst.Core.Services.FirmWares
                     {
                         isExistValue = true;
                     }
-                    else
-                    {
-                        isExistValue = false;
-                    }
                 }
 
                 if (!isExistValue)
                 {
-                    var resultcrc = CRC16.Crc16xmodem(buffer.Skip(32).ToArray(), 0xFFFF).ToString("X4");
+                    var resultcrc = CRC16.Crc16xmodem(buffer.Skip(32).ToArray(), 0xFFFF, 0).ToString("X4");
                     var result1 = MyConverts.ToHexString(buffer.Skip(16).Take(2).ToArray());
                     if (!resultcrc.Equals(result1))
                     {
@@ -187,7 +181,7 @@ namespace Besst.Core.Services.FirmWares
             var buffer1 = buffer.Skip(16).Take(buffer.Length - 16).ToArray();
 
             //计算效验和
-            var hexVerify = CRC16.Crc16xmodem(buffer1, 0xFFFF).ToString("X4");
+            var hexVerify = CRC16.Crc16xmodem(buffer1, 0xFFFF, 0).ToString("X4");
 
             //数组长度
             var ArrayLen = buffer1.Length;
@@ -311,7 +305,7 @@ namespace Besst.Core.Services.FirmWares
 
                     res = await hadler.uploadPacksAsync(binFilePacketList, binFilePacketList.Count, _isCanBinFile);
 
-                    if (res == FIRMWARE_RESULT.FIRMWARE_SUCCESS)
+                    if (res == FIRMWARE_RESULT.SUCCESS)
                     {
                         UpdateDownText(1, _textDownloadingSuccessfully, firmWare.Device);
 
@@ -498,7 +492,7 @@ namespace Besst.Core.Services.FirmWares
 
                 if (response.Length != 0)
                 {
-                    var checkSum = Crc16.ComputeChecksum(Crc16Algorithm.Ccitt, response).ToString("X2").PadLeft(4, '0').ToLower();
+                    var checkSum = CRC16.Crc16xmodem(response, 0, 0).ToString("X2").PadLeft(4, '0').ToLower();
 
                     // 判断checkSum是否和后端返回的一致 只要不为空
                     if (!string.IsNullOrEmpty(checkSum) && !string.IsNullOrEmpty(firmware.CheckSum) && checkSum != firmware.CheckSum)

@@ -1,6 +1,4 @@
 using System;
-using Besst.Core.Drivers;
-using Besst.Core.Services.Abstractions.Canbus;
 using ElneLia.BasePacket;
 using ElneLia.Common;
 

@@ -35,7 +35,7 @@ namespace Besst.Core.ViewModels.Implementations
             if (IsFirstSetting)
             {
                 //打开第一次开始界面
-                await _openMainWindowDialog.Handle((true, nameof(OffLineDialog)));
+                await _openMainWindowDialog.Handle((true, DialogIdentityConsts.OffLine));
             }
         }
 
@@ -48,12 +48,12 @@ namespace Besst.Core.ViewModels.Implementations
             if (lastAppCastItem != null)
             {
                 IsSettingCheckUpdate = true;
-                await _openMainWindowDialog.Handle((true, nameof(SystemUpdateDialog)));
+                await _openMainWindowDialog.Handle((true, DialogIdentityConsts.SystemUpdate));
             }
             else
             {
                 var modelError = "Fail";
-                await OnOpenDialog(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel { Identity = nameof(ErrorDialog), Message = modelError, IsNeedClose = true }));
+                await OnOpenDialog(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel { Identity = DialogIdentityConsts.Error, Message = modelError, IsNeedClose = true }));
                 return;
             }
         }
@@ -63,24 +63,24 @@ namespace Besst.Core.ViewModels.Implementations
         /// </summary>
         private async Task StartLoginProcess(string type)
         {
-            if (type == nameof(ChangeLanguage))
+            if (type == "ChangeLanguage")
             {
                 // Choosing a language marks the session as first-time setup, so the later start
                 // setup reopens the first-start dialog.
                 IsFirstSetting = true;
                 await _openMainWindowDialog.Handle((false, ""));
-                await _openMainWindowDialog.Handle((true, nameof(SettingDialog)));
+                await _openMainWindowDialog.Handle((true, DialogIdentityConsts.Setting));
             }
             else
             {
                 IsFirstSetting = false;
                 await _openMainWindowDialog.Handle((false, ""));
-                if (type == nameof(OnlineLogin))
+                if (type == "OnlineLogin")
                 {
                     // Login info is loaded before the login dialog opens, so the dialog shows
                     // current values.
                     await GetUserLoginInfo();
-                    await _openMainWindowDialog.Handle((true, nameof(UserLoginDialog)));
+                    await _openMainWindowDialog.Handle((true, DialogIdentityConsts.UserLogin));
                 }
                 else
                 {
@@ -116,7 +116,7 @@ namespace Besst.Core.ViewModels.Implementations
             IsDownLoadUpdate = false;
             await OnCloseDialog(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel()));
             var message = isSuccess ? "下载成功" : "下载失败";
-            await OnOpenDialog(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel { Identity = isSuccess ? nameof(SuccessDialog) : nameof(ErrorDialog), Message = message, IsNeedClose = true }));
+            await OnOpenDialog(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel { Identity = isSuccess ? DialogIdentityConsts.Success : DialogIdentityConsts.Error, Message = message, IsNeedClose = true }));
             await Task.Run(async () =>
             {
                 // Blocks this pool thread for about two seconds by polling the clock, so the
@@ -178,7 +178,7 @@ namespace Besst.Core.ViewModels.Implementations
 
             if (isShowLogin)
             {
-                await _openMainWindowDialog.Handle((true, nameof(SystemUpdateDialog)));
+                await _openMainWindowDialog.Handle((true, DialogIdentityConsts.SystemUpdate));
             }
             else
             {
@@ -215,7 +215,7 @@ namespace Besst.Core.ViewModels.Implementations
                 // ResetType moves from 0 to 2 only when there is no update item to download.
                 ResetType = 2;
                 var modelError = "Fail";
-                await OnOpenDialog(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel { Identity = nameof(ErrorDialog), Message = modelError, IsNeedClose = true }));
+                await OnOpenDialog(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel { Identity = DialogIdentityConsts.Error, Message = modelError, IsNeedClose = true }));
             }
         }
     }

@@ -186,7 +186,7 @@ namespace Besst.Core.ViewModels.Implementations
             };
             // Runs the download on a thread-pool thread. The token only stops the task if it is
             // cancelled before the task starts; it is not passed into DownloadUpgradePackageAsync.
-            return await Task.Run(() => DownloadUpgradePackageAsync(downloadUpgradeResult), ct);
+            return await Task.Run(() => DownloadUpgrade(), ct);
         }
 
         /// <summary>

@@ -10,14 +10,10 @@ using System.Reactive.Subjects;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using Avalonia.Threading;
-using Besst.API.Models.Accounts;
 using Besst.Avalonia.Interfaces;
 using Besst.Core.Converters;
 using Besst.Core.DataAccess.Models;
-using Besst.Core.Extensions;
-using Besst.Core.Helpers;
 using Besst.Core.ViewModels.Interfaces;
-using Besst.Core.ViewModels.Interfaces.Diagnosis;
 using Besst.Core.ViewModels.Interfaces.MainWindow.ParameterSettings;
 using Besst.Core.ViewModels.Interfaces.Settings;
 using Besst.Events;
@@ -29,7 +25,7 @@ using NetSparkleUpdater.Events;
 using NetSparkleUpdater.SignatureVerifiers;
 using Newtonsoft.Json;
 using ReactiveUI;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 using ReactiveUI.Validation.Helpers;
 using ReactiveUI.Validation.Extensions;
 using Besst.Core.Services.Abstractions;
@@ -264,7 +260,7 @@ namespace Besst.Core.ViewModels.Implementations
         }
         private async void UpdateOnDownloadCanceled(AppCastItem item, string path)
         {
-            await CancelUpdate();
+            await CancelUpdateProcess();
         }
         private async void UpdateOnDownloadStarted(AppCastItem item, string path)
         {

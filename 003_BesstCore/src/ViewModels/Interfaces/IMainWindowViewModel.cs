@@ -12,7 +12,6 @@ using ReactiveUI;
 using ReactiveUI.Validation.Abstractions;
 using System.Reactive;
 using System.Threading.Tasks;
-using Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosiss;
 
 namespace Besst.Core.ViewModels.Interfaces
 {
@@ -42,6 +41,11 @@ namespace Besst.Core.ViewModels.Interfaces
         /// 注意事项
         /// </summary>
         bool IsAgree { get; set; }
+
+        /// <summary>
+        /// 记住密码
+        /// </summary>
+        bool IsRemember { get; set; }
 
         /// <summary>
         /// 同意注意事项验证

@@ -10,9 +10,9 @@ using Avalonia.Markup.Xaml;
 
 using DialogHost;
 
-using Velrivel.Core.Services.Abstractions.Models;
-using Velrivel.Core.Services.Abstractions.Models.Enums;
-using Velrivel.Core.ViewModels.Interfaces;
+using Besst.Core.Services.Abstractions.Models;
+using Besst.Core.Services.Abstractions.Models.Enums;
+using Besst.Core.ViewModels.Interfaces;
 using Velrivel.Desktop.DependencyInjection;
 
 using ReactiveUI;
@@ -115,12 +115,12 @@ namespace Velrivel.Desktop.Views
 
         #region Hanlde State Changed
         
-        protected override void HandleWindowStateChanged(WindowState state)
+        protected override void OnPropertyChanged(AvaloniaPropertyChangedEventArgs change)
         {
             // The view model is told the new state before the base class handles it.
-            ViewModel.CustomWindowState = state;
+            if (change.Property == WindowStateProperty) ViewModel?.CustomWindowState = (WindowState)change.NewValue;
             
-            base.HandleWindowStateChanged(state);
+            base.OnPropertyChanged(change);
         }
         #endregion
 
@@ -150,7 +150,7 @@ namespace Velrivel.Desktop.Views
 
         #region Custom Dialogs
 
-        private async Task OpenTipDialog(InteractionContext<(bool, string), string?> interaction)
+        private async Task OpenTipDialog(IInteractionContext<(bool, string), string?> interaction)
         {
             // Both login prompts open the same dialog and return its result as text, or an empty
             // string when it closes with no result.
@@ -178,10 +178,10 @@ namespace Velrivel.Desktop.Views
         }
 
 
-        private async Task GetConfimDialogResult(InteractionContext<string, DialogResult> interaction)
+        private async Task GetConfimDialogResult(IInteractionContext<string, DialogResult> interaction)
         {
-            // A dialog closed without a result counts as OK.
-            var result = DialogResult.OK;
+            // A dialog closed without a result counts as Yes.
+            var result = DialogResult.Yes;
             var dialogResult = await DialogHost.DialogHost.Show(Resources[interaction.Input], "MainDialogHost");
             if (dialogResult != null) result = (DialogResult)dialogResult;
             interaction.SetOutput(result);

@@ -1,11 +1,12 @@
 using System;
 
-using Velrivel.Core.ViewModels.Services.Interfaces;
+using Besst.Core.Converters;
+using Besst.Core.ViewModels.Services.Interfaces;
 using Velrivel.Desktop.Properties;
 
 namespace Velrivel.Services.Implementations
 {
-    public class ResourceProvider : IResourceProvider
+    public class ResourceProvider : IResourceProvider, IResource
     {
         public string GetResourceByName(string name)
         {
@@ -14,5 +15,10 @@ namespace Velrivel.Services.Implementations
             return Resources.ResourceManager.GetString(name) ??
                    throw new ArgumentException(name);
         }
+
+        /// <summary>
+        /// Null for a key with no entry.
+        /// </summary>
+        public string GetString(string key) => Resources.ResourceManager.GetString(key);
     }
 }

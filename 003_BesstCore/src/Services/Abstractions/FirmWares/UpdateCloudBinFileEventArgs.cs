@@ -1,6 +1,4 @@
-using Besst.Core.Services.Abstractions.StoreServices;
 using System;
-using Besst.Core.Services.Abstractions.Models.Infrastructures;
 
 namespace Besst.Core.Services.Abstractions.FirmWares
 {

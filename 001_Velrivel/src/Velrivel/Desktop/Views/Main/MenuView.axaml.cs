@@ -10,11 +10,6 @@ namespace Velrivel.Desktop.Views.Main
             this.InitializeComponent();
         }
 
-        private void InitializeComponent()
-        {
-            AvaloniaXamlLoader.Load(this);
-        }
-
         #region Inits
 
         internal DockPanel MenuDockPanel;

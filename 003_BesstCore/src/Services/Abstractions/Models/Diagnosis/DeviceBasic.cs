@@ -1,40 +1,40 @@
 using System.Runtime.CompilerServices;
 using ReactiveUI;
 using ElneLia.Common;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 
 namespace Besst.Core.Services.Abstractions.Models.Diagnosis
 {
     /// <summary>
     /// Bindable state of one device. Only members marked [Reactive] raise change notices.
     /// </summary>
-    public class DeviceBasic : ReactiveObject
+    public partial class DeviceBasic : ReactiveObject
     {
         public string ImagePath { get; set; }
 
         [Reactive]
-        public string Name { get; set; }
+        public partial string Name { get; set; }
 
         [Reactive]
-        public string SerialNumber { get; set; }
+        public partial string SerialNumber { get; set; }
 
         [Reactive]
-        public string SoftwareVersion { get; set; }
+        public partial string SoftwareVersion { get; set; }
 
         [Reactive]
-        public string HardwareVersion { get; set; }
+        public partial string HardwareVersion { get; set; }
 
         [Reactive]
-        public string DeviceType { get; set; }
+        public partial string DeviceType { get; set; }
 
         [Reactive]
-        public string IOTMAC { get; set; }
+        public partial string IOTMAC { get; set; }
 
         [Reactive]
-        public string IOTIMEI { get; set; }
+        public partial string IOTIMEI { get; set; }
 
         [Reactive]
-        public DEVICE Device { get; set; }
+        public partial DEVICE Device { get; set; }
 
 
         /// <summary>
@@ -50,25 +50,25 @@ namespace Besst.Core.Services.Abstractions.Models.Diagnosis
         public string WheelDiam { get; set; }
 
         [Reactive]
-        public bool IsSelected { get; set; }
+        public partial bool IsSelected { get; set; }
 
         [Reactive]
-        public bool IsReaded { get; set; }
+        public partial bool IsReaded { get; set; }
 
         [Reactive]
-        public bool ReadResult { get; set; }
+        public partial bool ReadResult { get; set; }
 
         [Reactive]
-        public string ReadStatus { get; set; }
+        public partial string ReadStatus { get; set; }
 
         [Reactive]
-        public int ReadDeviceInfoProgress { get; set; }
+        public partial int ReadDeviceInfoProgress { get; set; }
 
         [Reactive]
-        public bool DeviceInfoIsReading { get; set; }
+        public partial bool DeviceInfoIsReading { get; set; }
 
         [Reactive]
-        public string InfoImagePath { get; set; }
+        public partial string InfoImagePath { get; set; }
 
         /// <summary>
         /// Sort, Union and No are also plain properties without change notices.
@@ -80,18 +80,18 @@ namespace Besst.Core.Services.Abstractions.Models.Diagnosis
         public int No { get; set; }
 
         [Reactive]
-        public bool IsAuth { get; set; }
+        public partial bool IsAuth { get; set; }
 
         [Reactive]
-        public bool IsIOT { get; set; }
+        public partial bool IsIOT { get; set; }
 
         [Reactive]
-        public bool IsBat { get; set; }
+        public partial bool IsBat { get; set; }
 
         [Reactive]
-        public string BatRMFCC { get; set; }
+        public partial string BatRMFCC { get; set; }
 
         [Reactive]
-        public string BatHL { get; set; }
+        public partial string BatHL { get; set; }
     }
 }

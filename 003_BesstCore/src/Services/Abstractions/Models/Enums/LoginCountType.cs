@@ -16,6 +16,12 @@ namespace Besst.Core.Services.Abstractions.Models.Enums
         /// <summary>
         /// 没有权限
         /// </summary>
-        NoPermission
+        NoPermission,
+        /// <summary>
+        /// 登录返回的账户付费类型: 继续使用, 更新付费, 新app
+        /// </summary>
+        ContinueUse,
+        Update,
+        NewApp
     }
 }

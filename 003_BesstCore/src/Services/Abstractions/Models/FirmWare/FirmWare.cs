@@ -1,86 +1,86 @@
 using ElneLia.Common;
 using ReactiveUI;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 
 namespace Besst.Core.Services.Abstractions.Models.FirmWare
 {
     /// <summary>
     /// 固件信息
     /// </summary>
-    public class FirmWare : ReactiveObject
+    public partial class FirmWare : ReactiveObject
     {
 
         /// <summary>
         /// 名称
         /// </summary>
         [Reactive]
-        public string Name { get; set; }
+        public partial string Name { get; set; }
 
         /// <summary>
         /// 当前设备的序列号
         /// </summary>
         [Reactive]
-        public string CurrentSerialNumber { get; set; }
+        public partial string CurrentSerialNumber { get; set; }
 
         /// <summary>
         /// 当前设备的软件版本号
         /// </summary>
         [Reactive]
-        public string SoftwareVersion { get; set; }
+        public partial string SoftwareVersion { get; set; }
 
         /// <summary>
         /// 当前设备的软件版本号+年月日
         /// </summary>
         [Reactive]
-        public string SoftwareVersionToShow { get; set; }
+        public partial string SoftwareVersionToShow { get; set; }
 
         /// <summary>
         /// 硬件版本号
         /// </summary>
         [Reactive]
-        public string HardwareVersion { get; set; }
+        public partial string HardwareVersion { get; set; }
 
         /// <summary>
         /// 是否已经加载
         /// </summary>
         [Reactive]
-        public bool IsLoad { get; set; }
+        public partial bool IsLoad { get; set; }
 
         /// <summary>
         /// 是否已经烧录
         /// </summary>
         [Reactive]
-        public bool IsBurn { get; set; }
+        public partial bool IsBurn { get; set; }
 
         /// <summary>
         /// 设备类型
         /// </summary>
         [Reactive]
-        public DEVICE Device { get; set; }
+        public partial DEVICE Device { get; set; }
 
         /// <summary>
         /// 最新更新
         /// </summary>
         [Reactive]
-        public string LastUpdate { get; set; }
+        public partial string LastUpdate { get; set; }
 
         /// <summary>
         /// 路径
         /// </summary>
         [Reactive]
-        public string Path { get; set; }
+        public partial string Path { get; set; }
 
         /// <summary>
         /// 目标序列号
         /// </summary>
         [Reactive]
-        public string TargetSerialNumber { get; set; }
+        public partial string TargetSerialNumber { get; set; }
 
         /// <summary>
         /// 目标软件版本号
         /// </summary>
         [Reactive]
-        public string TargetSoftwareVersion { get; set; }
+        public partial string TargetSoftwareVersion { get; set; }
 
         /// <summary>
         /// 图片
@@ -91,43 +91,43 @@ namespace Besst.Core.Services.Abstractions.Models.FirmWare
         /// 是否已经授权
         /// </summary>
         [Reactive]
-        public bool IsAuth { get; set; }
+        public partial bool IsAuth { get; set; }
 
         /// <summary>
         /// 固件类型
         /// </summary>
         [Reactive]
-        public string CloudType { get; set; }
+        public partial string CloudType { get; set; }
 
         /// <summary>
         /// 云固件名称
         /// </summary>
         [Reactive]
-        public string CloudFile { get; set; }
+        public partial string CloudFile { get; set; }
 
         /// <summary>
         /// 云固件版本
         /// </summary>
         [Reactive]
-        public string CloudVersion { get; set; }
+        public partial string CloudVersion { get; set; }
 
         /// <summary>
         /// 更新时间
         /// </summary>
         [Reactive]
-        public string CloudUpdateTime { get; set; }
+        public partial string CloudUpdateTime { get; set; }
 
         /// <summary>
         /// 发布消息
         /// </summary>
         [Reactive]
-        public string CloudMessage { get; set; }
+        public partial string CloudMessage { get; set; }
 
         /// <summary>
         /// 更新内容
         /// </summary>
         [Reactive]
-        public string CloudNote { get; set; }
+        public partial string CloudNote { get; set; }
 
         /// <summary>
         /// 是否获取过云端文件
@@ -138,12 +138,12 @@ namespace Besst.Core.Services.Abstractions.Models.FirmWare
         /// 文件校验码
         /// </summary>
         [Reactive]
-        public string CheckSum { get; set; }
+        public partial string CheckSum { get; set; }
 
         /// <summary>
         /// 固件设备类型
         /// </summary>
         [Reactive]
-        public string DeviceType { get; set; }
+        public partial string DeviceType { get; set; }
     }
 }

@@ -1,58 +1,58 @@
 using ReactiveUI;
 using ElneLia.Common;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 namespace Besst.Core.Services.Abstractions.Models.FirmWare
 {
     /// <summary>
     /// Bindable firmware state for one device; each [Reactive] setter raises a change notice for
     /// the bound view.
     /// </summary>
-    public class VersionInfo: ReactiveObject
+    public partial class VersionInfo: ReactiveObject
     {
         [Reactive]
-        public DEVICE Device { get; set; }
+        public partial DEVICE Device { get; set; }
         [Reactive]
-        public string VersionNumber { get; set; }
+        public partial string VersionNumber { get; set; }
         [Reactive]
-        public string Notes { get; set; }
+        public partial string Notes { get; set; }
         [Reactive]
-        public string WarnNotes { get; set; }
+        public partial string WarnNotes { get; set; }
         [Reactive]
-        public string WarnNotesOriginName { get; set; }
+        public partial string WarnNotesOriginName { get; set; }
         [Reactive]
-        public string WarnNotesMatchName { get; set; }
+        public partial string WarnNotesMatchName { get; set; }
         /// <summary>
         /// Three transfers each have their own flag, text and progress: local to Beest, Beest to
         /// FrimWare, and the cloud bin file.
         /// </summary>
         [Reactive]
-        public bool FromLocalToBeestDownloading { get; set; } = false;
+        public partial bool FromLocalToBeestDownloading { get; set; }
         [Reactive]
-        public string FromLocalToBeestDownText { get; set; }
+        public partial string FromLocalToBeestDownText { get; set; }
         [Reactive]
-        public string FromLocalToBeestDownTextNum { get; set; }
+        public partial string FromLocalToBeestDownTextNum { get; set; }
         [Reactive]
-        public int FromLocalToBeestProgress { get; set; }
+        public partial int FromLocalToBeestProgress { get; set; }
         [Reactive]
-        public bool FromBeestToFrimWareDownloading { get; set; } = false;
+        public partial bool FromBeestToFrimWareDownloading { get; set; }
         [Reactive]
-        public string FromBeestToFrimWareDownText { get; set; }
+        public partial string FromBeestToFrimWareDownText { get; set; }
         [Reactive]
-        public string FromBeestToFrimWareDownTextDevice { get; set; }
+        public partial string FromBeestToFrimWareDownTextDevice { get; set; }
         [Reactive]
-        public string FromBeestToFrimWareDownTextNum { get; set; }
+        public partial string FromBeestToFrimWareDownTextNum { get; set; }
         [Reactive]
-        public int FromBeestToFrimWareProgress { get; set; }
+        public partial int FromBeestToFrimWareProgress { get; set; }
         [Reactive]
-        public bool CloudBinFileDownloading { get; set; } = false;
+        public partial bool CloudBinFileDownloading { get; set; }
         [Reactive]
-        public string CloudBinFileDownText { get; set; }
+        public partial string CloudBinFileDownText { get; set; }
         [Reactive]
-        public int CloudBinFileProgress { get; set; }
+        public partial int CloudBinFileProgress { get; set; }
         /// <summary>
         /// Notes from checking a bin file, kept apart from the transfer texts.
         /// </summary>
         [Reactive]
-        public string CheckBinFileNotes { get; set; }
+        public partial string CheckBinFileNotes { get; set; }
     }
 }

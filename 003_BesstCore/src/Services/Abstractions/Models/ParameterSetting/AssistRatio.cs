@@ -1,30 +1,30 @@
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 
 namespace Besst.Core.Services.Abstractions.Models.ParameterSetting
 {
-    public class AssistRatio : ReactiveUI.ReactiveObject
+    public partial class AssistRatio : ReactiveUI.ReactiveObject
     {
         [Reactive]
-        public int Width { get; set; }
+        public partial int Width { get; set; }
         [Reactive]
-        public string Name { get; set; }
+        public partial string Name { get; set; }
         [Reactive]
-        public int Index { get; set; }
+        public partial int Index { get; set; }
         [Reactive]
-        public int Controller { get; set; }
+        public partial int Controller { get; set; }
         [Reactive]
-        public double Min { get; set; }
+        public partial double Min { get; set; }
         [Reactive]
-        public double Max { get; set; }
+        public partial double Max { get; set; }
         /// <summary>
         /// Value and OldValue are whole numbers, but the Min and Max bounds are double and may
         /// carry fractions.
         /// </summary>
         [Reactive]
-        public int Value { get; set; }
+        public partial int Value { get; set; }
         [Reactive]
-        public int OldValue { get; set; }
+        public partial int OldValue { get; set; }
         [Reactive]
-        public bool IsShow { get; set; }
+        public partial bool IsShow { get; set; }
     }
 }

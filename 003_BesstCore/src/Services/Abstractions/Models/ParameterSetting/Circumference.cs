@@ -1,15 +1,15 @@
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 
 namespace Besst.Core.Services.Abstractions.Models.ParameterSetting
 {
-    public class Circumference : ReactiveUI.ReactiveObject
+    public partial class Circumference : ReactiveUI.ReactiveObject
     {
         /// <summary>
         /// Name is a float like Value, not display text.
         /// </summary>
         [Reactive]
-        public float Name { get; set; }
+        public partial float Name { get; set; }
         [Reactive]
-        public float Value { get; set; }
+        public partial float Value { get; set; }
     }
 }

@@ -1,23 +1,23 @@
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 using System.Collections.Generic;
 
 namespace Besst.Core.Services.Abstractions.Models.ParameterSetting
 {
-    public class CustomerParameter:ReactiveUI.ReactiveObject
+    public partial class CustomerParameter:ReactiveUI.ReactiveObject
     {
         [Reactive]
-        public string Name { get; set; }
+        public partial string Name { get; set; }
         [Reactive]
-        public int Index { get; set; }
+        public partial int Index { get; set; }
         [Reactive]
-        public int Controller { get; set; }
+        public partial int Controller { get; set; }
         [Reactive]
-        public bool IsSelected { get; set; }
+        public partial bool IsSelected { get; set; }
         /// <summary>
         /// This is a List, not an ObservableCollection: only replacing the list notifies, while
         /// adding or removing items does not.
         /// </summary>
         [Reactive]
-        public List<CustomerParmeterInfo> CustomerParmeterInfoes { get; set; }
+        public partial List<CustomerParmeterInfo> CustomerParmeterInfoes { get; set; }
     }
 }

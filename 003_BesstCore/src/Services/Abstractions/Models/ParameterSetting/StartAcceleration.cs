@@ -1,4 +1,4 @@
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 using System;
 
 namespace Besst.Core.Services.Abstractions.Models.ParameterSetting
@@ -6,25 +6,25 @@ namespace Besst.Core.Services.Abstractions.Models.ParameterSetting
     /// <summary>
     /// 起步速度/助力比
     /// </summary>
-    public class StartAcceleration : ReactiveUI.ReactiveObject
+    public partial class StartAcceleration : ReactiveUI.ReactiveObject
     {
         /// <summary>
         /// 选项表头/标尺显示长度
         /// </summary>
         [Reactive]
-        public int Width { get; set; }
+        public partial int Width { get; set; }
 
         /// <summary>
         /// 名称
         /// </summary>
         [Reactive]
-        public string Name { get; set; }
+        public partial string Name { get; set; }
 
         /// <summary>
         /// 索引
         /// </summary>
         [Reactive]
-        public int Index { get; set; }
+        public partial int Index { get; set; }
 
         /// <summary>
         /// 是选项按钮还是滑块
@@ -32,37 +32,37 @@ namespace Besst.Core.Services.Abstractions.Models.ParameterSetting
         /// 1 = 滑块
         /// </summary>
         [Reactive]
-        public int Controller { get; set; }
+        public partial int Controller { get; set; }
 
         /// <summary>
         /// 参数可调最小值
         /// </summary>
         [Reactive]
-        public double Min { get; set; }
+        public partial double Min { get; set; }
 
         /// <summary>
         /// 参数可调最大值
         /// </summary>
         [Reactive]
-        public double Max { get; set; }
+        public partial double Max { get; set; }
 
         /// <summary>
         /// 当前值
         /// </summary>
         [Reactive]
-        public int Value { get; set; }
+        public partial int Value { get; set; }
 
         /// <summary>
         /// 原始值
         /// </summary>
         [Reactive]
-        public int OldValue { get; set; }
+        public partial int OldValue { get; set; }
 
         /// <summary>
         /// 参数是否需要在客户端展示
         /// </summary>
         [Reactive]
-        public bool IsShow { get; set; }
+        public partial bool IsShow { get; set; }
 
     }
 }

@@ -1,4 +1,4 @@
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 using System;
 
 namespace Besst.Core.Services.Abstractions.Models.ParameterSetting
@@ -7,25 +7,25 @@ namespace Besst.Core.Services.Abstractions.Models.ParameterSetting
     /// 车轮大小
     /// 可自动校正车架车轮大小表，或手动调整车轮大小
     /// </summary>
-    public class WheelSize : ReactiveUI.ReactiveObject
+    public partial class WheelSize : ReactiveUI.ReactiveObject
     {
         /// <summary>
         /// 序号
         /// </summary>
         [Reactive]
-        public double Index { get; set; }
+        public partial double Index { get; set; }
 
         /// <summary>
         /// 英寸
         /// </summary>
         [Reactive]
-        public float Inch { get; set; }
+        public partial float Inch { get; set; }
 
         /// <summary>
         /// 默认选择档位
         /// </summary>
         [Reactive]
-        public bool IsDefault { get; set; }
+        public partial bool IsDefault { get; set; }
 
     }
 }

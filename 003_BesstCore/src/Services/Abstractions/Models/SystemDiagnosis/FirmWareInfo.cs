@@ -1,10 +1,10 @@
 using ElneLia.Common;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 using System.Collections.ObjectModel;
 
 namespace Besst.Core.Services.Abstractions.Models.SystemDiagnosis
 {
-    public class FirmWareInfo:ReactiveUI.ReactiveObject
+    public partial class FirmWareInfo:ReactiveUI.ReactiveObject
     {
         /// <summary>
         /// Device, Name, Union and Code raise no notification; only SeriesNumber and the problem
@@ -15,12 +15,12 @@ namespace Besst.Core.Services.Abstractions.Models.SystemDiagnosis
         public string Union { get; set; }
         public string Code { get; set; }
         [Reactive]
-        public string SeriesNumber { get; set; }
+        public partial string SeriesNumber { get; set; }
         [Reactive]
-        public ObservableCollection<FirmWareProblemItem> FirmWareProblemItems { get; set; }
+        public partial ObservableCollection<FirmWareProblemItem> FirmWareProblemItems { get; set; }
     }
 
-    public class FirmWareProblemItem:ReactiveUI.ReactiveObject
+    public partial class FirmWareProblemItem:ReactiveUI.ReactiveObject
     {
         /// <summary>
         /// Title and Code are plain; only IsChecked notifies, so check boxes can bind to it.
@@ -28,29 +28,29 @@ namespace Besst.Core.Services.Abstractions.Models.SystemDiagnosis
         public string Title { get; set; }
         public string Code { get; set; }
         [Reactive]
-        public bool IsChecked { get; set; }
+        public partial bool IsChecked { get; set; }
     }
 
 
-    public class FirmWareErrorCode : ReactiveUI.ReactiveObject
+    public partial class FirmWareErrorCode : ReactiveUI.ReactiveObject
     {
         public int Id { get; set; }
 
         public string Name { get; set; }
 
         [Reactive]
-        public bool IsChecked { get; set; }
+        public partial bool IsChecked { get; set; }
     }
 
     
 
-    public class UploadFileInfo:ReactiveUI.ReactiveObject
+    public partial class UploadFileInfo:ReactiveUI.ReactiveObject
     {
         /// <summary>
         /// Path notifies on change; Guid does not.
         /// </summary>
         [Reactive]
-        public string Path { get; set; }
+        public partial string Path { get; set; }
         public string Guid { get; set; }
     }
 }

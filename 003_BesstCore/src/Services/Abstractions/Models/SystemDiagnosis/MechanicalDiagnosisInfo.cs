@@ -1,25 +1,25 @@
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 using System.Collections.ObjectModel;
 
 namespace Besst.Core.Services.Abstractions.Models.SystemDiagnosis
 {
-    public class MechanicalDiagnosisInfo:ReactiveUI.ReactiveObject
+    public partial class MechanicalDiagnosisInfo:ReactiveUI.ReactiveObject
     {
         [Reactive]
-        public string Problem { get; set; }
+        public partial string Problem { get; set; }
         /// <summary>
         /// Replacing a collection notifies; adding or removing items is reported only through the
         /// collection's own CollectionChanged.
         /// </summary>
         [Reactive]
-        public ObservableCollection<FirmWareInfo> FirmWareInfos { get; set; }
+        public partial ObservableCollection<FirmWareInfo> FirmWareInfos { get; set; }
         [Reactive]
-        public ObservableCollection<FirmWareErrorCode> FirmWareErrorCodes { get; set; }
+        public partial ObservableCollection<FirmWareErrorCode> FirmWareErrorCodes { get; set; }
         [Reactive]
-        public bool HasImage { get; set; }
+        public partial bool HasImage { get; set; }
         [Reactive]
-        public ObservableCollection<UploadFileInfo> ImageList { get; set; }
+        public partial ObservableCollection<UploadFileInfo> ImageList { get; set; }
         [Reactive]
-        public ObservableCollection<UploadFileInfo> VideoList { get; set; }
+        public partial ObservableCollection<UploadFileInfo> VideoList { get; set; }
     }
 }

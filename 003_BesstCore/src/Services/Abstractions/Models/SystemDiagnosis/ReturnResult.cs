@@ -36,4 +36,47 @@ namespace Besst.Core.Services.Abstractions.Models.SystemDiagnosis
         public long Brand_Id { get; set; }
         public string SN { get; set; }
     }
+
+    public class CloudErrorCode : ReturnResult
+    {
+        public List<ErrorInfo> Data { get; set; }
+    }
+
+    public class CloudErrorCodeByLanguage : ReturnResult
+    {
+        public List<AllErrorInfo> Data { get; set; }
+    }
+
+    public class AllCloudErrorCode : ReturnResult
+    {
+        public Dictionary<string, List<AllErrorInfo>> Data { get; set; }
+    }
+
+    public class ErrorInfo
+    {
+        public int Id { get; set; }
+        public int Code { get; set; }
+        public string Name { get; set; }
+        public string Remark { get; set; }
+        public string Desc { get; set; }
+        public string Target { get; set; }
+        public string File { get; set; }
+        public string Video { get; set; }
+        public List<string> Solution { get; set; }
+    }
+
+    public class AllErrorInfo
+    {
+        public int Id { get; set; }
+        public int Code { get; set; }
+        public string Name { get; set; }
+        public string Remark { get; set; }
+        public string Desc { get; set; }
+        public string Target { get; set; }
+        public string File { get; set; }
+        public string Video { get; set; }
+        public int Weight { get; set; }
+        public string Language { get; set; }
+        public List<string> SolutionList { get; set; }
+    }
 }

@@ -2,6 +2,9 @@ using Besst.Core.Services.Abstractions.Models.Enums;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using ReactiveUI;
+using ReactiveUI.SourceGenerators;
 
 namespace Besst.Core.Services.Abstractions.Models.Users
 {
@@ -186,5 +189,116 @@ namespace Besst.Core.Services.Abstractions.Models.Users
         /// 内容数据片段
         /// </summary>
         public string Data { get; set; }
+    }
+
+    public class UserInfo
+    {
+        public long Id { get; set; }
+        public string Name { get; set; }
+        public string UId { get; set; }
+        public int Role { get; set; }
+        /// <summary>账户有效期</summary>
+        public DateTime Date { get; set; }
+        public OrgInfo Org { get; set; }
+    }
+
+    public class OrgInfo
+    {
+        public string Name { get; set; }
+        public string Email { get; set; }
+        public string Phone { get; set; }
+        public string Address { get; set; }
+    }
+
+    public class UserData
+    {
+        public UserInfo User { get; set; }
+        public string Token { get; set; }
+        public List<long> Account_Type { get; set; }
+    }
+
+    public class UserLoginResponseModel
+    {
+        public int Code { get; set; }
+        public string Message { get; set; }
+        public UserData Data { get; set; }
+    }
+
+    public class LoginResultModel
+    {
+        public bool IsSuccess { get; set; }
+        public string Message { get; set; }
+        public UserData Data { get; set; }
+    }
+
+    /// <summary>
+    /// 注册返回值: Code 为请求结果, Data.Code 为注册结果
+    /// </summary>
+    public class RegisterReturnResult
+    {
+        public int Code { get; set; }
+        public string Message { get; set; }
+        public RegisterData Data { get; set; }
+    }
+
+    public class RegisterData
+    {
+        public int Code { get; set; }
+    }
+
+    public class CountryData
+    {
+        public string area_en { get; set; }
+        public string area { get; set; }
+        public int area_code { get; set; }
+        public string country { get; set; }
+        public int country_code { get; set; }
+    }
+
+    /// <summary>
+    /// 注册表单, 每个字段带校验文字和错误标志
+    /// </summary>
+    public partial class RegisterInfoInfo : ReactiveObject
+    {
+        [Reactive] public partial string InviteCode { get; set; }
+        [Reactive] public partial string InviteCodeValidation { get; set; }
+        [Reactive] public partial bool InviteCodeError { get; set; }
+        [Reactive] public partial string Name { get; set; }
+        [Reactive] public partial string NameValidation { get; set; }
+        [Reactive] public partial bool NameError { get; set; }
+        [Reactive] public partial CountryData SelectedCountryData { get; set; }
+        [Reactive] public partial string Country { get; set; }
+        [Reactive] public partial string CountryValidation { get; set; }
+        [Reactive] public partial bool CountryError { get; set; }
+        public int CountryStatus { get; set; }
+        [Reactive] public partial string Address { get; set; }
+        [Reactive] public partial string AddressValidation { get; set; }
+        [Reactive] public partial bool AddressError { get; set; }
+        [Reactive] public partial string Postcode { get; set; }
+        [Reactive] public partial string PostcodeValidation { get; set; }
+        [Reactive] public partial bool PostcodeError { get; set; }
+        [Reactive] public partial string Email { get; set; }
+        [Reactive] public partial string EmailValidation { get; set; }
+        [Reactive] public partial bool EmailError { get; set; }
+        [Reactive] public partial string Phone { get; set; }
+        [Reactive] public partial string Website { get; set; }
+        [Reactive] public partial string Describe { get; set; }
+        [Reactive] public partial ObservableCollection<AuditorModel> AuditorModels { get; set; }
+        [Reactive] public partial ObservableCollection<CountryData> CountryDatas { get; set; }
+    }
+
+    /// <summary>
+    /// 忘记密码表单
+    /// </summary>
+    public partial class ResetPasswordInfo : ReactiveObject
+    {
+        [Reactive] public partial string Email { get; set; }
+        [Reactive] public partial string EmailValidation { get; set; }
+        [Reactive] public partial string Code { get; set; }
+        [Reactive] public partial string Password { get; set; }
+        [Reactive] public partial string ConfirmPassword { get; set; }
+        [Reactive] public partial string ResetValidation { get; set; }
+        [Reactive] public partial bool IsWaitingVerify { get; set; }
+        [Reactive] public partial int CountDown { get; set; }
     }
 }

@@ -1,10 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
-using Velrivel.Core.Services.Abstractions.Models.Users;
-using Velrivel.Core.ViewModels.Interfaces;
+using Besst.Core.Services.Abstractions.Models.Users;
+using Besst.Core.ViewModels.Interfaces;
 using ReactiveUI.Validation.Helpers;
 
-namespace Velrivel.Core.ViewModels.Implementations
+namespace Besst.Core.ViewModels.Implementations
 {
     public partial class MainWindowViewModel : ReactiveValidationObject, IMainWindowViewModel
     {

@@ -1,19 +1,16 @@
 using Avalonia.Controls;
 using Avalonia.Controls.Primitives;
 using Avalonia.Threading;
-using Velrivel.Avalonia.Base;
-using Velrivel.Core.Business.Mock;
-using Velrivel.Core.Services.Abstractions.Models;
-using Velrivel.Core.Services.Abstractions.Models.Enums;
-using Velrivel.Core.Services.Models.Users;
-using Velrivel.Core.ViewModels.Interfaces;
-using Velrivel.Events;
-using Common.Logging;
+using Besst.Core.Services.Abstractions;
+using Besst.Core.Services.Abstractions.FirmWares;
+using Besst.Core.Services.Abstractions.Models;
+using Besst.Core.Services.Abstractions.Models.Enums;
+using Besst.Core.Services.Abstractions.Models.Users;
+using Besst.Core.ViewModels.Interfaces;
+using Besst.Events;
 using DynamicData;
-using NetSparkle;
-using ParameterSetting;
 using ReactiveUI;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 using ReactiveUI.Validation.Contexts;
 using ReactiveUI.Validation.Extensions;
 using ReactiveUI.Validation.Helpers;
@@ -28,7 +25,6 @@ using System.Threading.Tasks;
 using System.IO;
 using Avalonia;
 using DialogHost;
-using Velrivel.Device.Enums;
 using Avalonia.Controls.ApplicationLifetimes;
 using System.Collections.ObjectModel;
 using System.Collections.Concurrent;
@@ -36,66 +32,25 @@ using Avalonia.Input;
 using Newtonsoft.Json;
 using Microsoft.Extensions.Logging;
 using System.Linq;
-using Velrivel.Device.Enums.PublicModel;
 using Avalonia.Media;
 
-namespace Velrivel.Core.ViewModels.Implementations {
+namespace Besst.Core.ViewModels.Implementations {
     public partial class MainWindowViewModel : ReactiveValidationObject,IValidatableViewModel, Interfaces.IMainWindowViewModel {
         public MainWindowViewModel()
         {
-            #region ..
-            #if MOCK_DESIGN
-            ParameterSetting = new PARAMETERSETTING();
-            SystemDiagnosis = new SYSTEMDIAGNOSIS();
-            SpecialFunctions = new SPECIALFUNCTIONS();
-            FirmWareUpdate = new FIRMWAREUPDATE();
-            SplashState = MockData.GetMockSplashState();
-            AppUpdate = MockData.GetMockAppUpdate();
-            AppInformation = MockData.GetMockAppInformation();
-            DeniedPrecautions = MockData.DeniedPrecautions();
-            InfoItemCollection = MockData.GetMockInfoItemCollection();
-
-
-            DeviceDisConnected = MockData.GetMockDevice();
-
-            return;
-            #endif
-            #endregion
             #region 变量赋值
 
-            _firmWareService = Splat.Locator.Current.GetService<Info.IFirmWareInformation>();
-            _appSession = Splat.Locator.Current.GetService<Api.Interfaces.Accounts.IAppSession>();
-            _deviceListSession = Splat.Locator.Current.GetService<Device.Interfaces.IDeviceListSession>();
-
-            
-            InfoItemCollection = new ObservableCollection<InforItem>(DbProvider.ReadAsync<InforItem>(Enum.GetName(DataBase.TableDebugInformation)).Result);
-            _firmWareService.RegisterSupportModelFirmware();
-             _deviceListSession.DeviceSelected += _deviceListSession_DeviceSelected;
-            _deviceListSession.DeviceConnected += _deviceListSession_DeviceConnected;
-            _deviceListSession.DeviceDisconnected += _deviceListSession_DeviceDisconnected;
-            _deviceListSession.RefreshUI += _deviceListSession_RefreshUI;
-            _deviceListSession.DeviceStateChanged += _deviceListSession_DeviceStateChanged;
-            _deviceListSession.SipnnerControl += _deviceListSession_SipnnerControl;
-            _deviceListSession.GetWifiBandWidth();
-            _appSession.SessionExpired += _appSession_SessionExpired;
-            SplashState = new SplashViewModel();
-            AppInformation = AppInformationViewModel.GetInstance(_logger);
-            ToolBar = new ToolBarControlViewModel();
-            MainTabControl = new MainTabControlViewModel();
-
-            _devices = _deviceListSession.DeviceList;
-            _device_connect = _deviceListSession.ConnectedDevice;
-            _device_selected = _deviceListSession.SelectedDevice;
-
-            _isshowta = _deviceListSession.ShowTa_Btn;
-            _isshowwifiscan = _deviceListSession.ShowWIfiScan_Btn;
-
-            DeniedPrecautions = Locator.Current.GetService<Api.Interfaces.Applications.IPrecautionsSession>().AllAreFalse();
+            _firmWareService = Splat.Locator.Current.GetService<IFirmWareService>();
+            _appSession = Splat.Locator.Current.GetService<ILoginService>();
+            RegisterInfoInfo = new RegisterInfoInfo();
+            CountryDatas = GetCountryList();
             #endregion   
 
             #region 命令
-            
-            SelectedTabIndex = 0;
+            LoginCommand = ReactiveCommand.CreateFromTask<string, bool>(ShowLoginWindowHandle);
+            FirstUserLoginCommand = ReactiveCommand.CreateFromTask<string>(StartLoginProcess);
+            ShowOffLineDialogCommand = ReactiveCommand.CreateFromTask(IsOnLine);
+            ShowSystemUpdateCommand = ReactiveCommand.CreateFromTask(ShowUpgradeWindowHandler);
 
             WindoClosedCommand = ReactiveCommand.CreateFromTask(async () =>
             {
@@ -105,17 +60,9 @@ namespace Velrivel.Core.ViewModels.Implementations {
                     _sparkle.CancelFileDownload();
                     return;
                 }
-                await OnCloseDialog(this, new VelrivelEventArgs<Core.Services.Abstractions.Models.Dialogs.MainDialogModel>(new Core.Services.Abstractions.Models.Dialogs.MainDialogModel()));
+                await OnCloseDialog(this, new BesstEventArgs<Core.Services.Abstractions.Models.Dialogs.MainDialogModel>(new Core.Services.Abstractions.Models.Dialogs.MainDialogModel()));
             });
-            CancelUpdateCommand = ReactiveCommand.Create(() =>
-            {
-                _deviceListSession.ConnectedDevice = null;
-            });
-
-            DevicesCancelCommand = ReactiveCommand.Create(() =>
-            {
-                _deviceListSession.ConnectedDevice = null;
-            });
+            CancelUpdateCommand = ReactiveCommand.CreateFromTask(CancelUpdateProcess);
 
             AutoCloseDialogCommand = ReactiveCommand.CreateFromTask(async () =>
             {
@@ -201,7 +148,7 @@ namespace Velrivel.Core.ViewModels.Implementations {
 
             
             RegisterInfoInfo.WhenAnyValue(x => x.InviteCode)
-              .Subscribe(code =>
+              .Subscribe(InviteCodeSelect = code =>
               {
                   if (string.IsNullOrWhiteSpace(code) || code.Length < 6)
                   {
@@ -303,16 +250,12 @@ namespace Velrivel.Core.ViewModels.Implementations {
             {
                 await _firmWareService.SendEmailByFirmwareApply();
             });
-            _appSession.AskCodeCountDown += _appSession_AskCodeCountDown; ;
-            _appSession.BuyCodeCountDown += _appSession_BuyCodeCountDown;
         }
 
         public async Task SetUserLoginInfoWhenReset()
         {
             // 更新界面状态
-            ActinveTab = TabName.Home;
             LoginState = LoginState.OnLine;
-            IsTemporary = false;
 
             // 登录后：
             //     如果权限不够
@@ -326,20 +269,12 @@ namespace Velrivel.Core.ViewModels.Implementations {
             }
             else
             {
-                        if (RefreshTimer is not null)
-                            RefreshTimer.Elapsed += On_TimedEvent;
-                        if (!RefreshTimer.Enabled)
-                            RefreshTimer.Start();
-
                 if (LoginState == LoginState.OnLine)
                 {
                     var dialogName = await _openMainWindowDialog.Handle((true, "OnLineDialog"));
                 }
             }
-            ParameterSetting ??= new PARAMETERSETTING();
-            await ParameterSetting.AdjustRateLimitingAsync();
-            // 更改欢迎内容
-            await MainTabControl.ShowHome();
+            await ParameterSetting.AdjustRateLimitingAsync(UserName);
         }
     }
 }

@@ -1,26 +1,16 @@
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Threading;
-using Velrivel.Core.Services.Abstractions.Models.Dialogs;
-using Velrivel.Core.Services.Abstractions.Models.Enums;
-using Velrivel.Core.Services.Abstractions.Models.Helps;
-using Velrivel.Core.Services.Abstractions.Models.Konfigurations;
-using Velrivel.Core.Services.Abstractions.Models.MB;
-using Velrivel.Core.Services.Abstractions.Models.ModAndPacks;
-using Velrivel.Core.Services.Abstractions.Models.Packs;
-using Velrivel.Core.Services.Abstractions.Models.Users;
-using Velrivel.Core.Services.Abstractions.SoftwareUpdates;
-using Velrivel.Core.Services.Abstractions.Users;
-using Velrivel.Core.Utils;
-using Velrivel.Core.Utils.CoreHelpers;
-using Velrivel.Core.ViewModels.Interfaces;
-using Velrivel.Core.Views.Home.Modals;
-using Velrivel.Events;
+using Besst.Core.Services.Abstractions.Models.Dialogs;
+using Besst.Core.Services.Abstractions.Models.Enums;
+using Besst.Core.Services.Abstractions.Models.Users;
+using Besst.Core.ViewModels.Interfaces;
+using Besst.Events;
 using NetSparkleUpdater;
 using NetSparkleUpdater.Enums;
 using NetSparkleUpdater.Events;
 using ReactiveUI;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 using ReactiveUI.Validation.Helpers;
 using Splat;
 using System;
@@ -31,7 +21,7 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Threading.Tasks;
 
-namespace Velrivel.Core.ViewModels.Implementations
+namespace Besst.Core.ViewModels.Implementations
 {
     public partial class MainWindowViewModel : ReactiveValidationObject, IMainWindowViewModel
     {
@@ -47,9 +37,9 @@ namespace Velrivel.Core.ViewModels.Implementations
             {
                 // Close whatever dialog is showing first so the error dialog is not stacked on top
                 // of it.
-                await OnCloseDialog(this, new VelrivelEventArgs<MainDialogModel>(new MainDialogModel()));
+                await OnCloseDialog(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel()));
                 string message = "Update Fail";
-                await OnOpenDialog(this, new VelrivelEventArgs<MainDialogModel>(new MainDialogModel
+                await OnOpenDialog(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel
                 {
                     Identity = "ErrorDialog",
                     Message = message,
@@ -182,7 +172,7 @@ namespace Velrivel.Core.ViewModels.Implementations
                 // Close the reset dialog before showing the success dialog, which closes itself
                 // after AutoCloseTime.
                 await _openMainWindowDialog.Handle((false, ""));
-                await OnOpenDialog(this, new VelrivelEventArgs<MainDialogModel>(new MainDialogModel
+                await OnOpenDialog(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel
                 {
                     Identity = "SuccessDialog",
                     Message = _textPasswordResetSuccessfully,

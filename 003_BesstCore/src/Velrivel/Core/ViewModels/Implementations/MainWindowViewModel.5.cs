@@ -1,18 +1,12 @@
 using Avalonia.Controls.Shapes;
 using Avalonia.Threading;
-using Velrivel.Core.DataAccess.LiteDb.Repositories.FirmwareIngore;
-using Velrivel.Core.DataAccess.LiteDb.Repositories.IngoreInfo;
-using Velrivel.Core.DataAccess.Models;
-using Velrivel.Core.ExtensionMethods;
-using Velrivel.Core.Services.Abstractions.Models.Dialogs;
-using Velrivel.Core.Services.Abstractions.Models.FirmWare;
-using Velrivel.Core.ViewModels.Implementations.PartChange.FirmWareUpdate;
-using Velrivel.Core.ViewModels.Interfaces;
-using Velrivel.Core.ViewModels.Interfaces.Main;
-using Velrivel.Core.ViewModels.Interfaces.Main.MainContent;
-using Velrivel.Events;
+using Besst.Core.DataAccess.Models;
+using Besst.Core.Services.Abstractions.Models.Dialogs;
+using Besst.Core.Services.Abstractions.Models.FirmWare;
+using Besst.Core.ViewModels.Interfaces;
+using Besst.Events;
 using ReactiveUI;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 
 
 using System;
@@ -25,40 +19,12 @@ using System.Threading.Tasks;
 using Avalonia;
 using Avalonia.Media;
 using Avalonia.VisualTree;
-using Velrivel.Core.DataAccess.LiteDb.Repositories.Users;
-using Velrivel.Core.DataAccess.LiteDb.Repositories.Users.Implementations;
-using Velrivel.Core.Resources.Values.Languages;
-using Velrivel.Core.Services.Abstractions.Interfaces.Api;
-using Velrivel.Core.Services.Abstractions.Interfaces.Assets;
-using Velrivel.Core.Services.Abstractions.Interfaces.Cache;
-using Velrivel.Core.Services.Abstractions.Interfaces.CountryInfo;
-using Velrivel.Core.Services.Abstractions.Interfaces.Dialogs;
-using Velrivel.Core.Services.Abstractions.Interfaces.DisLoadFiles;
-using Velrivel.Core.Services.Abstractions.Interfaces.FirmWare;
-using Velrivel.Core.Services.Abstractions.Interfaces.Log;
-using Velrivel.Core.Services.Abstractions.Interfaces.Qualification;
-using Velrivel.Core.Services.Abstractions.Interfaces.Resource;
-using Velrivel.Core.Services.Abstractions.Interfaces.Setting;
-using Velrivel.Core.Services.Abstractions.Interfaces.ShopInfo;
-using Velrivel.Core.Services.Abstractions.Interfaces.Users;
-using Velrivel.Core.Services.Abstractions.Models.Enums;
-using Velrivel.Core.Services.Abstractions.Models.Results;
-using Velrivel.Core.Services.Abstractions.Models.ShopInfo;
-using Velrivel.Core.Services.Abstractions.Models.Users;
-using Velrivel.Core.ViewModels.Implementations.ToolTip;
-using Velrivel.Core.ViewModels.Interfaces.Dialogs;
-using Velrivel.Core.ViewModels.Interfaces.Dialogs.OfflineDialogs;
-using Velrivel.Core.ViewModels.Interfaces.Dialogs.UserDialogs.Register;
-using Velrivel.Core.ViewModels.Interfaces.Main.PartChange;
-using Velrivel.Core.ViewModels.Interfaces.Main.PartChange.FirmWareUpdate;
-using Velrivel.Core.ViewModels.Interfaces.PartReplacement;
-using Velrivel.Core.ViewModels.Interfaces.ShopInfo;
-using Velrivel.Core.ViewModels.Interfaces.TitleBar;
-using Velrivel.Core.ViewModels.Interfaces.Tooltip;
+using Besst.Core.Services.Abstractions.Models.Enums;
+using Besst.Core.Services.Abstractions.Models.Users;
 using ReactiveUI.Validation.Abstractions;
 using ReactiveUI.Validation.Helpers;
 
-namespace Velrivel.Core.ViewModels.Implementations
+namespace Besst.Core.ViewModels.Implementations
 {
     public partial class MainWindowViewModel : ReactiveValidationObject, IValidatableViewModel, IMainWindowViewModel, IActivatableViewModel
     {
@@ -147,7 +113,7 @@ namespace Velrivel.Core.ViewModels.Implementations
                 // two always agree.
                 string text = applyResult ? _textApplicationSuccessful : _textApplicationFailed;
 
-                await OnOpenDialog(this, new VelrivelEventArgs<MainDialogModel>(new MainDialogModel
+                await OnOpenDialog(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel
                 {
                     Identity = applyResult ? "SuccessDialog" : "ErrorDialog",
                     Message = text,

@@ -9,81 +9,31 @@ using Avalonia;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Controls.Notifications;
 using Avalonia.Media;
-using NetSparkle;
-using NetSparkle.Enums;
-using NetSparkle.Interfaces;
 using ReactiveUI;
 using ReactiveUI.Validation.Abstractions;
 using ReactiveUI.Validation.Helpers;
 using ReactiveUI.Validation.Extensions;
-using Velrivel.Core.Constants;
-using Velrivel.Core.DataAccess;
-using Velrivel.Core.DataAccess.Models;
-using Velrivel.Core.Services.Abstractions.Interfaces;
-using Velrivel.Core.Services.Abstractions.Models.Enums;
-using Velrivel.Core.Services.Abstractions.Models.ParameterSetting;
-using Velrivel.Core.Services.Abstractions.Models.TestControl;
-using Velrivel.Core.Services.Abstractions.Models;
-using Velrivel.Core.Services.Abstractions.Models.Common;
-using Velrivel.Core.Services.Abstractions.Models.Dialogs;
-using Velrivel.Core.Services.Abstractions.Models.Users;
-using Velrivel.Core.Services.Abstractions.Models.MainWindow;
-using Velrivel.Core.ViewModels.Interfaces;
-using Velrivel.Core.Views.Startups;
+using Besst.Core.DataAccess;
+using Besst.Core.DataAccess.Models;
+using Besst.Core.Services.Abstractions.Models.Enums;
+using Besst.Core.Services.Abstractions.Models.ParameterSetting;
+using Besst.Core.Services.Abstractions.Models;
+using Besst.Core.Services.Abstractions.Models.Dialogs;
+using Besst.Core.Services.Abstractions.Models.Users;
+using Besst.Core.ViewModels.Interfaces;
 using DynamicData.Binding;
 using Microsoft.Extensions.Logging;
-using Velrivel.Core.Services;
-using Velrivel.Core.Services.Abstractions.Interfaces.UIEvents;
-using Velrivel.Core.Services.Abstractions.Models.Operation;
-using Velrivel.Core.Services.FirmWares;
-using Velrivel.Core.Services.MessageBoxs.Implements;
-using Velrivel.Core.Services.MessageBoxs.Interfaces;
-using Velrivel.Core.Services.Models;
-using Velrivel.Core.Services.UpgradeVelrivelServices.Interfaces;
-using Velrivel.Core.ViewModels.MemoNotePad;
-using Velrivel.Core.Views.Dialogs;
-using Velrivel.Core.Views.OpenCVCamera;
-using Velrivel.Core.Views.ParameterSetting;
-using Velrivel.Core.Views.Plots;
-using Velrivel.Core.Views.Plots.Interfaces;
-using Velrivel.Core.Services.Implements;
-using static Velrivel.Core.Services.Models.AppRestModels;
-using Velrivel.Core.Services.Abstractions.Models.BarcodeScan;
+using Besst.Core.Services;
+using Besst.Core.Services.FirmWares;
 using Avalonia.Threading;
 using Newtonsoft.Json;
 using System.Reactive.Disposables;
-using Velrivel.Core.Services.Abstractions.Models.ProductionNote;
-using Velrivel.Core.Services.Abstractions.Models.TransferRecord;
-using Velrivel.Core.Services.Abstractions.Models.ProductAssemblyRecord;
-using Velrivel.Core.Models;
-using Velrivel.Core.Helper;
-using Velrivel.Core.ViewModels.Commons;
-using Velrivel.Core.ViewModels.OperationPanels;
-using MemoNoteModel = Velrivel.Core.DataAccess.Models.MemoNoteModel;
-using Velrivel.Core.Services.Abstractions.Models.CalibrationData;
-using Velrivel.Core.Services.Abstractions.Models.ApiUser;
-using Velrivel.Core.Services.Abstractions.Models.Calibrater;
-using Velrivel.Core.ViewModels.Plots;
-using Velrivel.Core.Services.Abstractions.Models.Plots;
-using Velrivel.Helper;
-using Velrivel.Events;
-using Velrivel.Core.Services.Abstractions.Models.Order;
-using Velrivel.Core.ViewModels.TestControl;
-using Velrivel.Core.Services.Extensions;
-using Velrivel.Core.Helper.Android;
-using Velrivel.Core.Services.Abstractions.Models.Dot;
-using Velrivel.Core.Services.Dot;
-using Velrivel.Core.ViewModels.RemoteControlViews;
-using Velrivel.Core.Services.Org;
-using Velrivel.Core.Services.Abstractions.Models.RemoteControl;
-using Velrivel.Core.Helper.Detect;
-using Velrivel.Core.Services.Settings;
-using Velrivel.Core.Services.Api;
-using Velrivel.Core.Services.Abstractions.Models.MTR;
+using Besst.Helper;
+using Besst.Events;
 
 #endregion
 
-namespace Velrivel.Core.ViewModels.Implementations
+namespace Besst.Core.ViewModels.Implementations
 {
     public partial class MainWindowViewModel : ReactiveValidationObject, IMainWindowViewModel
     {
@@ -168,12 +118,12 @@ namespace Velrivel.Core.ViewModels.Implementations
                         
                         if (this.IsPreUserLogin)
                         {
-                            await this.parameterSettingViewModel.WriteCommand.Execute();
+                            await this.ParameterSetting.WriteCommand.Execute();
                         }
 
                         if (this.IsPreUserLoginForCustomerParam)
                         {
-                            await this.parameterSettingViewModel.WriteCustomerParamCommand.Execute();
+                            await this.ParameterSetting.WriteCustomerParamCommand.Execute();
                         }
 
                         if (this.IsShowPartsNotConsistent)
@@ -234,7 +184,7 @@ namespace Velrivel.Core.ViewModels.Implementations
             this.IsDownLoadUpdate = true;
 
             downloadUpgradeResult.IsSuccess =
-                !string.IsNullOrEmpty(await FirmWareService.DownVelrivelNewVersion(this.upgradeVelrivelBaseInfo.downloadUrl,
+                !string.IsNullOrEmpty(await FirmWareService.DownBesstNewVersion(this.upgradeVelrivelBaseInfo.downloadUrl,
                     this.upgradeVelrivelBaseInfo.firmwareName));
 
             return downloadUpgradeResult;
@@ -252,7 +202,7 @@ namespace Velrivel.Core.ViewModels.Implementations
             this.UpdateProcessIndeterminate = true;
             this.UpdateProcessValue = 0;
             this.IsAlreadyShowUpdateProcess = false;
-            await OnCloseDialog(this, new VelrivelEventArgs<MainDialogModel>(new MainDialogModel()));
+            await OnCloseDialog(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel()));
             if (!IsSettingCheckUpdate)
                 await ShowOffLineDialogCommand.Execute();
         }
@@ -263,7 +213,7 @@ namespace Velrivel.Core.ViewModels.Implementations
         private async Task ShowExitSystemDialog()
         {
             var dialogResult = await _confirm.Handle("ExitSystemDialog");
-            if (dialogResult == DialogResult.OK)
+            if (dialogResult == DialogResult.Yes)
             {
                 _applicationCloser.CloseApp();
             }

@@ -4,39 +4,38 @@ using System.Collections.Generic;
 using System.Net.Http.Json;
 using System.Net.Http;
 using System.Windows.Input;
-using Velrivel.Core.ViewModels.Interfaces;
-using Velrivel.Core.Services.Abstractions;
+using Besst.Core.ViewModels.Interfaces;
+using Besst.Core.Services.Abstractions;
 using Newtonsoft.Json;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 using Avalonia.Threading;
 using Avalonia.Controls;
-using Velrivel.Core.Services.Abstractions.Models;
-using Velrivel.Core.Models;
-using Velrivel.Core;
+using Besst.Core.Services.Abstractions.Models;
+using Besst.Core;
 using System.Reactive;
 using ReactiveUI.Validation.Contexts;
 using ReactiveUI.Validation.Extensions;
 using ReactiveUI.Validation.Helpers;
-using Velrivel.Core.Services.Abstractions.Models.Users;
+using Besst.Core.Services.Abstractions.Models.Users;
 using System.Text.RegularExpressions;
 using System.Timers;
 using NetSparkleUpdater;
-using Velrivel.Core.Services.Abstractions.Models.State;
-using Velrivel.Core.Services.Abstractions.SystemDiagnosis;
+using Besst.Core.Services.Abstractions.Models.State;
+using Besst.Core.Services.Abstractions.SystemDiagnosis;
 using System.Net.Http.Headers;
 
-namespace Velrivel.Core.ViewModels.Implementations
+namespace Besst.Core.ViewModels.Implementations
 {
     public partial class MainWindowViewModel : ReactiveValidationObject, IMainWindowViewModel, IActivatableViewModel
     {
-        [Reactive] public WindowState CustomWindowState { get; set; }
+        [Reactive] public partial WindowState CustomWindowState { get; set; }
 
         public ReactiveCommand<string, Unit> ShowUserLoginCommand { get; set; }
         public ReactiveCommand<Unit, Unit> ResetCommitCommand { get; set; }
         public ICommand GetVerificationCodeCommand { get; set; }
         public ICommand CountDownCommand { get; set; } 
 
-        [Reactive] public ResetPasswordInfo ResetPasswordInfo { get; set; }
+        [Reactive] public partial ResetPasswordInfo ResetPasswordInfo { get; set; }
 
         public int ResetType { get; set; }
 
@@ -68,14 +67,14 @@ namespace Velrivel.Core.ViewModels.Implementations
             return regex.IsMatch(input);
         }
 
-        [Reactive] public List<CountryData> CountryDatas { get; set; }
+        [Reactive] public partial List<CountryData> CountryDatas { get; set; }
 
-        [Reactive] public List<AuditorModel> AuditorModels { get; set; }
+        [Reactive] public partial List<AuditorModel> AuditorModels { get; set; }
         /// <summary>
         /// 注册用户信息实体
         /// </summary>
         [Reactive]
-        public RegisterInfoInfo RegisterInfoInfo { get; set; }
+        public partial RegisterInfoInfo RegisterInfoInfo { get; set; }
 
         private async void Sync_Tick(object sender, EventArgs e)
         {

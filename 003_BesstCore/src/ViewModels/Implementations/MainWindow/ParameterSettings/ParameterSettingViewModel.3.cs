@@ -1,16 +1,9 @@
 using Avalonia.Threading;
 using ElneLia;
-using ElneLia.Analysis;
-using Besst.Core.Controllers;
-using Besst.Core.Controllers.EventAggregator.Events.ParameterSetting;
-using Besst.Core.Resources;
 using Besst.Core.Services.Abstractions;
 using Besst.Core.Services.Abstractions.Models;
-using Besst.Core.Services.Abstractions.Models.CanBus;
 using Besst.Core.Services.Abstractions.Models.Enums;
 using Besst.Core.Services.Abstractions.Models.ParameterSetting;
-using Besst.Core.Services.Abstractions.Models.ParameterSetting.ThirdParty;
-using Besst.Core.Services.Abstractions.Models.ParameterSetting.Wed;
 using Besst.Core.Services.Abstractions.Models.Users;
 using Besst.Core.Services.CanResponse;
 using Besst.Core.Services.CanResponse.CanDataStruct;

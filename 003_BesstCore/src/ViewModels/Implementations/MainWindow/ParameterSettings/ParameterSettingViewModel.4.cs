@@ -2,7 +2,7 @@ using Avalonia.Controls;
 using ElneLia.Common;
 using DynamicData.Binding;
 using ReactiveUI;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -23,11 +23,9 @@ using Besst.Core.Services.Abstractions.Models.Dialogs;
 using Besst.Core.Services.Abstractions.Models.ParameterSetting;
 using Besst.Core.Services.CanDataAnalysis.CanReadAndWrite;
 using Besst.Core.Services.CanDataAnalysis;
-using Besst.Core.Services.CanDataAnalysis.CanReadAndWriteElneLia;
 using Besst.Core.Services.Abstractions.Models.Enums;
 using Besst.Core.ViewModels.Interfaces.MainWindow.ParameterSettings;
 using Besst.Core.Services.Abstractions.Models.FirmWare;
-using Besst.Core.Services.Abstractions.Models.File;
 using Avalonia.Threading;
 using System.Xml;
 using System.IO;
@@ -77,7 +75,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                 HardwareVersion = hwv,
                 SoftwareVersion = sfv
             });
-            VerifyProAuthSyncResult verifyFirmWareSyncResult = await _firmWareService.VerifyProAuths(vs);
+            VerifyProAuthSyncResult verifyFirmWareSyncResult = await _firmWareService.VerifyProAuths(vs, 1);
             // IsAuth changes only when the service call succeeds and its output lists this device;
             // otherwise the previous authorization state stays as it was.
             if (verifyFirmWareSyncResult.Result)
@@ -85,7 +83,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                 VerifyProAuthOutput? zq = verifyFirmWareSyncResult.VerifyProAuthOutputs.FirstOrDefault(x => x.Device == DEVICE.漪控);
                 if (zq != null) //包含在要刷固件包列表里
                 {
-                    IsAuth = zq.Status == Services.Abstractions.Models.Enums.AuthStatus.AUTH;
+                    IsAuth = zq.Status == Core.Services.Abstractions.Models.Enums.AuthStatus.AUTH;
                 }
             }
             // The flag is cleared only on the paths that reach here or the early return above; an
@@ -139,7 +137,6 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                 ReadAssistPowersXml();
                 ReadAssistRatioXml();
                 ReadStartAccelerationXml();
-                CalAction();
                 // 保存各指标原始值
                 var originalSpeedLimits = ParameterSettingViewModel.DeepCopy<ObservableCollection<SpeedLimit>>.DeepCopyObjectByXml(SpeedLimits);
                 var originalAssistPowers = ParameterSettingViewModel.DeepCopy<ObservableCollection<AssistPower>>.DeepCopyObjectByXml(AssistPowers);
@@ -284,7 +281,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                 {
                     // The success flag comes from CalReadCompleteInformation, which receives the
                     // shared result object and the cancellation token.
-                    return await CalReadCompleteInformation(readOrWriteParameterResult, ct);
+                    return await ReadAllParamInfo1(ct);
                 }, ct);
                 return res;
             }).TakeUntil(_cancel);
@@ -349,7 +346,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
 
                 // Writing requires a login. A null result means the login prompt was shown
                 // instead, and BuicWriteCommandNext skips null, so no result dialog appears.
-                if (LoginState == CustomerLoginState.NotLogin)
+                if (LoginState == LoginState.OffLine)
                 {
                     await OpenDialog?.Invoke(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel { Identity = "PreUserLoginDialog", Model = "ParameterSetting" }));
                     return null;
@@ -471,7 +468,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
 
                 // Same login gate as the basic write, with a dialog identity specific to the
                 // customer parameters.
-                if (LoginState == CustomerLoginState.NotLogin)
+                if (LoginState == LoginState.OffLine)
                 {
                     await OpenDialog?.Invoke(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel { Identity = "PreUserLoginForCustomerParamDialog", Model = "ParameterSetting" }));
                     return null;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reactive;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
-using NullFX.CRC;
 using ReactiveUI;
 using DynamicData;
 using Splat;
@@ -13,7 +12,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Xml;
 using System.Threading.Channels;
-using Besst.Ava.Models;
 using Microsoft.Extensions.Logging;
 using System.IO;
 using ElneLia.Common;
@@ -22,16 +20,13 @@ using DynamicData.Binding;
 using System.Globalization;
 using System.Collections.ObjectModel;
 using DynamicData.Alias;
-using Besst.Avalonia.Services.Abstractions;
 using Besst.Avalonia.Interfaces;
 using Besst.Core.Services.Abstractions.ParameterSettings;
 using Besst.Core.Services.Abstractions.CanResponse;
-using Besst.Core.Services.Abstractions.CanRequest;
 using Besst.Core.Services.Abstractions.Models.Dialogs;
 using Besst.Core.Services.Abstractions.Models.ParameterSetting;
 using Besst.Core.ViewModels.Interfaces.MainWindow.ParameterSettings;
 using Besst.Events;
-using BesstAvalonia.Services.Abstractions;
 
 namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
 {
@@ -75,7 +70,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                 saveFileDialog.DefaultExtension = "xml";
                 // Millisecond timestamp keeps repeated exports from proposing the same file name.
                 saveFileDialog.InitialFileName = $"CustomerParamConfig_{DateTime.Now.ToString("yyyyMMddHHmmssfff")}";
-                Avalonia.Controls.Window window = _mainWindowProvider.GetMainWindow();
+                global::Avalonia.Controls.Window window = _mainWindowProvider.GetMainWindow();
                 string result = await saveFileDialog.ShowAsync(window);
                 // Null means the user cancelled the dialog; the result handler treats null as
                 // "show nothing", unlike an empty string, which means success.
@@ -246,10 +241,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
             {
                 // The progress dialog is closed before the result dialog opens.
                 await CloseDialog?.Invoke(this,
-                        new BesstEventArgs<MainDialogModel>
-                        {
-                            Value = new MainDialogModel(),
-                        });
+                        new BesstEventArgs<MainDialogModel>(new MainDialogModel()));
 
   
                 var result= string.IsNullOrEmpty(msg) ? _textExportSuccessfully : _textExporttFailed;
@@ -265,20 +257,6 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
         }
 
         #region SpeedLimit
-
-        private IObservable<bool> OnReadSpeedLimitExecute()
-        {
-            // Runs the device read on the thread pool and stops the observable when _cancel emits,
-            // so a Cancel ends the wait without a result.
-            var task = Observable.StartAsync(async token => await Task.Run(async () =>
-            {
-                var result = (bool)await _parameterSettingService.ReadSpeedLimits(SpeedLimits);
-                return result;
-            }, token))
-            .TakeUntil(_cancel);
-
-            return task;
-        }
 
         private async void OnReadSpeedLimitExecute(bool isExecuting)
         {
@@ -299,10 +277,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
         {
             bool isSuccess = x;
             await CloseDialog?.Invoke(this,
-                        new BesstEventArgs<MainDialogModel>
-                        {
-                            Value = new MainDialogModel(),
-                        });
+                        new BesstEventArgs<MainDialogModel>(new MainDialogModel()));
 
             // The result dialog reports success or failure according to the flag returned by the
             // read.
@@ -320,21 +295,6 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
         #endregion SpeedLimit
 
         #region AssistPower
-
-        /// <summary>
-        /// Same as the speed-limit read: a background task that can be abandoned through _cancel.
-        /// </summary>
-        private IObservable<bool> OnReadAssistPowerExecute()
-        {
-            var task = Observable.StartAsync(async token => await Task.Run<bool>(async () =>
-            {
-                var result = await _parameterSettingService.ReadAssistPowers(AssistPowers);
-                return result;
-            }, token))
-            .TakeUntil(_cancel);
-
-            return task;
-        }
 
         private async void OnReadAssistPowerExecute(bool isExecuting)
         {
@@ -355,10 +315,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
         {
             bool isSuccess = x;
             await CloseDialog?.Invoke(this,
-                        new BesstEventArgs<MainDialogModel>
-                        {
-                            Value = new MainDialogModel(),
-                        });
+                        new BesstEventArgs<MainDialogModel>(new MainDialogModel()));
 
             var result = isSuccess ? _textSetSuccessfully : _textSetFailed;
             await OpenDialog?.Invoke(this,

@@ -10,27 +10,12 @@ using System.Threading.Tasks;
 using System.Xml.Serialization;
 using DynamicData;
 using RestSharp;
-using ElneLia.Business.User.Implements;
 using Besst.Core.Services.Abstractions.CanResponse;
-using Besst.Core.Services.Abstractions.Models.Can;
-using Besst.Core.ViewModels.Contracts;
-using Besst.Core.Models.Override.ParameterSetting;
-using Besst.Core.Services.Abstractions.Models.CanLaw;
-using Besst.Core.Services.Abstractions.Models.Firmware;
 using Besst.Core.Services.Abstractions.Models.FirmWare;
 using Besst.Core.Services.Abstractions.Models.ParameterSetting;
-using Besst.Core.Services.Abstractions.Models.StatusParam;
 using Besst.Core.ViewModels.Interfaces.MainWindow.ParameterSettings;
 using ReactiveUI;
 using ReactiveUI.Validation.Extensions;
-using DeviceElectric = Besst.Core.Services.Abstractions.Models.ParameterSetting.DeviceElectric;
-using GeneralSettings = Besst.Core.Services.Abstractions.Models.ParameterSetting.GeneralSettings;
-using KmRangeCorrectionRatio = Besst.Core.Services.Abstractions.Models.ParameterSetting.KmRangeCorrectionRatio;
-using Resistance = Besst.Core.Services.Abstractions.Models.ParameterSetting.Resistance;
-using SensorSignal = Besst.Core.Services.Abstractions.Models.ParameterSetting.SensorSignal;
-using SpeedMeasUnitHas = Besst.Core.Services.Abstractions.Models.ParameterSetting.SpeedMeasUnitHas;
-using SpeedMeasUnitNo = Besst.Core.Services.Abstractions.Models.ParameterSetting.SpeedMeasUnitNo;
-using SpeedMeasUnitRpm = Besst.Core.Services.Abstractions.Models.ParameterSetting.SpeedMeasUnitRpm;
 
 namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings;
 public partial class ParameterSettingViewModel : ViewModelBase, IParameterSettingViewModel

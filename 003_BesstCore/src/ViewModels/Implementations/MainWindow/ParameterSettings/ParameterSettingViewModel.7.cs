@@ -1,6 +1,4 @@
-using Besst.Core.Services.Abstractions.Interfaces;
 using Besst.Core.Services.Abstractions.Models.ParameterSetting;
-using Besst.Core.ViewModels.Events;
 using Besst.Core.ViewModels.Interfaces.MainWindow.ParameterSettings;
 using DynamicData;
 using ReactiveUI;

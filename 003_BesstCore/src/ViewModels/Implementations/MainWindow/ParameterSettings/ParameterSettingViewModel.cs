@@ -8,18 +8,15 @@ using DynamicData;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json.Linq;
 using ReactiveUI;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 using ReactiveUI.Validation.Abstractions;
 using ReactiveUI.Validation.Contexts;
 using ReactiveUI.Validation.Helpers;
 using Besst.Core.Services.Abstractions;
 using Besst.Core.Services.Abstractions.CanResponse;
-using Besst.Core.Services.Abstractions.CanResponse.Models;
-using Besst.Core.Services.Abstractions.Extensions;
 using Besst.Core.Services.Abstractions.Models.Enums;
 using Besst.Core.Services.Abstractions.Models.ParameterSetting;
 using Besst.Core.Services.Abstractions.Models.Users;
-using Besst.Core.Services.Abstractions.OLSFile;
 
 namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings;
 
@@ -35,37 +32,37 @@ public partial class ParameterSettingViewModel : ViewModelBase, IValidatableView
     /// 最小周长
     /// </summary>
     [Reactive]
-    public Circumference CircumferenceMin { get; set; }
+    public partial Circumference CircumferenceMin { get; set; }
 
     /// <summary>
     /// 最大周长
     /// </summary>
     [Reactive]
-    public Circumference CircumferenceMax { get; set; }
+    public partial Circumference CircumferenceMax { get; set; }
 
     /// <summary>
     /// 手输轮径
     /// </summary>
     [Reactive]
-    public bool IsHandInput { get; set; }
+    public partial bool IsHandInput { get; set; }
 
     /// <summary>
     /// 轮径编辑端
     /// </summary>
     [Reactive]
-    public string HandInput { get; set; }
+    public partial string HandInput { get; set; }
 
     /// <summary>
     /// 手输轮径校验信息
     /// </summary>
     [Reactive]
-    public string HandInputValidation { get; set; }
+    public partial string HandInputValidation { get; set; }
 
     /// <summary>
     /// 是否显示提示
     /// </summary>
     [Reactive]
-    public bool IsShowTip { get; set; }
+    public partial bool IsShowTip { get; set; }
 
     /// <summary>
     /// 选中项
@@ -114,7 +111,7 @@ public partial class ParameterSettingViewModel : ViewModelBase, IValidatableView
     public Circumference OldSelectedCircumference { get; set; }
 
     [Reactive]
-    public Dictionary<WheelSize, ObservableCollection<Circumference>> WheelSizeCircumferenceDic { get; set; }
+    public partial Dictionary<WheelSize, ObservableCollection<Circumference>> WheelSizeCircumferenceDic { get; set; }
 
     #endregion
 
@@ -124,7 +121,7 @@ public partial class ParameterSettingViewModel : ViewModelBase, IValidatableView
     /// 最大车速
     /// </summary>
     [Reactive]
-    public ObservableCollection<RateLimiting> RateLimitings { get; set; }
+    public partial ObservableCollection<RateLimiting> RateLimitings { get; set; }
 
     /// <summary>
     /// 选中项
@@ -150,7 +147,7 @@ public partial class ParameterSettingViewModel : ViewModelBase, IValidatableView
     /// 最大车速校验信息
     /// </summary>
     [Reactive]
-    public string RateLimitingValidationText { get; set; }
+    public partial string RateLimitingValidationText { get; set; }
 
     #endregion
 
@@ -170,7 +167,7 @@ public partial class ParameterSettingViewModel : ViewModelBase, IValidatableView
     /// 限速
     /// </summary>
     [Reactive]
-    public SourceList<SpeedLimit> UseSpeedLimits { get; set; }
+    public partial SourceList<SpeedLimit> UseSpeedLimits { get; set; }
 
     #endregion
 
@@ -190,7 +187,7 @@ public partial class ParameterSettingViewModel : ViewModelBase, IValidatableView
     /// 助力功率
     /// </summary>
     [Reactive]
-    public SourceList<AssistPower> UseAssistPowers { get; set; }
+    public partial SourceList<AssistPower> UseAssistPowers { get; set; }
 
     /// <summary>
     /// 助力上限值
@@ -201,13 +198,13 @@ public partial class ParameterSettingViewModel : ViewModelBase, IValidatableView
     /// 起步助力角度
     /// </summary>
     [Reactive]
-    public AssistPower StartupAngle { get; set; }
+    public partial AssistPower StartupAngle { get; set; }
 
     /// <summary>
     /// 响应时间
     /// </summary>
     [Reactive]
-    public AssistPower ResponseTime { get; set; }
+    public partial AssistPower ResponseTime { get; set; }
 
     /// <summary>
     /// 起步助力角度转换值
@@ -232,7 +229,7 @@ public partial class ParameterSettingViewModel : ViewModelBase, IValidatableView
     /// 助力比
     /// </summary>
     [Reactive]
-    public SourceList<AssistRatio> UseAssistRatioes { get; set; }
+    public partial SourceList<AssistRatio> UseAssistRatioes { get; set; }
 
     #endregion
 
@@ -252,7 +249,7 @@ public partial class ParameterSettingViewModel : ViewModelBase, IValidatableView
     /// 起步加速度
     /// </summary>
     [Reactive]
-    public SourceList<StartAcceleration> UseStartAccelerationes { get; set; }
+    public partial SourceList<StartAcceleration> UseStartAccelerationes { get; set; }
 
     #endregion
 
@@ -272,11 +269,6 @@ public partial class ParameterSettingViewModel : ViewModelBase, IValidatableView
     /// 写入参数到车辆中
     /// </summary>
     public ReactiveCommand<Unit, ReadOrWriteParameterResult> WriteCommand { get; }
-
-    /// <summary>
-    /// 导入命令
-    /// </summary>
-    public ReactiveCommand<Unit, string> ImportCommand { get; }
 
     /// <summary>
     /// 导出命令

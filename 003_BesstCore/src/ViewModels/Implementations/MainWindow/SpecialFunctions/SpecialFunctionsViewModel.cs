@@ -18,7 +18,7 @@ using Besst.Events;
 using DialogHost;
 using Microsoft.Extensions.Logging;
 using ReactiveUI;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 using ReactiveUI.Validation.Contexts;
 using ReactiveUI.Validation.Extensions;
 
@@ -28,7 +28,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SpecialFunctions;
 /// View model for the special-functions screen. Each CAN command shows a progress dialog while it
 /// runs and a success or error dialog with its result afterwards.
 /// </summary>
-public class SpecialFunctionsViewModel : ViewModelBase, ISpecialFunctionsViewModel
+public partial class SpecialFunctionsViewModel : ViewModelBase, ISpecialFunctionsViewModel
 {
     private readonly Microsoft.Extensions.Logging.ILogger _logger;
     private readonly ILoginService _loginService;
@@ -585,22 +585,22 @@ public class SpecialFunctionsViewModel : ViewModelBase, ISpecialFunctionsViewMod
     }
     
     #region Events
-    public event OpenOrCloseDialogEventHandler OpenDialog;
-    public event OpenOrCloseDialogEventHandler CloseDialog;
+    public event OpenDialogEventHandler OpenDialog;
+    public event OpenDialogEventHandler CloseDialog;
     public event EventHandler<DataErrorsChangedEventArgs> ErrorsChanged;
     #endregion
     
     #region ODOMeter
     [Reactive]
-    public string ODOMeter { get; set; }
+    public partial string ODOMeter { get; set; }
     
     [Reactive]
-    public string ODOMeterValidation { get; set; }
+    public partial string ODOMeterValidation { get; set; }
     #endregion
     
     #region ServiceMile
     [Reactive]
-    public string ServiceMile { get; set; }
+    public partial string ServiceMile { get; set; }
     
     /// <summary>
     /// This is a plain property with no change notification, used only as a flag that the
@@ -609,30 +609,29 @@ public class SpecialFunctionsViewModel : ViewModelBase, ISpecialFunctionsViewMod
     public bool IsDataReading { get; set; } = false;
     
     [Reactive]
-    public string ServiceMileValidation { get; set; }
+    public partial string ServiceMileValidation { get; set; }
     
-    [ObservableAsProperty]
     public bool IsExecuting { get; }
     #endregion
     
     #region Trip
     [Reactive]
-    public string Trip { get; set; }
+    public partial string Trip { get; set; }
     #endregion
     public DialogHost.DialogClosingEventHandler DialogClosingCallback { get; }
 
     #region NewPassword
     [Reactive]
-    public string NewPassword { get; set; }
+    public partial string NewPassword { get; set; }
     
     [Reactive]
-    public string ResetPasswordValidation { get; set; }
+    public partial string ResetPasswordValidation { get; set; }
     #endregion
     
     #region DialogText
     [Reactive]
-    public string DialogText { get; set; }
+    public partial string DialogText { get; set; }
     #endregion
     [Reactive]
-    public string TabText { get; set; }
+    public partial string TabText { get; set; }
 }

@@ -246,3 +246,9 @@ internal class Item
     public int Name { get; set; }
     public string Value { get; set; }
 }
+
+internal class Groups
+{
+    public int Index { get; set; }
+    public List<Item> Items { get; } = new();
+}

@@ -1,18 +1,12 @@
-using Besst.Core.Helpers.IO;
 using Besst.Core.Services.Abstractions;
 using Besst.Core.Services.Abstractions.CanResponse;
 using Besst.Core.Services.Abstractions.Models;
 using Besst.Core.Services.Abstractions.Models.Dialogs;
 using Besst.Core.Services.Abstractions.Models.Diagnosis;
-using Besst.Core.Services.Abstractions.Models.Screw.ScrewFile;
 using Besst.Core.Services.Abstractions.Models.SystemDiagnosis;
-using Besst.Core.Services.Abstractions.Models.Troubleshooting;
 using Besst.Core.Services.Abstractions.SystemDiagnosis;
 using Besst.Core.Services.CanDataAnalysis.CanReadAndWrite;
-using Besst.Core.Services.Parameters;
 using Besst.Core.ViewModels.Interfaces.MainWindow.SystemDiagnosis;
-using Besst.Core.Views;
-using Besst.Core.Views.Biz.SystemDiagnosis;
 using Besst.Events;
 using ElneLia;
 using ElneLia.Common;
@@ -40,7 +34,6 @@ using System.Threading.Tasks;
 using RestSharp;
 using Avalonia.Threading;
 using Splat;
-using static Besst.Core.Helpers.IO.XmlHelper;
 
 namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
 {
@@ -96,9 +89,9 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
             }
          
             // The timer fires immediately (due time 0) and then every _checkOnlinePeriod
-            // milliseconds; it is created after the lists and error codes above so AutoCheckOnline
+            // milliseconds; it is created after the lists and error codes above so UpdateCheckOnlineCallBack
             // never sees them null.
-            _autoCheckOnlineTimer = new Timer(AutoCheckOnline, null, 0, _checkOnlinePeriod);
+            _autoCheckOnlineTimer = new Timer(UpdateCheckOnlineCallBack, null, 0, _checkOnlinePeriod);
           return  Task.FromResult(true);
 
         }

@@ -4,19 +4,17 @@ using System;
 using System.Collections.Generic;
 
 using ReactiveUI;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 using Splat;
 using Besst.Events;
 using System.Reactive.Linq;
 using Besst.Core.Services.Abstractions;
-using Besst.Core.Services.Update;
 using Microsoft.Extensions.Logging;
 using System.Windows.Input;
 using Avalonia;
 using System.Threading.Tasks;
 using Besst.Core.ViewModels.Interfaces.MainWindow.SystemDiagnosis;
 using Besst.Core.Services.CanDataAnalysis.CanReadAndWrite;
-using Besst.Core.Services.Excel;
 using NPOI;
 using DynamicData;
 using System.Reactive.Subjects;
@@ -26,7 +24,6 @@ using Besst.Core.Services.Abstractions.Models.SystemDiagnosis;
 using System.Dynamic;
 using Besst.Core.Services.Abstractions.CanResponse;
 using Besst.Core.Services.Abstractions.DeviceTool;
-using Besst.Core.Services.Abstractions.Zip;
 using System.Reactive;
 using Avalonia.Threading;
 using ElneLia;
@@ -42,47 +39,47 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
         /// 声投角所处的档，数据绑定
         /// </summary>
         [Reactive]
-        public bool IsOnTorque { get; set; }
+        public partial bool IsOnTorque { get; set; }
         /// <summary>
         /// 当前的车速
         /// </summary>
         [Reactive]
-        public float CurrentSpeed { get; set; }
+        public partial float CurrentSpeed { get; set; }
         /// <summary>
         /// 当前的档数
         /// </summary>
         [Reactive]
-        public string CurrentGear { get; set; }
+        public partial string CurrentGear { get; set; }
         /// <summary>
         /// 速度的档集合，最长记录40个
         /// </summary>
         [Reactive]
-        public List<string> GearList { get; set; }
+        public partial List<string> GearList { get; set; }
         /// <summary>
         /// 灯的状态的集合，最长记录20个
         /// </summary>
         [Reactive]
-        public List<float> LightList { get; set; }
+        public partial List<float> LightList { get; set; }
         /// <summary>
         /// 踏频的集合，最长记录40个
         /// </summary>
         [Reactive]
-        public List<float> CadenceList { get; set; }
+        public partial List<float> CadenceList { get; set; }
         /// <summary>
         /// 是否在诊断
         /// </summary>
         [Reactive]
-        public bool IsOnDiagnosis { get; set; }
+        public partial bool IsOnDiagnosis { get; set; }
         /// <summary>
         /// 是否正在读取单个设备信息
         /// </summary>
         [Reactive]
-        public bool DeviceIsReading { get; set; }
+        public partial bool DeviceIsReading { get; set; }
         /// <summary>
         /// 当前的功能描述
         /// </summary>
         [Reactive]
-        public string StateDialogText { get; set; }
+        public partial string StateDialogText { get; set; }
 
         #endregion
 
@@ -801,7 +798,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                 // below runs at once without waiting for it.
                 Observable.Start(() => { }, RxApp.TaskpoolScheduler).ObserveOn(RxApp.MainThreadScheduler).Subscribe(async x =>
                 {
-                    await OpenDialog?.Invoke(this, new BesstEventArgs<Besst.Core.Services.Abstractions.Models.Dialogs.MainDialogModel>(new Services.Abstractions.Models.Dialogs.MainDialogModel()
+                    await OpenDialog?.Invoke(this, new BesstEventArgs<Besst.Core.Services.Abstractions.Models.Dialogs.MainDialogModel>(new Core.Services.Abstractions.Models.Dialogs.MainDialogModel()
                     {
                         Identity = "TestBreakDialog",
                         Model = "SystemDiagnosis",

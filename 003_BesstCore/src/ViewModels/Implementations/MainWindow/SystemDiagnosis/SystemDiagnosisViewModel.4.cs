@@ -1,14 +1,12 @@
 using Besst.Core.Services.Abstractions.Models.Enums;
 using Besst.Core.Services.Abstractions.Models.SystemDiagnosis;
 using Besst.Core.Services.CanDataAnalysis.CanReadAndWrite;
-using Besst.Core.Views.MainWindow.SystemDiagnosises;
 using Besst.Core.ViewModels.Interfaces.MainWindow.SystemDiagnosis;
-using Besst.EventArgs.ActivatedWithSomeArgs;
 using ElneLia.Common;
-using DialogHostAvalonia;
+using DialogHost;
 using Microsoft.Extensions.Logging;
 using ReactiveUI;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 using Splat;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -31,28 +29,28 @@ public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisV
     private DeviceBasic _selectedDevice;
 
     /// 诊断工具转换器
-    [Reactive] public OriginalDataToGear OriginalDataToGearConveter { get; set; }
+    [Reactive] public partial OriginalDataToGear OriginalDataToGearConveter { get; set; }
 
     /// 当前软件支持的所有型号
     public ObservableCollection<DeviceBasic> AllDeviceBasices { get; set; }
 
     /// 当前要显示的型号
-    [Reactive] public ObservableCollection<DeviceBasic> DeviceBasices { get; set; }
+    [Reactive] public partial ObservableCollection<DeviceBasic> DeviceBasices { get; set; }
 
     /// 当前选择的诊断项，由于createRepotViewModel属性要用
-    [Reactive] public DiagnosisParts SelectedDiagnosisParts { get; set; }
+    [Reactive] public partial DiagnosisParts SelectedDiagnosisParts { get; set; }
 
     /// 电池基础信息
-    [Reactive] public BatteryBasicInfo BatBasicInfo { get; set; }
+    [Reactive] public partial BatteryBasicInfo BatBasicInfo { get; set; }
 
     /// 电池RMFCC信息
-    [Reactive] public string BatRMFCC { get; set; }
+    [Reactive] public partial string BatRMFCC { get; set; }
 
     /// 当前选择的诊断项的副本，用于判断诊断零件是否改变
-    [Reactive] private DiagnosisParts CopySelectedDiagnosisParts { get; set; }
+    [Reactive] private partial DiagnosisParts CopySelectedDiagnosisParts { get; set; }
 
     /// 当前的登录状态
-    [ObservableAsProperty] public LoginState LoginState { get; }
+    public LoginState LoginState => _isLogin?.Value ?? default;
 
     /// 当前选择的型号
     public DeviceBasic SelectedDevice
@@ -80,19 +78,19 @@ public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisV
     public ObservableCollection<DiagnosisItem> AllDiagnosisItems { get; set; }
 
     /// 当前型号要显示的诊断项
-    [Reactive] public ObservableCollection<DiagnosisItem> DiagnosisItems { get; set; }
+    [Reactive] public partial ObservableCollection<DiagnosisItem> DiagnosisItems { get; set; }
 
     /// 当前所选的诊断项
-    [Reactive] public DiagnosisItem SelectedDiagnosisItem { get; set; }
+    [Reactive] public partial DiagnosisItem SelectedDiagnosisItem { get; set; }
 
     /// 故障码集合
-    [Reactive] public ObservableCollection<ErrorCode> ErrorCodes { get; set; }
+    [Reactive] public partial ObservableCollection<ErrorCode> ErrorCodes { get; set; }
 
     /// 当前所选的故障码
-    [Reactive] public ErrorCode SelectedErrorCode { get; set; }
+    [Reactive] public partial ErrorCode SelectedErrorCode { get; set; }
 
     /// 机械诊断信息
-    [Reactive] public MechanicalDiagnosisInfo MechanicalDiagnosisInfo { get; set; }
+    [Reactive] public partial MechanicalDiagnosisInfo MechanicalDiagnosisInfo { get; set; }
 
     /// 生成报告
     public ReactiveCommand<string, System.Reactive.Unit> CreateReportCommand { get; }

@@ -1,43 +1,17 @@
 using Avalonia;
 using ElneLia;
-using Besst.Core.Extensions;
-using Besst.Core.Models.SystemDiagnosis;
-using Besst.Core.Plugins.Pdf;
-using Besst.Core.ProductFeature;
-using Besst.Core.Services.Abstractions.Device;
-using Besst.Core.Services.Abstractions.Device.BinFile;
-using Besst.Core.Services.Abstractions.Device.BinFile.Models;
-using Besst.Core.Services.Abstractions.Device.Models;
-using Besst.Core.Services.Abstractions.Dialogs;
-using Besst.Core.Services.Abstractions.Download;
+using Common = ElneLia.Common;
 using Besst.Core.Services.Abstractions.FirmWares;
-using Besst.Core.Services.Abstractions.MainWindow.HeadLight;
-using Besst.Core.Services.Abstractions.MainWindow.MyTests;
-using Besst.Core.Services.Abstractions.MainWindow.SystemDiagnosis;
 using Besst.Core.Services.Abstractions.Models;
-using Besst.Core.Services.Abstractions.Models.Device;
-using Besst.Core.Services.Abstractions.Models.Device.CRC;
 using Besst.Core.Services.Abstractions.Models.Diagnosis;
 using Besst.Core.Services.Abstractions.Models.Dialogs;
 using Besst.Core.Services.Abstractions.Models.Enums;
 using Besst.Core.Services.Abstractions.Models.FirmWare;
-using Besst.Core.Services.Abstractions.Models.Model;
-using Besst.Core.Services.Abstractions.Models.MyTests;
 using Besst.Core.Services.Abstractions.Models.State;
 using Besst.Core.Services.Abstractions.Models.SystemDiagnosis;
-using Besst.Core.Services.Abstractions.Node;
-using Besst.Core.Services.Abstractions.Ota;
-using Besst.Core.Services.Abstractions.Pdf;
-using Besst.Core.Services.Abstractions.Records;
-using Besst.Core.Services.Abstractions.Saves;
-using Besst.Core.Services.Abstractions.ShopifyIntegration;
-using Besst.Core.State;
-using Besst.Core.ViewModels.Interfaces.MainWindow.MyTests;
 using Besst.Core.ViewModels.Interfaces.MainWindow.SystemDiagnosis;
-using Besst.Core.ViewModels.Message;
 using Besst.Events;
 using Besst.Extensions;
-using Besst.Models;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using ReactiveUI;
@@ -251,11 +225,11 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
             {
                 if (DiagnosisItems == null)
                 {
-                    DiagnosisItems = new ObservableCollection<Services.Abstractions.Models.SystemDiagnosis.DiagnosisItem>();
+                    DiagnosisItems = new ObservableCollection<Core.Services.Abstractions.Models.SystemDiagnosis.DiagnosisItem>();
                 }
                 if (AllDiagnosisItems == null)
                 {
-                    AllDiagnosisItems = new ObservableCollection<Services.Abstractions.Models.SystemDiagnosis.DiagnosisItem>();
+                    AllDiagnosisItems = new ObservableCollection<Core.Services.Abstractions.Models.SystemDiagnosis.DiagnosisItem>();
                 }
 
                 string xmlPath = AppDomain.CurrentDomain.BaseDirectory + "ConfigFiles/SystemDiagnosis/DiagnosisItems-en.xml";
@@ -279,7 +253,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                     var name = e.GetAttribute("Name").ToString();
                     var imagePath = e.GetAttribute("ImagePath").ToString();                
                  
-                    Services.Abstractions.Models.SystemDiagnosis.DiagnosisItem diagnosisItem = new Services.Abstractions.Models.SystemDiagnosis.DiagnosisItem()
+                    Core.Services.Abstractions.Models.SystemDiagnosis.DiagnosisItem diagnosisItem = new Core.Services.Abstractions.Models.SystemDiagnosis.DiagnosisItem()
                     {
                         ImagePath = imagePath,
                         Name = name,
@@ -520,7 +494,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
         {
             // The snapshot lets Cancel restore the flags the user had before opening the dialog.
             // Confirm keeps the edits made in the dialog.
-            CopySelectedDiagnosisParts = (Services.Abstractions.Models.SystemDiagnosis.DiagnosisParts)SelectedDiagnosisParts.Clone();
+            CopySelectedDiagnosisParts = (Core.Services.Abstractions.Models.SystemDiagnosis.DiagnosisParts)SelectedDiagnosisParts.Clone();
             // Awaiting a null result throws, so a handler must be attached to OpenDialog before
             // this runs.
             await OpenDialog?.Invoke(this, new Besst.Events.BesstEventArgs<MainDialogModel>(new MainDialogModel()
@@ -619,7 +593,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
         {
             // A clone of the snapshot is assigned, not the snapshot itself, so later edits cannot
             // change the copy a second cancel would restore.
-            SelectedDiagnosisParts = (Services.Abstractions.Models.SystemDiagnosis.DiagnosisParts)CopySelectedDiagnosisParts.Clone();
+            SelectedDiagnosisParts = (Core.Services.Abstractions.Models.SystemDiagnosis.DiagnosisParts)CopySelectedDiagnosisParts.Clone();
             await CloseDialog?.Invoke(this, new Besst.Events.BesstEventArgs<MainDialogModel>(new MainDialogModel()));
         }
 
@@ -648,7 +622,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
         /// <returns></returns>
         private async Task DiagnosisProjectSetting()
         {
-            CopySelectedDiagnosisParts = (Services.Abstractions.Models.SystemDiagnosis.DiagnosisParts)SelectedDiagnosisParts.Clone();
+            CopySelectedDiagnosisParts = (Core.Services.Abstractions.Models.SystemDiagnosis.DiagnosisParts)SelectedDiagnosisParts.Clone();
             await OpenDialog?.Invoke(this, new Besst.Events.BesstEventArgs<MainDialogModel>(new MainDialogModel()
             {
                 Identity = "ChooseTestSystemDialog",
@@ -697,7 +671,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                 var name = e.GetAttribute("Name").ToString();
                 var imagePath = e.GetAttribute("ImagePath").ToString();
 
-                Services.Abstractions.Models.SystemDiagnosis.DiagnosisItem diagnosisItem = new Services.Abstractions.Models.SystemDiagnosis.DiagnosisItem()
+                Core.Services.Abstractions.Models.SystemDiagnosis.DiagnosisItem diagnosisItem = new Core.Services.Abstractions.Models.SystemDiagnosis.DiagnosisItem()
                 {
                     ImagePath = imagePath,
                     Name = name,
@@ -729,7 +703,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
 
         private async Task DiagnosisProjectSettingCancel()
         {
-            SelectedDiagnosisParts = (Services.Abstractions.Models.SystemDiagnosis.DiagnosisParts)CopySelectedDiagnosisParts.Clone();
+            SelectedDiagnosisParts = (Core.Services.Abstractions.Models.SystemDiagnosis.DiagnosisParts)CopySelectedDiagnosisParts.Clone();
             await CloseDialog?.Invoke(this, new Besst.Events.BesstEventArgs<MainDialogModel>(new MainDialogModel()));
         }
 

@@ -79,7 +79,6 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
         /// </summary>
         private ISubject<Unit> _cancel;
 
-        private DeviceBasic _selectedDevice;
 
         private bool selectDevice;
         private float battSoc;

@@ -1,6 +1,6 @@
 using Besst.Core.Services.Abstractions.Models.Enums;
 
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 
 namespace Besst.Core.ViewModels.Implementations.Settings.General;
 /// <summary>

@@ -5,16 +5,12 @@ using System.Reactive.Disposables;
 using Avalonia.Controls;
 using Avalonia.Interactivity;
 
-using Velrivel.Core.Services.Abstractions.Models.FirmWare;
-using Velrivel.Core.Peripherals.Common;
-using Velrivel.Core.Peripherals.Common.FirmwareSend;
-using Velrivel.Core.Peripherals.NetCore.BinHandling;
-using Velrivel.Core.Peripherals.NetCore.FirmwareSend.StateMachines;
-using Velrivel.Core.ViewModels.Interfaces.MainWindow.FirmWareUpdates;
+using Besst.Core.Services.Abstractions.Models.FirmWare;
+using Besst.Core.ViewModels.Interfaces.MainWindow.FirmWareUpdates;
 using Avalonia.ReactiveUI;
 using ReactiveUI;
 using Avalonia.Input;
-using Velrivel.Core.Services.Abstractions.Models.Enums;
+using Besst.Core.Services.Abstractions.Models.Enums;
 using Avalonia.Media;
 
 namespace Velrivel.Desktop.Views.Main.Controls

@@ -3,7 +3,7 @@ using Avalonia.Controls;
 using Avalonia.Interactivity;
 using Avalonia.ReactiveUI;
 using Avalonia.Threading;
-using Velrivel.Core.ViewModels.Interfaces.MainWindow.ParameterSettings;
+using Besst.Core.ViewModels.Interfaces.MainWindow.ParameterSettings;
 using ReactiveUI;
 
 namespace Velrivel.Desktop.Views.Main.Controls;

@@ -2,7 +2,7 @@ using System.Reactive.Disposables;
 using Avalonia.Controls;
 using Avalonia.Interactivity;
 using Avalonia.ReactiveUI;
-using Velrivel.Core.ViewModels.Interfaces.MainWindow.SpecialFunctions;
+using Besst.Core.ViewModels.Interfaces.MainWindow.SpecialFunctions;
 using ReactiveUI;
 
 namespace Velrivel.Desktop.Views.Main.Controls;

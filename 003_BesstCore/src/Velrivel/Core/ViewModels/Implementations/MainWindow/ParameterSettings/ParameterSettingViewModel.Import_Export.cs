@@ -6,13 +6,13 @@ using System.Reactive.Linq;
 using System.Threading.Tasks;
 using System.Xml;
 using Avalonia.Controls;
-using Velrivel.Core.Services.Abstractions;
-using Velrivel.Core.Services.Abstractions.Models.Dialogs;
-using Velrivel.Core.Services.Abstractions.Models.ParameterSetting;
+using Besst.Core.Services.Abstractions;
+using Besst.Core.Services.Abstractions.Models.Dialogs;
+using Besst.Core.Services.Abstractions.Models.ParameterSetting;
 using Microsoft.Extensions.Logging;
 using ReactiveUI;
 
-namespace Velrivel.Core.ViewModels.Implementations.MainWindow.ParameterSettings;
+namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings;
 
 public partial class ParameterSettingViewModel
 {

@@ -9,24 +9,22 @@ using System.Threading.Tasks;
 using System.Xml;
 using Avalonia;
 using Avalonia.Threading;
-using Velrivel.Avalonia;
-using Velrivel.Core.Services.Abstractions.CanResponse;
-using Velrivel.Core.Services.Abstractions.Models.Enums;
-using Velrivel.Core.Services.Abstractions.Models.MainWindow.Overview.ControllerError;
-using Velrivel.Core.Services.Abstractions.Models.ParameterSetting;
-using Velrivel.Core.Services.Abstractions.Models.Users;
-using Velrivel.Core.Services.CanDataAnalysis.CanResponseEntity;
-using Velrivel.Core.Services.CanResponse;
-using Velrivel.Core.Services.CanResponse.CanDataStruct;
-using Velrivel.Core.ViewModels.Interfaces.MainWindow.ParameterSettings;
+using Besst.Core.Services.Abstractions.CanResponse;
+using Besst.Core.Services.Abstractions.Models.Enums;
+using Besst.Core.Services.Abstractions.Models.ParameterSetting;
+using Besst.Core.Services.Abstractions.Models.Users;
+using Besst.Core.Services.CanDataAnalysis.CanResponseEntity;
+using Besst.Core.Services.CanResponse;
+using Besst.Core.Services.CanResponse.CanDataStruct;
+using Besst.Core.ViewModels.Interfaces.MainWindow.ParameterSettings;
 using DynamicData;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json.Linq;
 using ReactiveUI;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 using ReactiveUI.Validation.Helpers;
 
-namespace Velrivel.Core.ViewModels.Implementations.MainWindow.ParameterSettings;
+namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings;
 
 public partial class ParameterSettingViewModel : ViewModelBase, IParameterSettingViewModel
 {
@@ -624,5 +622,5 @@ public partial class ParameterSettingViewModel : ViewModelBase, IParameterSettin
 
     public bool IsVerify { get; set; }
 
-    [Reactive] public bool IsAuth { get; set; }
+    [Reactive] public partial bool IsAuth { get; set; }
 }

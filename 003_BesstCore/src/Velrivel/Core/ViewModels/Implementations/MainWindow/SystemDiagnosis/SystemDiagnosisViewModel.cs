@@ -1,27 +1,25 @@
 using Avalonia.Controls;
 
-using Velrivel.Avalonia.Interfaces;
-using Velrivel.Core.Extensions;
-using Velrivel.Core.Services.Abstractions;
-using Velrivel.Core.Services.Abstractions.CanResponse;
-using Velrivel.Core.Services.Abstractions.DeviceTool;
-using Velrivel.Core.Services.Abstractions.FirmWares;
-using Velrivel.Core.Services.Abstractions.Models.Dialogs;
-using Velrivel.Core.Services.Abstractions.Models.Diagnosis;
-using Velrivel.Core.Services.Abstractions.Models.Enums;
-using Velrivel.Core.Services.Abstractions.Models.SystemDiagnosis;
-using Velrivel.Core.Services.Abstractions.SystemDiagnosis;
-using Velrivel.Core.Services.CanDataAnalysis.CanReadAndWrite;
-using Velrivel.Core.ViewModels.Interfaces.MainWindow.SystemDiagnosis;
-using Velrivel.Events;
-using Velrivel.Extensions;
+using Besst.Avalonia.Interfaces;
+using Besst.Core.Services.Abstractions;
+using Besst.Core.Services.Abstractions.CanResponse;
+using Besst.Core.Services.Abstractions.DeviceTool;
+using Besst.Core.Services.Abstractions.FirmWares;
+using Besst.Core.Services.Abstractions.Models.Dialogs;
+using Besst.Core.Services.Abstractions.Models.Diagnosis;
+using Besst.Core.Services.Abstractions.Models.Enums;
+using Besst.Core.Services.Abstractions.Models.SystemDiagnosis;
+using Besst.Core.Services.Abstractions.SystemDiagnosis;
+using Besst.Core.Services.CanDataAnalysis.CanReadAndWrite;
+using Besst.Core.ViewModels.Interfaces.MainWindow.SystemDiagnosis;
+using Besst.Events;
+using Besst.Extensions;
 
 using ElneLia;
 
 using Microsoft.Extensions.Logging;
 
 using ReactiveUI;
-using ObservableEX = ReactiveUI.Fody.Helpers.ObservableAsPropertyExtensions;
 
 using System.Collections.ObjectModel;
 using System.Reactive;
@@ -31,22 +29,10 @@ using System.Reactive.Subjects;
 using System.Reflection;
 using System.Xml;
 
-namespace Velrivel.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis;
+namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis;
 
 public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisViewModel
 {
-    #region Services
-
-    private readonly ILoginService _loginService;
-
-    private readonly INotityService _notityService;
-
-    private readonly IDeviceToolService _deviceToolService;
-    private readonly ICanReadService _canReadService;
-    private readonly ISystemDiagnosisService _systemDiagnosisService;
-
-    #endregion Services
-
 
     public SystemDiagnosisViewModel(
         ILogger logger,
@@ -57,8 +43,8 @@ public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisV
         ISystemDiagnosisService systemDiagnosisService,
         IMainWindowProvider mainWindowProvider,
         IFirmWareService firmWareService,
-        Velrivel.Core.Services.Abstractions.ILocalizationService localizationService,
-        Velrivel.Core.Services.Abstractions.ILanguageManager languageManager)
+        Besst.Core.Services.Abstractions.ILocalizationService localizationService,
+        Besst.Core.Services.Abstractions.ILanguageManager languageManager)
     {
         _checkOnlinePeriod = _checkOnlineSecond * 1000;
         _textMaximumCharacter = "A maximum of 600 characters including Spaces can be entered";
@@ -85,7 +71,7 @@ public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisV
         _firmWareService = firmWareService;
         _localizationService = localizationService;
         _languageManager = languageManager;
-        DeviceBasices = new ObservableCollection<Velrivel.Core.Services.Abstractions.Models.Diagnosis.DeviceBasic>();
+        DeviceBasices = new ObservableCollection<Besst.Core.Services.Abstractions.Models.Diagnosis.DeviceBasic>();
         BatBasicInfo = new BatteryBasicInfo();
         InitSystemDiagnosis();
         //服务选择
@@ -94,7 +80,7 @@ public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisV
             // A clone is kept so the cancel command can restore the parts selection if the dialog
             // is dismissed without committing.
             CopySelectedDiagnosisParts = (DiagnosisParts)SelectedDiagnosisParts.Clone();
-            await OpenDialog?.Invoke(this, new VelrivelEventArgs<MainDialogModel>(new MainDialogModel() { Identity = "ChoosePartDialog", Model = "SystemDiagnosis" }));
+            await OpenDialog?.Invoke(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel() { Identity = "ChoosePartDialog", Model = "SystemDiagnosis" }));
         });
 
         CommitSlectedCommand = ReactiveCommand.CreateFromTask(async () =>
@@ -123,7 +109,7 @@ public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisV
                 // GetDeviceBasiceIsSelected decides whether the item is added at all; IsAuth on
                 // the new item is always true.
                 bool isAuth = GetDeviceBasiceIsSelected(union);
-                var deviceTemp = new Velrivel.Core.Services.Abstractions.Models.Diagnosis.DeviceBasic()
+                var deviceTemp = new Besst.Core.Services.Abstractions.Models.Diagnosis.DeviceBasic()
                 {
                     Name = name,
                     ImagePath = imagePath,
@@ -168,14 +154,14 @@ public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisV
 
             // Set only after a committed selection and reset when the view deactivates.
             _isSelfChoose = true;
-            await CloseDialog?.Invoke(this, new VelrivelEventArgs<MainDialogModel>(new MainDialogModel()));
+            await CloseDialog?.Invoke(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel()));
         });
 
         CancelSlectedCommand = ReactiveCommand.CreateFromTask(async () =>
         {
             // Restores the snapshot taken when the dialog opened, discarding edits made in it.
             SelectedDiagnosisParts = (DiagnosisParts)CopySelectedDiagnosisParts.Clone();
-            await CloseDialog?.Invoke(this, new VelrivelEventArgs<MainDialogModel>(new MainDialogModel()));
+            await CloseDialog?.Invoke(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel()));
         });
 
         //电子或机械设备
@@ -193,7 +179,7 @@ public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisV
         ShowSelectListDiagnosisCommand = ReactiveCommand.CreateFromTask(async () =>
         {
             CopySelectedDiagnosisParts = (DiagnosisParts)SelectedDiagnosisParts.Clone();
-            await OpenDialog?.Invoke(this, new VelrivelEventArgs<MainDialogModel>(new MainDialogModel() { Identity = "ChooseTestSystemDialog", Model = "SystemDiagnosis" }));
+            await OpenDialog?.Invoke(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel() { Identity = "ChooseTestSystemDialog", Model = "SystemDiagnosis" }));
         });
 
         CommitSlectedDiagnosisCommand = ReactiveCommand.CreateFromTask(async () =>
@@ -247,13 +233,13 @@ public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisV
             {
                 SelectedDiagnosisItem = DiagnosisItems.FirstOrDefault();
             }
-            await CloseDialog?.Invoke(this, new VelrivelEventArgs<MainDialogModel>(new MainDialogModel()));
+            await CloseDialog?.Invoke(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel()));
         });
 
         CancelSlectedDiagnosisCommand = ReactiveCommand.CreateFromTask(async () =>
         {
             SelectedDiagnosisParts = (DiagnosisParts)CopySelectedDiagnosisParts.Clone();
-            await CloseDialog?.Invoke(this, new VelrivelEventArgs<MainDialogModel>(new MainDialogModel()));
+            await CloseDialog?.Invoke(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel()));
         });
 
         TestSystemCommand = ReactiveCommand.CreateFromTask(async () =>
@@ -262,7 +248,7 @@ public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisV
             // toggled.
             if (!IsOnDiagnosis)
             {
-                await OpenDialog?.Invoke(this, new VelrivelEventArgs<MainDialogModel>(new MainDialogModel() { Identity = "ShowPowerOnDialog", Model = "SystemDiagnosis", IsNeedClose = true }));
+                await OpenDialog?.Invoke(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel() { Identity = "ShowPowerOnDialog", Model = "SystemDiagnosis", IsNeedClose = true }));
             }
             if (IsOnDiagnosis)
             {
@@ -339,7 +325,7 @@ public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisV
                 // with an error dialog.
                 if (!string.IsNullOrWhiteSpace(MechanicalDiagnosisInfo.Problem) && MechanicalDiagnosisInfo.Problem.Length > 600)
                 {
-                    await OpenDialog?.Invoke(this, new VelrivelEventArgs<MainDialogModel>(new MainDialogModel() { Identity = "ErrorDialog", Message = _textMaximumCharacter }));
+                    await OpenDialog?.Invoke(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel() { Identity = "ErrorDialog", Message = _textMaximumCharacter }));
 
                     return;
                 }
@@ -347,7 +333,7 @@ public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisV
                 {
                     // "Electronic" opens the notice named for the mechanical step and "Mechanical"
                     // the one for the electronic step, so each prompt offers the other diagnosis.
-                    await OpenDialog?.Invoke(this, new VelrivelEventArgs<MainDialogModel>
+                    await OpenDialog?.Invoke(this, new BesstEventArgs<MainDialogModel>
                         (new MainDialogModel()
                         {
                             Identity = type == "Electronic" ? "FmDigNoticeDialog" : "EleDigNoticeDialog",
@@ -372,7 +358,7 @@ public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisV
         {
             try
             {
-                await CloseDialog?.Invoke(this, new VelrivelEventArgs<MainDialogModel>(new MainDialogModel()));
+                await CloseDialog?.Invoke(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel()));
             }
             catch (Exception ex)
             {
@@ -385,7 +371,7 @@ public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisV
             GoToMechanicalEventArgs goToMechanicalEventArgs = new GoToMechanicalEventArgs();
             goToMechanicalEventArgs.Type = "Mechanical";
             GoToMechanicalEvent.Raise(this, goToMechanicalEventArgs);
-            await CloseDialog?.Invoke(this, new VelrivelEventArgs<MainDialogModel>(new MainDialogModel()));
+            await CloseDialog?.Invoke(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel()));
         });
         //关闭Dialog-跳转至电子诊断菜单
         GoToElectronicCommand = ReactiveCommand.CreateFromTask(async () =>
@@ -394,7 +380,7 @@ public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisV
             goToMechanicalEventArgs.Type = "Electronic";
             GoToMechanicalEvent.Raise(this, goToMechanicalEventArgs);
 
-            await CloseDialog?.Invoke(this, new VelrivelEventArgs<MainDialogModel>(new MainDialogModel()));
+            await CloseDialog?.Invoke(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel()));
         });
         //上传图片
         UploadImageCommand = ReactiveCommand.CreateFromTask<string>(async (type) =>
@@ -440,7 +426,7 @@ public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisV
                 var imageCount = MechanicalDiagnosisInfo.ImageList.Count;
                 if (result.Length + imageCount > 5)
                 {
-                    await OpenDialog?.Invoke(this, new VelrivelEventArgs<MainDialogModel>(new MainDialogModel() { Identity = "ErrorDialog", Message = _textMaximumPicture, IsNeedClose = true }));
+                    await OpenDialog?.Invoke(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel() { Identity = "ErrorDialog", Message = _textMaximumPicture, IsNeedClose = true }));
 
                     return;
                 }
@@ -489,7 +475,7 @@ public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisV
         });
 
         //更新登录状态
-        ObservableEX.ToPropertyEx(_loginService.LoginState.DistinctUntilChanged().ObserveOn(RxApp.MainThreadScheduler), this, x => x.LoginState, false);
+        _isLogin = _loginService.LoginState.DistinctUntilChanged().ObserveOn(RxApp.MainThreadScheduler).ToProperty(this, x => x.LoginState, false);
         //激活事件
         this.WhenActivated(async disposable =>
         {
@@ -512,12 +498,12 @@ public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisV
                 IsOnDiagnosis = !IsOnDiagnosis;
             }
             //机械设备错误故障码
-            MechanicalDiagnosisInfo.FirmWareErrorCodes = new ObservableCollection<Services.Abstractions.Models.SystemDiagnosis.FirmWareErrorCode>();
+            MechanicalDiagnosisInfo.FirmWareErrorCodes = new ObservableCollection<Core.Services.Abstractions.Models.SystemDiagnosis.FirmWareErrorCode>();
             // A fresh, unchecked copy of each error code is built on every activation, so earlier
             // choices are not carried over.
             foreach (var temple in ErrorCodes)
             {
-                var errorCode = new Velrivel.Core.Services.Abstractions.Models.SystemDiagnosis.FirmWareErrorCode()
+                var errorCode = new Besst.Core.Services.Abstractions.Models.SystemDiagnosis.FirmWareErrorCode()
                 {
                     Id = temple.Id,
                     Name = temple.Name,

@@ -1,0 +1,8 @@
+using Avalonia.Controls;
+
+namespace Besst.Desktop.Views.Dialogs
+{
+    public class DialogWindowBase : Window
+    {
+    }
+}

@@ -1,0 +1,32 @@
+using Avalonia;
+using Avalonia.ReactiveUI;
+using Besst.DataAccess.Configuration;
+using CommandLine;
+using Splat;
+
+namespace Velrivel.Desktop
+{
+    public static class Program
+    {
+        [STAThread]
+        public static void Main(string[] args) =>
+            Parser.Default.ParseArguments<CommandLineOptions>(args)
+                .WithParsed(options => BuildAvaloniaApp(options).StartWithClassicDesktopLifetime(args));
+
+        /// <summary>
+        /// Registers where the app's LiteDB data lives (nowhere but memory with -i) and builds the app.
+        /// </summary>
+        public static AppBuilder BuildAvaloniaApp(CommandLineOptions options)
+        {
+            var dataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Velrivel");
+            Directory.CreateDirectory(dataFolder);
+            Locator.CurrentMutable.RegisterConstant(new DatabaseConfiguration
+            {
+                UseInMemoryDatabase = options.IsIncognitoModeEnabled,
+                ConnectionString = $"Filename={Path.Combine(dataFolder, "Velrivel.db")};Connection=shared"
+            });
+
+            return AppBuilder.Configure<App>().UsePlatformDetect().LogToTextWriter(Console.Out).UseReactiveUI();
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Besst.DataAccess.UnitOfWork
+{
+	public interface IUnitOfWorkFactory
+	{
+		IUnitOfWork Create();
+	}
+}
