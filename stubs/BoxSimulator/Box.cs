@@ -55,7 +55,7 @@ namespace BoxSimulator
             for (int i = 0; i < 9; i++)
             {
                 b10[1 + i] = (byte)(i + 1);
-                b10[10 + 2 * i] = (byte)(50 * (i + 1));
+                BitConverter.GetBytes((ushort)(50 * (i + 1))).CopyTo(b10, 10 + 2 * i);
                 b11[40 + i] = (byte)(10 * (i + 1));
                 b11[49 + i] = 25;
             }
@@ -216,7 +216,6 @@ namespace BoxSimulator
             "630B" => new byte[] { 0 }.Concat(Le(ServiceMileage, 3)).ToArray(),
             "6010" or "6011" or "6012" => Unlocked ? Blocks[codeSub] : new byte[0],
             "62D9" => Unlocked ? Le(StartAngle, 2) : new byte[0],
-            "60F5" => Blocks["6010"][28..30],
             "F203" => new byte[] { 0x5A, 0x3C, 0x01, 0x7F },
             "6400" => new[] { (byte)CellMv.Length },
             "6401" => Le(Cycles, 2).Concat(Le(MaxCharge, 2)).Concat(Le(CurrentCharge, 2)).ToArray(),

@@ -1,4 +1,5 @@
 using Besst.Core.Drivers;
+using Besst.Core.Services;
 using Besst.Core.Services.Abstractions.Models.Enums;
 using Besst.Core.Services.FirmWares;
 using ElneLia.Utils;
@@ -9,6 +10,9 @@ namespace Velrivel.Tests.Core;
 
 public class BinFileCheckTests
 {
+    // The service watches the shared box, so it gets a real login session to tell.
+    static readonly FirmWareService Service = new(new DriverFactory(NullLogger.Instance), null, new LoginService(NullLogger.Instance, null), NullLogger.Instance, null);
+
     // A CAN image: type byte 0x81, reserved bytes 18..31 empty, bytes 16-17 the CRC of the body after byte 32.
     static byte[] CanImage()
     {
@@ -23,21 +27,19 @@ public class BinFileCheckTests
     [Fact]
     public async Task GoodImagePassesAndCorruptedImageFailsTheCrc()
     {
-        var service = new FirmWareService(new DriverFactory(NullLogger.Instance), null, null, NullLogger.Instance, null);
         var image = CanImage();
-        Assert.Equal(BinFileCheckResult.SUCCESS, await service.BinFileCheck(image));
+        Assert.Equal(BinFileCheckResult.SUCCESS, await Service.BinFileCheck(image));
 
         image[50] ^= 0xFF;
-        Assert.Equal(BinFileCheckResult.ERROR_CRC, await service.BinFileCheck(image));
+        Assert.Equal(BinFileCheckResult.ERROR_CRC, await Service.BinFileCheck(image));
     }
 
     [Fact]
     public async Task ReservedBytesInUseSkipTheCrc()
     {
-        var service = new FirmWareService(new DriverFactory(NullLogger.Instance), null, null, NullLogger.Instance, null);
         var image = CanImage();
         image[50] ^= 0xFF;
         image[20] = 1;
-        Assert.Equal(BinFileCheckResult.SUCCESS, await service.BinFileCheck(image));
+        Assert.Equal(BinFileCheckResult.SUCCESS, await Service.BinFileCheck(image));
     }
 }

@@ -1,0 +1,64 @@
+using Besst.Core.Services.CanDataAnalysis.CanReadAndWrite;
+using Besst.Core.Services.CanResponse;
+using ElneLia.Common;
+using Microsoft.Extensions.Logging.Abstractions;
+using Xunit;
+
+namespace Velrivel.Tests.Device;
+
+/// <summary>The program's device services against the stand-in box.</summary>
+[Collection("Box")]
+public class DeviceTests
+{
+    readonly CanReadService _read = new CanReadService(NullLogger.Instance);
+    readonly CanWriteService _write = new CanWriteService();
+
+    public DeviceTests() => _ = SimBox.Box;
+
+    [Fact]
+    public async Task ReadsAComponentsVersionsModelAndSerialNumber()
+    {
+        var info = await _read.ReadDeviceBasicInfo(DEVICE.BAT);
+        var bat = SimBox.Box.Nodes[DEVICE.BAT];
+        Assert.Equal((bat.Hw, bat.Sw, bat.Model, bat.Sn), (info.HardwareVersinNumber, info.SoftwareVersionNumber, info.DeviceType, info.SerialNumber));
+    }
+
+    [Fact]
+    public async Task OnlineFlagsTurnOnFromTheBroadcasts()
+    {
+        NotityService.HMIOnline = NotityService.CTLOnline = NotityService.BATOnline = NotityService.IOTOnline = false;
+        var notity = new NotityService();
+        notity.StartParseNotityCan();
+        await Task.Delay(600);
+        notity.StopParseNotityCan();
+        Assert.True(NotityService.HMIOnline && NotityService.CTLOnline && NotityService.BATOnline && NotityService.IOTOnline);
+    }
+
+    [Fact]
+    public async Task AWrittenParameterBlockReadsBackChanged()
+    {
+        var before = await _read.getParamInfo1("BF02");
+        before.CurrentLevel3 += 7;
+        var written = await _write.setParam1(before.OriginHex, before, "BF02");
+        var after = await _read.getParamInfo1("BF02");
+        Assert.True(written.IsSuccess);
+        Assert.Equal(before.CurrentLevel3, after.CurrentLevel3);
+        Assert.Equal(written.OriginHex, after.OriginHex);
+    }
+
+    [Fact]
+    public async Task AWriteWithAWrongPermissionCodeIsRefused()
+    {
+        var before = await _read.getParamInfo1("BF02");
+        before.SpeedLevel1 += 1;
+        var written = await _write.setParam1(before.OriginHex, before, "1234");
+        Assert.False(written.IsSuccess);
+        Assert.NotEqual(before.SpeedLevel1, (await _read.getParamInfo1("BF02")).SpeedLevel1);
+    }
+
+    [Fact]
+    public async Task ReadsTheControllerVoltage()
+    {
+        Assert.Equal(SimBox.Box.CtlVoltage, await _read.GetCTLVoltage());
+    }
+}

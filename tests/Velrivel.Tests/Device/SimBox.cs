@@ -1,0 +1,19 @@
+using BoxSimulator;
+using ElneLia;
+
+namespace Velrivel.Tests.Device;
+
+/// <summary>One stand-in box for the test run, on a free port, with the app's device linked to it.</summary>
+public static class SimBox
+{
+    static readonly Lazy<Box> box = new(() =>
+    {
+        var b = new Box();
+        b.Start(0);
+        Environment.SetEnvironmentVariable("VELRIVEL_BOX", $"127.0.0.1:{b.Port}");
+        BSTDevice.GetSingleton().opendevice(true, 0);
+        return b;
+    });
+
+    public static Box Box => box.Value;
+}
