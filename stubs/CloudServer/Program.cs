@@ -26,6 +26,8 @@ public record Firmware(string Type, byte Code, string Sn, string Hardware, strin
 public class Cloud
 {
     public const string AppVersion = "2.1.0";
+    /// <summary>The version the update appcast offers; a test lowers it to offer nothing newer.</summary>
+    public string Release = AppVersion;
 
     public readonly List<User> Users =
     [
@@ -260,9 +262,9 @@ public class Cloud
             <?xml version="1.0" encoding="utf-8"?>
             <rss version="2.0" xmlns:sparkle="http://www.andymatuschak.org/xml-namespaces/sparkle">
             <channel><title>Velrivel</title>
-            <item><title>Velrivel {AppVersion}</title><description>Stand-in release {AppVersion}</description>
+            <item><title>Velrivel {Release}</title><description>Stand-in release {Release}</description>
             <pubDate>Mon, 02 Jun 2025 10:00:00 +0000</pubDate>
-            <enclosure url="{pkgUrl}" sparkle:version="{AppVersion}" length="{Package.Length}" type="application/octet-stream"/>
+            <enclosure url="{pkgUrl}" sparkle:version="{Release}" length="{Package.Length}" type="application/octet-stream"/>
             </item></channel></rss>
             """, "application/xml"));
 

@@ -35,12 +35,4 @@ public class LiteDbUnitOfWorkTests
             File.Delete(path);
         }
     }
-
-    [Fact]
-    public void InMemoryDatabaseKeepsNothing()
-    {
-        var factory = new LiteDbUnitOfWorkFactory(new DatabaseConfiguration { UseInMemoryDatabase = true });
-        Store(factory);
-        Assert.Null(Read(factory));
-    }
 }

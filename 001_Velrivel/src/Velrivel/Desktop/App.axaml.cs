@@ -2,6 +2,7 @@ using Avalonia;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Markup.Xaml;
 using Besst.Avalonia.Interfaces;
+using Besst.Core.Services.Abstractions;
 using Splat;
 using Velrivel.Desktop.DependencyInjection;
 
@@ -14,6 +15,10 @@ namespace Velrivel.Desktop
         public override void OnFrameworkInitializationCompleted()
         {
             Bootstrapper.Register(Locator.CurrentMutable, Locator.Current);
+            // The language saved in an earlier run is this run's language.
+            var savedLanguage = Locator.Current.GetRequiredService<ILocalizationService>().GetSavedLanguage();
+            if (savedLanguage != null)
+                Locator.Current.GetRequiredService<ILanguageManager>().SetLanguage(savedLanguage.Code);
             if (ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop)
                 desktop.MainWindow = Locator.Current.GetRequiredService<IMainWindowProvider>().GetMainWindow();
 

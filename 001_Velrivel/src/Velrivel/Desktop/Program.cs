@@ -4,6 +4,9 @@ using Besst.DataAccess.Configuration;
 using CommandLine;
 using Splat;
 
+// The updater compares the appcast's versions with this one.
+[assembly: System.Reflection.AssemblyVersion(Besst.Core.BesstInfo.Version)]
+
 namespace Velrivel.Desktop
 {
     public static class Program

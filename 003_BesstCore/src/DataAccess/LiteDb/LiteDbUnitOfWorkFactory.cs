@@ -8,6 +8,7 @@ namespace Besst.Core.DataAccess.LiteDb
 	public class LiteDbUnitOfWorkFactory : IUnitOfWorkFactory
 	{
 		private readonly DatabaseConfiguration _databaseConfiguration;
+		private readonly MemoryStream _memoryStream = new MemoryStream();
 
 		public LiteDbUnitOfWorkFactory(DatabaseConfiguration databaseConfiguration)
 		{
@@ -16,15 +17,15 @@ namespace Besst.Core.DataAccess.LiteDb
 
 		public IUnitOfWork Create()
 		{
-			// Every call opens a new database. With the in-memory option, each unit gets its own
-			// empty store and nothing is shared between units.
+			// Every call opens a new database. With the in-memory option, all units of this factory
+			// share one store, which is gone when the program ends.
 			return new LiteDbUnitOfWork(_databaseConfiguration.UseInMemoryDatabase ? CreateInMemoryDatabase() : CreateDatabaseFromConnectionString());
 		}
 
-		private static LiteDatabase CreateInMemoryDatabase()
+		private LiteDatabase CreateInMemoryDatabase()
 		{
-			// The stream lives only as long as this database; nothing reaches disk.
-			return new LiteDatabase(new MemoryStream());
+			// Disposing the database leaves the stream open; nothing reaches disk.
+			return new LiteDatabase(_memoryStream);
 		}
 
 		private LiteDatabase CreateDatabaseFromConnectionString()

@@ -23,7 +23,7 @@ namespace Besst.Core.ViewModels.Implementations
         /// <summary>
         /// Save Setting When Start Applciation
         /// </summary>
-        private async Task StartSettingAsync()
+        public async Task StartSettingAsync()
         {
             // Closes any open main-window dialog first; a value of false with an empty name means
             // close.
@@ -42,9 +42,10 @@ namespace Besst.Core.ViewModels.Implementations
         /// <summary>
         /// 检查升级
         /// </summary>
-        private async Task GetUpgradeInfoAsync()
+        public async Task GetUpgradeInfoAsync()
         {
             await _openMainWindowDialog.Handle((false, ""));
+            await RunCheckAppUpdateAsync();
             if (lastAppCastItem != null)
             {
                 IsSettingCheckUpdate = true;
@@ -188,7 +189,7 @@ namespace Besst.Core.ViewModels.Implementations
             }
         }
 
-        private async Task ChangegeSetting()
+        public async Task ChangegeSetting()
         {
             ResetType = 0;
 

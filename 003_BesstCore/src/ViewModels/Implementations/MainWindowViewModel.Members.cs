@@ -82,6 +82,7 @@ public partial class MainWindowViewModel
 
     public Interaction<(bool ComponentType, string tabName), string> OpenMainWindowDialog => _openMainWindowDialog;
     public Interaction<string, DialogResult> Confirm => _confirm;
+    public ISettingsViewModel Settings => settingsViewModel;
 
     public IFirmWareUpdateViewModel FirmWareUpdate { get; } = Locator.Current.GetService<IFirmWareUpdateViewModel>();
     public IParameterSettingViewModel ParameterSetting { get; } = Locator.Current.GetService<IParameterSettingViewModel>();

@@ -71,7 +71,7 @@ namespace Besst.Core.ViewModels.Implementations
         {
             // An empty appcast URL is set here; CheckAppUpdate assigns the real URL before every
             // check.
-            _sparkle = new SparkleUpdater("", new Ed25519Checker(SecurityMode.Strict, "VZHqgOFGjl1tF8MsRX8uTibfNf9D8c4ZGrf8dfFOoHg=", "NetSparkle_Ed25519.pub", false, 26214400)) // add path to pub key here for NetSparkle to verify signatures!
+            _sparkle = new SparkleUpdater("", new Ed25519Checker(SecurityMode.Strict, BesstInfo.BesstUpdatePubKey, "NetSparkle_Ed25519.pub", false, 26214400)) // add path to pub key here for NetSparkle to verify signatures!
             {
                 UIFactory = null,
                 ShowsUIOnMainThread = true,
@@ -110,7 +110,7 @@ namespace Besst.Core.ViewModels.Implementations
                 // query carries "username=" with no value.
                 string name = LoginState == LoginState.OnLine ? UserName : "";
                 string checkUrl = "http://upgrade-server.example:9899/" +
-                                  $"upgrade/xml?os={(isWindows ? "win" : "mac")}&username={name}&version=2.0.2";
+                                  $"upgrade/xml?os={(isWindows ? "win" : "mac")}&username={name}&version={BesstInfo.Version}";
                 _logger.LogInformation("check upgrade with: " + checkUrl);
                 // The URL is set on every check, because the username and login state can change
                 // between checks.

@@ -15,18 +15,25 @@ using Besst.Core.Services.DeviceTool;
 using Besst.Core.Services.FirmWares;
 using Besst.Core.Services.ParameterSettings;
 using Besst.Core.Services.SystemDiagnosis;
+using Besst.Core.ViewModels.Factories;
+using Besst.Core.ViewModels.Factories.Interfaces;
 using Besst.Core.ViewModels.Implementations;
 using Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings;
 using Besst.Core.ViewModels.Implementations.MainWindow.SpecialFunctions;
 using Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis;
+using Besst.Core.ViewModels.Implementations.Settings;
+using Besst.Core.ViewModels.Implementations.Settings.General;
 using Besst.Core.ViewModels.Interfaces;
 using Besst.Core.ViewModels.Interfaces.MainWindow.ParameterSettings;
 using Besst.Core.ViewModels.Interfaces.MainWindow.SpecialFunctions;
 using Besst.Core.ViewModels.Interfaces.MainWindow.SystemDiagnosis;
+using Besst.Core.ViewModels.Interfaces.Settings;
 using Besst.Core.ViewModels.Services.Interfaces;
 using Besst.DataAccess.Configuration;
 using Besst.DataAccess.UnitOfWork;
+using Besst.Desktop.Configuration;
 using Microsoft.Extensions.Logging;
+using Newtonsoft.Json.Linq;
 using Splat;
 using Velrivel.Services.Implementations;
 using ILogger = Microsoft.Extensions.Logging.ILogger;
@@ -49,6 +56,12 @@ namespace Velrivel.Desktop.DependencyInjection
             services.RegisterConstant<IResource>(resourceProvider);
             services.RegisterLazySingleton<IMainWindowProvider>(() => new MainWindowProvider());
             services.RegisterLazySingleton<IApplicationCloser>(() => new ApplicationCloser());
+            services.RegisterConstant(JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "appsettings.json")))
+                ["Languages"].ToObject<LanguagesConfiguration>());
+            services.RegisterLazySingleton<ILanguageManager>(() => new LanguageManager(Get<LanguagesConfiguration>()));
+            services.RegisterLazySingleton<ILocalizationService>(() => new LocalizationService(Get<IUnitOfWorkFactory>()));
+            services.RegisterLazySingleton<IThemeService>(() => new ThemeService(Get<IUnitOfWorkFactory>()));
+            services.RegisterLazySingleton<IThemeViewModelFactory>(() => new ThemeViewModelFactory());
 
             services.RegisterLazySingleton<IDriverFactory>(() => new DriverFactory(Get<ILogger>()));
             services.RegisterLazySingleton<ILoginService>(() => new LoginService(Get<ILogger>(), Get<IUnitOfWorkFactory>()));
@@ -72,6 +85,9 @@ namespace Velrivel.Desktop.DependencyInjection
                 resolver.GetService<ILocalizationService>(), resolver.GetService<ILanguageManager>()));
             services.RegisterLazySingleton<ISpecialFunctionsViewModel>(() => new SpecialFunctionsViewModel(
                 Get<ILogger>(), Get<ILoginService>(), Get<ICanWriteService>(), Get<ICanReadService>(), Get<INotityService>()));
+            services.RegisterLazySingleton<ISettingsViewModel>(() => new SettingsViewModel(
+                new LanguageSettingsViewModel(Get<ILanguageManager>(), Get<ILocalizationService>()),
+                new ThemeSettingsViewModel(Get<IThemeService>(), Get<IThemeViewModelFactory>())));
             services.RegisterLazySingleton<IMainWindowViewModel>(() => new MainWindowViewModel());
         }
     }

@@ -13,6 +13,7 @@ using DialogHost;
 using Besst.Core.Services.Abstractions.Models;
 using Besst.Core.Services.Abstractions.Models.Enums;
 using Besst.Core.ViewModels.Interfaces;
+using Besst.Desktop.Views.Dialogs;
 using Velrivel.Desktop.DependencyInjection;
 
 using ReactiveUI;
@@ -96,6 +97,8 @@ namespace Velrivel.Desktop.Views
         private void RememberPassword_Checked(object sender, RoutedEventArgs e)
             => ViewModel.IsAgree = true;
         
+        private void About_Click(object sender, RoutedEventArgs e) => new AboutDialog().ShowDialog(this);
+
         private void OpenFirstLoginModel(object sender, RoutedEventArgs e) =>
             DialogHost.DialogHost.Show(Resources["OffLineDialog"], "MainDialogHost");
         

@@ -51,6 +51,7 @@ namespace Besst.Core.ViewModels.Implementations {
             FirstUserLoginCommand = ReactiveCommand.CreateFromTask<string>(StartLoginProcess);
             ShowOffLineDialogCommand = ReactiveCommand.CreateFromTask(IsOnLine);
             ShowSystemUpdateCommand = ReactiveCommand.CreateFromTask(ShowUpgradeWindowHandler);
+            this.WhenActivated(OnActivated);
 
             WindoClosedCommand = ReactiveCommand.CreateFromTask(async () =>
             {
@@ -68,6 +69,7 @@ namespace Besst.Core.ViewModels.Implementations {
             {
                 try
                 {
+                    await Task.Delay(TimeSpan.FromSeconds(AutoCloseTime));
                     var dialogName = await _openMainWindowDialog.Handle((false, ""));
 
                     if (ResetType == 1)

@@ -86,7 +86,7 @@ namespace Besst.Core.ViewModels.Implementations
             await _openMainWindowDialog.Handle((true, "ResetPasswordDialog"));
         }
 
-        async Task OpenSetting()
+        public async Task OpenSetting()
         {
             await _openMainWindowDialog.Handle((false, ""));
             await _openMainWindowDialog.Handle((true, "SettingDialog"));
