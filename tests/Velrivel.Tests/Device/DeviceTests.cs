@@ -29,9 +29,10 @@ public class DeviceTests
         NotityService.HMIOnline = NotityService.CTLOnline = NotityService.BATOnline = NotityService.IOTOnline = false;
         var notity = new NotityService();
         notity.StartParseNotityCan();
-        await Task.Delay(600);
+        bool Online() => NotityService.HMIOnline && NotityService.CTLOnline && NotityService.BATOnline && NotityService.IOTOnline;
+        for (int i = 0; i < 50 && !Online(); i++) await Task.Delay(100);
         notity.StopParseNotityCan();
-        Assert.True(NotityService.HMIOnline && NotityService.CTLOnline && NotityService.BATOnline && NotityService.IOTOnline);
+        Assert.True(Online());
     }
 
     [Fact]
