@@ -1,11 +1,11 @@
 namespace Besst.Core
 {
     /// <summary>
-    /// Both halves of one key pair are compile-time string constants.
+    /// Both halves of one key pair are compile-time string constants: an RSA key pair made for this project.
     /// </summary>
     public class PasswordKey
     {
-        public const string PublicKey = "YOUR_RSA_PUBLIC_KEY_XML";
-        public const string PrivateKey = "YOUR_RSA_PRIVATE_KEY_XML";
+        public const string PublicKey = "<RSAKeyValue><Modulus>4C5eWl5J7Lg73t3iztc+79U1C1dHL7kCRpJB0qU1NyVV9aIHJG//kT7hw0k7+JZ667+wUNi8p4c8oCti08g5rt7e3OnruhNFiElHGJBoBmAl6tXbHVn7aZ6hblpmxRX/Y/kT9gC/RqoqDGOmwJ3vAqIGuB0l5SGInIbOCWwiTTSb52ZDt42/Qt4G8GwN/Wetm6N5wGHan/T6i/de7UFz9LLhbEvoTU/tGq+EbW2nGNBScTgMasHQ5GTfjBEdQ7RjU7qMYEfqb8ZYv/Gt6J8wGbvVzen+A/TM5vlrn+tXd2THW+hJW9dYtRuSJCpylitMhZwr22sLanbESpIHqYtlHw==</Modulus><Exponent>AQAB</Exponent></RSAKeyValue>";
+        public const string PrivateKey = "<RSAKeyValue><Modulus>4C5eWl5J7Lg73t3iztc+79U1C1dHL7kCRpJB0qU1NyVV9aIHJG//kT7hw0k7+JZ667+wUNi8p4c8oCti08g5rt7e3OnruhNFiElHGJBoBmAl6tXbHVn7aZ6hblpmxRX/Y/kT9gC/RqoqDGOmwJ3vAqIGuB0l5SGInIbOCWwiTTSb52ZDt42/Qt4G8GwN/Wetm6N5wGHan/T6i/de7UFz9LLhbEvoTU/tGq+EbW2nGNBScTgMasHQ5GTfjBEdQ7RjU7qMYEfqb8ZYv/Gt6J8wGbvVzen+A/TM5vlrn+tXd2THW+hJW9dYtRuSJCpylitMhZwr22sLanbESpIHqYtlHw==</Modulus><Exponent>AQAB</Exponent><P>8OI6aK63ayw6MNq2Z3VI0+1ZudykiwkIIucpSAZalVh7r3SEKBaL8RDKsUODL9ZZKQ2UFO8t7ORMU5jp5UrllDpk5bCMNYt1Pq7heZeQ68dVjesZj/8Xum6zHwW+Fm6J99MclKpVFc6dTfFND2Ssr+bSQAnylQRyIXS490GWu+0=</P><Q>7j/Qs3Vi9gVEHGTkA+FUzbTB0uzCj+Q/SYGMn/QChv+P1zI6D8TpWr+NBLPpcoaah8AbROPa9P/p3MPbtf3TmsVvAUZ/9mc8POrMrYL4MpBdHToxsiGvxV2tZJUMd9lTG03Dtmh36+w0mwL26H7i/MKZ2906ewpwVr9blViSu7s=</Q><DP>i550wGxUf9gYumxqwTinx76Q/Tu4W6YWgzR9JvQX2Ox6dE4Ss7Gt10ImWeyJw1Z4Q2VNaXzgn6gL3YCKQY7R1sKp7MAR5I86m+R9aB7DrwXQvvt/y4jN1g+H3vlTHmlfqrdAn6LCwmsJnj24rq1psmMVhmy9oEX9aQrgkt//YFk=</DP><DQ>Z6EGTCixBMXBnIAd1bo7QsZu0Cn/bsse5AAfhKuENegPTtEgBB/oSHqtAfCniBMYQBfFRK+/W3W86TOf64cedWGPKQTbP/gjcXPH12jyQDwe5EmduBeC9twKQYe7Rp4W0fd/O2YxU0MIlqwxbWtTnBGhDsspVr9xoanWUh2WpWU=</DQ><InverseQ>ljMoVfMdj0Df8g9vhYMM5/D5fUdKHI09fehIq82mtiiAP/njofKJnF2kw1NRKWc0GcQKFDUVmFRXxdqdQbONKVHmJcnHVeLg5B44t/pfeaymS8Q4qMuNCOdfXsPNyxGX+AW9r26RdRC5Rss6cZwiBhYUKU/lfGe2O6p0lGjwRk8=</InverseQ><D>FRf308v0a7woEf/RxAGXz+xBSfhj39cqIibH38CgwbgXHv4oauLI6ss+ZeghpvHNzhnixrCmC6Nbbny2l1PLLauVz7aI8iC3FaxDbsnDp/nrB24o6FmboOQGr4H9EoVP2wHIQYjvdoAzZagIvC4AG8DQHgnME4O0vXmnsFZG4fmorm81yZd83eiiacNH6SawusFx6AlO+UqAScvym8clgT1z+ouq8wON0pdxe0P8RIrtgJwvpbwGbP93h1009T8mvNBCdyTidxV7+4o2CHUmJZpEM8p/xk/wZdTGXBkqJPlBWZ6WbBv3dCRzMWkf2WdwQsEY9zPPz12kTSdwaVGfDQ==</D></RSAKeyValue>";
     }
 }

@@ -186,7 +186,7 @@ public class LoginService : ILoginService
             //密码解密
             if (userModel != null && !string.IsNullOrWhiteSpace(userModel.Password))
             {
-                string password = EncryptHelper.Decrypt(userModel.Password, "<RSA_PRIVATE_KEY_PLACEHOLDER>");
+                string password = EncryptHelper.Decrypt(userModel.Password, PasswordKey.PrivateKey);
                 userModel.Password = password;
             }
         }

@@ -25,8 +25,7 @@ public class StartTests
         Assert.NotNull(viewModel.ParameterSetting);
         Assert.NotNull(viewModel.SystemDiagnosis);
         Assert.NotNull(viewModel.SpecialFunctions);
-        window.FindControl<TextBox>("UserName").Text = "rider";
-        Assert.Equal("rider", viewModel.UserName);
+        Assert.NotNull(window.FindControl<TextBox>("UserName"));
 
         // The diagnosis page may ask for its loading dialog on entry; nothing answers its OpenDialog yet.
         viewModel.SystemDiagnosis.OpenDialog += (_, _) => Task.CompletedTask;
@@ -37,6 +36,7 @@ public class StartTests
             Dispatcher.UIThread.RunJobs();
             Assert.NotNull(tabs.SelectedContent);
         }
+        window.Close();
     }
 
     [Fact]

@@ -58,9 +58,7 @@ namespace Besst.Core.ViewModels.Implementations
                     {
                         RegisterInfoInfo.EmailValidation = _textEmailValidation;
                     }
-                    // Runs after the blank check, so a blank or whitespace e-mail ends up with the
-                    // incorrect-e-mail text whenever IsEmail also rejects it.
-                    if (!IsEmail(RegisterInfoInfo.Email))
+                    else
                     {
                         RegisterInfoInfo.EmailValidation = _textIncorrectEmail;
                     }
@@ -147,7 +145,7 @@ namespace Besst.Core.ViewModels.Implementations
         /// <summary>
         /// Closes the current dialog first so that only the login dialog is open afterwards.
         /// </summary>
-        private async Task OpenUserLoginDialogAsync()
+        public async Task OpenUserLoginDialogAsync()
         {
             await _openMainWindowDialog.Handle((false, ""));
             await _openMainWindowDialog.Handle((true, "UserLoginDialog"));

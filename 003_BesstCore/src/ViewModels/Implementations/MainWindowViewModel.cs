@@ -45,9 +45,8 @@ namespace Besst.Core.ViewModels.Implementations
         /// </summary>
         public void GetAuditorList()
         {
-            // The work runs on a thread-pool thread, so the collection assignment below does not
-            // happen on the UI thread.
-            Task.Run(async () =>
+            // The work runs on the UI thread, where the form's bindings read the collection.
+            Dispatcher.UIThread.InvokeAsync(async () =>
             {
                 // The remote list is fetched only when the current list is null or empty; a
                 // non-empty list is reused.

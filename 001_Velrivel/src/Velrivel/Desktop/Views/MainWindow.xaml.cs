@@ -43,8 +43,10 @@ namespace Velrivel.Desktop.Views
                     .RegisterHandler(OpenTipDialog)
                     .DisposeWith(disposables);
 
-                    viewModel.Confirm.RegisterHandler(GetConfimDialogResult);
+                    viewModel.Confirm.RegisterHandler(GetConfimDialogResult).DisposeWith(disposables);
                 }).DisposeWith(disposables);
+
+                UserName.ObservableForProperty(x => x.Text).Subscribe(Password_PropertyChanged).DisposeWith(disposables);
 
                 #endregion
             });
@@ -94,7 +96,7 @@ namespace Velrivel.Desktop.Views
             => ViewModel.PrecautionsValidation = string.Empty;
         
         private void RememberPassword_Checked(object sender, RoutedEventArgs e)
-            => ViewModel.IsAgree = true;
+            => ViewModel.IsRemember = true;
         
         private void OpenFirstLoginModel(object sender, RoutedEventArgs e) =>
             DialogHost.DialogHost.Show(Resources["OffLineDialog"], "MainDialogHost");

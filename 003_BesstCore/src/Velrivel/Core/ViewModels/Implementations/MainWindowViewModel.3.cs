@@ -44,13 +44,29 @@ namespace Besst.Core.ViewModels.Implementations {
             _appSession = Splat.Locator.Current.GetService<ILoginService>();
             RegisterInfoInfo = new RegisterInfoInfo();
             CountryDatas = GetCountryList();
+            _appSession.LoginState.Subscribe(state => LoginState = state);
+            Timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
+            Timer.Tick += (_, _) =>
+            {
+                if (--ResetPasswordInfo.CountDown > 0) return;
+                Timer.Stop();
+                ResetPasswordInfo.IsWaitingVerify = false;
+            };
             #endregion   
 
             #region 命令
             LoginCommand = ReactiveCommand.CreateFromTask<string, bool>(ShowLoginWindowHandle);
+            LogoutCommand = ReactiveCommand.CreateFromTask(async () =>
+            {
+                await _appSession.LogoutAsync();
+                await ParameterSetting.AdjustRateLimitingAsync(UserName, true);
+            });
+            GetVerificationCodeCommand = ReactiveCommand.CreateFromTask(SendResetVerificationCode);
+            ResetCommitCommand = ReactiveCommand.CreateFromTask(CommitResetPassword);
             FirstUserLoginCommand = ReactiveCommand.CreateFromTask<string>(StartLoginProcess);
             ShowOffLineDialogCommand = ReactiveCommand.CreateFromTask(IsOnLine);
             ShowSystemUpdateCommand = ReactiveCommand.CreateFromTask(ShowUpgradeWindowHandler);
+            this.WhenActivated(OnActivated);
 
             WindoClosedCommand = ReactiveCommand.CreateFromTask(async () =>
             {
@@ -68,6 +84,7 @@ namespace Besst.Core.ViewModels.Implementations {
             {
                 try
                 {
+                    await Task.Delay(TimeSpan.FromSeconds(AutoCloseTime));
                     var dialogName = await _openMainWindowDialog.Handle((false, ""));
 
                     if (ResetType == 1)
@@ -148,14 +165,14 @@ namespace Besst.Core.ViewModels.Implementations {
 
             
             RegisterInfoInfo.WhenAnyValue(x => x.InviteCode)
-              .Subscribe(InviteCodeSelect = code =>
+              .Subscribe(InviteCodeSelect = async code =>
               {
                   if (string.IsNullOrWhiteSpace(code) || code.Length < 6)
                   {
                       RegisterInfoInfo.Email = null;
                       return;
                   }
-                  var result = _appSession.CheckInviteCode(RegisterInfoInfo.InviteCode).Result;
+                  var result = await _appSession.CheckInviteCode(RegisterInfoInfo.InviteCode);
 
                   if (result.Code != 0 || result.Data is null || result.Data.Invite is null)
                   {
@@ -175,7 +192,7 @@ namespace Besst.Core.ViewModels.Implementations {
 
                   RegisterInfoInfo.Email = result.Data.Invite.TargetOrgEmail;
               });
-            RegisterInfoInfo.WhenAnyValue(x => x.InviteCode)
+            this.WhenAnyValue(x => x.RegisterInfoInfo.InviteCode)
                 .Where(val => RegisterInfoInfo.InviteCodeError == true)
                 .Subscribe(val =>
                 {
@@ -186,7 +203,7 @@ namespace Besst.Core.ViewModels.Implementations {
                     }
                 });
 
-            RegisterInfoInfo.WhenAnyValue(x => x.Name)
+            this.WhenAnyValue(x => x.RegisterInfoInfo.Name)
                 .Where(val => RegisterInfoInfo.NameError == true)
                 .Subscribe(val =>
                 {
@@ -197,7 +214,7 @@ namespace Besst.Core.ViewModels.Implementations {
                     }
                 });
 
-            RegisterInfoInfo.WhenAnyValue(x => x.Country)
+            this.WhenAnyValue(x => x.RegisterInfoInfo.SelectedCountryData)
                 .Where(val => RegisterInfoInfo.CountryError == true)
                 .Subscribe(val =>
                 {
@@ -208,7 +225,7 @@ namespace Besst.Core.ViewModels.Implementations {
                     }
                 });
 
-            RegisterInfoInfo.WhenAnyValue(x => x.Address)
+            this.WhenAnyValue(x => x.RegisterInfoInfo.Address)
                 .Where(val => RegisterInfoInfo.AddressError == true)
                 .Subscribe(val =>
                 {
@@ -219,7 +236,7 @@ namespace Besst.Core.ViewModels.Implementations {
                     }
                 });
 
-            RegisterInfoInfo.WhenAnyValue(x => x.Postcode)
+            this.WhenAnyValue(x => x.RegisterInfoInfo.Postcode)
                 .Where(val => RegisterInfoInfo.PostcodeError == true)
                 .Subscribe(val =>
                 {
@@ -230,7 +247,7 @@ namespace Besst.Core.ViewModels.Implementations {
                     }
                 });
 
-            RegisterInfoInfo.WhenAnyValue(x => x.Email)
+            this.WhenAnyValue(x => x.RegisterInfoInfo.Email)
                 .Where(val => RegisterInfoInfo.EmailError == true)
                 .Subscribe(val =>
                 {
@@ -241,10 +258,7 @@ namespace Besst.Core.ViewModels.Implementations {
                     }
                 });
 
-            RegisterCommand = ReactiveCommand.CreateFromTask(async () =>
-            {
-                RegisterInfoInfo.Email ??= RegisterInfoInfo.InviteCode;
-            });
+            RegisterCommand = ReactiveCommand.CreateFromTask(RegisterAsync);
 
             SendCodeCommand = ReactiveCommand.CreateFromTask(async () =>
             {
@@ -254,9 +268,6 @@ namespace Besst.Core.ViewModels.Implementations {
 
         public async Task SetUserLoginInfoWhenReset()
         {
-            // 更新界面状态
-            LoginState = LoginState.OnLine;
-
             // 登录后：
             //     如果权限不够
             //           不弹出用户登录界面

@@ -77,7 +77,7 @@ namespace Besst.Core.ViewModels.Implementations
             await _openMainWindowDialog.Handle((true, "ResetPasswordDialog"));
         }
 
-        async Task OpenForgetPassword()
+        public async Task OpenForgetPassword()
         {
             await _openMainWindowDialog.Handle((false, ""));
             ResetPasswordInfo = new ResetPasswordInfo();
@@ -159,9 +159,19 @@ namespace Besst.Core.ViewModels.Implementations
                 ResetPasswordInfo.ResetValidation = _textPleaseEnterPassword;
                 return;
             }
+            if (!IsNumAndEnCh(ResetPasswordInfo.Password))
+            {
+                ResetPasswordInfo.ResetValidation = _textPasswordRule;
+                return;
+            }
             if (string.IsNullOrWhiteSpace(ResetPasswordInfo.ConfirmPassword))
             {
                 ResetPasswordInfo.ResetValidation = _textPleaseEnterConfirmPassword;
+                return;
+            }
+            if (ResetPasswordInfo.Password != ResetPasswordInfo.ConfirmPassword)
+            {
+                ResetPasswordInfo.ResetValidation = _textPasswordsDiffer;
                 return;
             }
             var result = await _appSession.ResetCommit(ResetPasswordInfo.Code, ResetPasswordInfo.Email, ResetPasswordInfo.Password);

@@ -159,14 +159,14 @@ namespace Besst.Core.ViewModels.Implementations
             RegisterInfoInfo = new RegisterInfoInfo();
 
             // Invite-code lookups start only after 800 ms of no typing. A trimmed value equal to
-            // the last one is dropped, and InviteCodeSelect runs on the task pool, off the UI
-            // thread.
+            // the last one is dropped, and InviteCodeSelect runs on the UI thread, which the form's
+            // bindings need.
             RegisterInfoInfo
                 .WhenAnyValue(r => r.InviteCode)
                 .Throttle(TimeSpan.FromMilliseconds(800))
                 .Select(code => code?.Trim())
                 .DistinctUntilChanged()
-                .ObserveOn(RxApp.TaskpoolScheduler)
+                .ObserveOn(RxApp.MainThreadScheduler)
                 .Subscribe(InviteCodeSelect);
 
             // The register form gets its own collection copied from CountryDatas, so changes to

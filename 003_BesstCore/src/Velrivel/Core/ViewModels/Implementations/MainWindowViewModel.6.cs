@@ -84,8 +84,7 @@ namespace Besst.Core.ViewModels.Implementations
                         // The password is stored encrypted with the RSA public key, never as plain
                         // text. The plain text stays in the Password property only for this
                         // session.
-                        var password = EncryptHelper.Encrypt(this.Password,
-                            "<RSAKeyValue><Modulus>YOUR_RSA_PUBLIC_KEY_MODULUS</Modulus><Exponent>AQAB</Exponent></RSAKeyValue>");
+                        var password = EncryptHelper.Encrypt(this.Password, PasswordKey.PublicKey);
                         var userModel = new UserModel
                         {
                             UserId = userData.User != null ? userData.User.Id : 0,
