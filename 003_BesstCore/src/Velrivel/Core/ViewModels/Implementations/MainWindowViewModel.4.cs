@@ -77,7 +77,7 @@ namespace Besst.Core.ViewModels.Implementations
             await _openMainWindowDialog.Handle((true, "ResetPasswordDialog"));
         }
 
-        async Task OpenForgetPassword()
+        public async Task OpenForgetPassword()
         {
             await _openMainWindowDialog.Handle((false, ""));
             ResetPasswordInfo = new ResetPasswordInfo();
@@ -157,6 +157,11 @@ namespace Besst.Core.ViewModels.Implementations
             if (string.IsNullOrWhiteSpace(ResetPasswordInfo.Password))
             {
                 ResetPasswordInfo.ResetValidation = _textPleaseEnterPassword;
+                return;
+            }
+            if (!IsNumAndEnCh(ResetPasswordInfo.Password))
+            {
+                ResetPasswordInfo.ResetValidation = _textPasswordRule;
                 return;
             }
             if (string.IsNullOrWhiteSpace(ResetPasswordInfo.ConfirmPassword))
