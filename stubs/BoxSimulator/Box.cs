@@ -253,23 +253,23 @@ namespace BoxSimulator
                 case "630B": ServiceMileage = FromLe(p, 1, 3); return true;
                 case "6500": KeyCardBound = p[0] == 1; return true;
                 case "630A": Password = hex; return true;
-                case "6101": TorqueCalibrated = true; return true;
+                case "6101": return TorqueCalibrated = !Fault;
                 case "6200":
                     Task.Run(async () =>
                     {
                         for (int i = 0; i <= 10; i++)
                         {
                             await Task.Delay(100);
-                            SendFrames(new() { (Id(DEVICE.CT, DEVICE.BESST, CAN.CAN1, "6200"), new[] { (byte)(i < 10 ? 2 : 1) }) });
+                            SendFrames(new() { (Id(DEVICE.CT, DEVICE.BESST, CAN.CAN1, "6200"), new[] { (byte)(i < 10 ? 2 : Fault ? 0 : 1) }) });
                         }
-                        PosCalibrated = true;
+                        PosCalibrated = !Fault;
                     });
                     return true;
             }
             return false;
         }
 
-        /// <summary>Presence broadcasts every 200 ms from each component that is on; the rider's brake, light, gear and pedalling change each second unless Fault is set.</summary>
+        /// <summary>Presence broadcasts every 200 ms from each component that is on; the rider's brake, light, gear and pedalling change each second unless Fault is set (which also fails the calibrations).</summary>
         void Broadcast()
         {
             for (int tick = 0; ; tick++)

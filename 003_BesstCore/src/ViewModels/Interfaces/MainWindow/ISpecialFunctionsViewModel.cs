@@ -14,6 +14,8 @@ public interface ISpecialFunctionsViewModel : IValidatableViewModel, IActivatabl
 
     ReactiveCommand<Unit, Unit> CancelCommand { get; }
 
+    DialogHost.DialogClosingEventHandler DialogClosingCallback { get; }
+
     event OpenDialogEventHandler OpenDialog;
 
     event OpenDialogEventHandler CloseDialog;

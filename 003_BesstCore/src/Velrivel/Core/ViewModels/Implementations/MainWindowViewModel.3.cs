@@ -42,6 +42,8 @@ namespace Besst.Core.ViewModels.Implementations {
 
             _firmWareService = Splat.Locator.Current.GetService<IFirmWareService>();
             _appSession = Splat.Locator.Current.GetService<ILoginService>();
+            SpecialFunctions.OpenDialog += OnOpenDialog;
+            SpecialFunctions.CloseDialog += OnCloseDialog;
             RegisterInfoInfo = new RegisterInfoInfo();
             CountryDatas = GetCountryList();
             #endregion   
@@ -68,6 +70,7 @@ namespace Besst.Core.ViewModels.Implementations {
             {
                 try
                 {
+                    await Task.Delay(TimeSpan.FromSeconds(AutoCloseTime));
                     var dialogName = await _openMainWindowDialog.Handle((false, ""));
 
                     if (ResetType == 1)

@@ -410,7 +410,7 @@ public partial class SpecialFunctionsViewModel : ViewModelBase, ISpecialFunction
     /// </summary>
     private void DialogClosing(object sender, DialogClosingEventArgs eventArgs)
     {
-        if (eventArgs.Parameter != null && (DialogResult)eventArgs.Parameter == DialogResult.No)
+        if (eventArgs.Parameter is DialogResult.No)
         {
             _cancel.OnNext(Unit.Default);
         }

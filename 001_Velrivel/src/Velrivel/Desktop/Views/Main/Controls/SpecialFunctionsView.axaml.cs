@@ -12,16 +12,13 @@ public partial class SpecialFunctionsView : ReactiveUserControl<ISpecialFunction
     public SpecialFunctionsView()
     {
         InitializeComponent();
-        // Handlers attach on activation, after InitializeComponent has created the named borders
-        // they refer to.
-        this.WhenActivated(d =>
-        {
-            SetServiceTipBorder.Tapped += SetServiceTipBorder_Tapped;
-            SetODOBorder.Tapped += SetODOBorder_Tapped;
-            BindKeyCardBorder.Tapped += BindKeyCardBorder_Tapped;
-            ResetPasswordBorder.Tapped += ResetPasswordBorder_Tapped;
-            CalibrationBorder.Tapped += CalibrationBorder_Tapped;
-        });
+        SetServiceTipBorder.Tapped += SetServiceTipBorder_Tapped;
+        SetODOBorder.Tapped += SetODOBorder_Tapped;
+        BindKeyCardBorder.Tapped += BindKeyCardBorder_Tapped;
+        ResetPasswordBorder.Tapped += ResetPasswordBorder_Tapped;
+        CalibrationBorder.Tapped += CalibrationBorder_Tapped;
+        // Activating the view activates its view model.
+        this.WhenActivated(d => { });
     }
 
     /// <summary>
