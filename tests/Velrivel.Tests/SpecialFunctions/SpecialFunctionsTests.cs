@@ -19,7 +19,7 @@ namespace Velrivel.Tests.SpecialFunctions;
 [Collection("Box")]
 public class SpecialFunctionsTests
 {
-    readonly List<MainDialogModel> Dialogs = new();
+    readonly List<MainDialogModel> dialogs = new();
     readonly BoxSimulator.Box box = SimBox.Box;
 
     SpecialFunctionsViewModel Vm()
@@ -27,7 +27,7 @@ public class SpecialFunctionsTests
         // The box shares this process: its timed replies must not wait for pool threads the jobs sleep on.
         ThreadPool.SetMinThreads(16, 16);
         var vm = (SpecialFunctionsViewModel)Locator.Current.GetRequiredService<ISpecialFunctionsViewModel>();
-        vm.OpenDialog += (_, e) => { Dialogs.Add(e.Value); return Task.CompletedTask; };
+        vm.OpenDialog += (_, e) => { dialogs.Add(e.Value); return Task.CompletedTask; };
         vm.CloseDialog += (_, _) => Task.CompletedTask;
         return vm;
     }
@@ -41,9 +41,9 @@ public class SpecialFunctionsTests
     /// <summary>The message of the result dialog the last job opened.</summary>
     async Task<string> Result()
     {
-        await Until(() => Dialogs.Any(d => d.IsNeedClose));
-        var message = Dialogs.Single(d => d.IsNeedClose).Message;
-        Dialogs.Clear();
+        await Until(() => dialogs.Any(d => d.IsNeedClose));
+        var message = dialogs.Single(d => d.IsNeedClose).Message;
+        dialogs.Clear();
         return message;
     }
 
@@ -126,16 +126,16 @@ public class SpecialFunctionsTests
     {
         var vm = Vm();
         vm.PosCliabCommand.Execute().Subscribe();
-        await Until(() => Dialogs.Any());
+        await Until(() => dialogs.Any());
         vm.DialogClosingCallback(null, new DialogClosingEventArgs("LoginConfirm"));
         vm.DialogClosingCallback(null, new DialogClosingEventArgs(DialogResult.Yes));
         Assert.Equal("Calibrate the position sensor successfully", await Result());
 
         vm.PosCliabCommand.Execute().Subscribe();
-        await Until(() => Dialogs.Any());
+        await Until(() => dialogs.Any());
         vm.DialogClosingCallback(null, new DialogClosingEventArgs(DialogResult.No));
         await Task.Delay(2000);
-        Assert.DoesNotContain(Dialogs, d => d.IsNeedClose);
+        Assert.DoesNotContain(dialogs, d => d.IsNeedClose);
 
         // The main window's dialog host closes its dialogs through this callback.
         var window = (MainWindow)Locator.Current.GetRequiredService<IMainWindowProvider>().GetMainWindow();
