@@ -91,10 +91,8 @@ namespace ElneLia
                 i = packs.IndexOf(request);
                 if (response.RequestStatus == REQUEST_RESULT.SUCCESS && response.Data == 1)
                 {
-                    // Progress is reported once every 21 successful packets. With total 100 it
-                    // fires after packets 21, 42, 63 and 84; i never reaches total, so the last
-                    // packet does not force a report.
-                    if (count >= 20 || i >= total)
+                    // Progress is reported once every 21 successful packets and after the last.
+                    if (count >= 20 || i + 1 >= total)
                     {
                         count = 0;
                         if (uploadStatus != null)

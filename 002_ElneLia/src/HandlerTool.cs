@@ -106,6 +106,8 @@ namespace ElneLia
                     byte[] reqStrCommond = MyConverts.GetBytes(command, ref size);
                     String hexstr = string.Empty;
                     while (packetCurrentQueue.TryDequeue(out hexstr)) ;
+                    // Set before the write, so a reply that comes back at once is kept.
+                    isHandlePacket = request.ResponseMessage.Equals("");
                     if (device.BytesWrite(reqStrCommond) == false)
                     {
                         response.ResponseMessage = "USB cmdHexString send fail";
@@ -121,7 +123,6 @@ namespace ElneLia
                         return response;
                     }
                     //计时器设为100ms
-                    isHandlePacket = true;
                     waitRequestTimer = new System.Timers.Timer();
                     waitRequestTimer.Interval = timeout;
                     waitRequestTimer.Elapsed += (f, i) =>

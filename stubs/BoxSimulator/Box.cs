@@ -36,7 +36,7 @@ namespace BoxSimulator
         public int Odometer = 1234, Trip = 56, MaxSpeed = 32, ServiceMileage = 20000, StartAngle = 30, CtlVoltage = 330;
         public int SpeedLimit = 2500, WheelDiam = 27 << 4 | 5, Circumference = 2200, Cycles = 120, MaxCharge = 240, CurrentCharge = 48;
         public int[] CellMv = Enumerable.Range(0, 10).Select(i => 3700 + i).ToArray();
-        public bool Unlocked, KeyCardBound, PosCalibrated, TorqueCalibrated, Fault;
+        public bool Unlocked, KeyCardBound, PosCalibrated, TorqueCalibrated, Fault, RefuseFirmware;
         public Dictionary<string, byte[]> Blocks = Defaults();
         public byte[] BoxImage;
         public int Port;
@@ -162,23 +162,24 @@ namespace BoxSimulator
         void FirmwareData(byte[] r)
         {
             int k = r[2] << 8 | r[3], n = r[4];
-            bool ok = fwBody != null && k == fwNext && n <= 60 && fwBody.Length + n <= fwLength;
+            bool ok = !RefuseFirmware && fwBody != null && k == fwNext && n <= 60 && fwBody.Length + n <= fwLength;
             if (ok) { fwBody.Write(r, 5, n); fwNext++; }
             Send(new byte[] { 0x22, r[2], r[3], 1, (byte)(ok ? 1 : 0) });
             if (!ok || fwBody.Length != fwLength) return;
             var body = fwBody.ToArray();
+            int crc = CRC16.Crc16xmodem(body, 0, 0);
+            bool can = fwType >= 0x81 && fwType <= 0x9E;
+            var version = new string(body.Skip(can ? 16 : 0).TakeWhile(b => b >= 0x20 && b < 0x7F).Take(16).Select(b => (char)b).ToArray());
+            var target = fwType switch { 0x81 => DEVICE.DEVICE_SEN, 0x82 or 0x01 => DEVICE.CTL, 0x83 or 0x02 => DEVICE.HMI, 0x84 or 0x8F or 0x94 or 0x03 => DEVICE.BAT, 0x89 => DEVICE.IOT, _ => DEVICE.BESST };
+            var node = target == DEVICE.BESST ? BoxInfo : Nodes[target];
+            // The image is taken with the last packet, so a version read right after the transfer sees it.
+            if (crc == fwCrc && version != "") node.Sw = version;
+            if (crc == fwCrc && target == DEVICE.BESST) BoxImage = body;
             Task.Run(async () =>
             {
                 await Task.Delay(300);
-                int crc = CRC16.Crc16xmodem(body, 0, 0);
                 Send(new byte[] { 0x26, (byte)(crc >> 8), (byte)crc, 1, (byte)(crc == fwCrc ? 1 : 0) });
-                if (crc != fwCrc) return;
-                bool can = fwType >= 0x81 && fwType <= 0x9E;
-                var version = new string(body.Skip(can ? 16 : 0).TakeWhile(b => b >= 0x20 && b < 0x7F).Take(16).Select(b => (char)b).ToArray());
-                var target = fwType switch { 0x81 => DEVICE.DEVICE_SEN, 0x82 or 0x01 => DEVICE.CTL, 0x83 or 0x02 => DEVICE.HMI, 0x84 or 0x8F or 0x94 or 0x03 => DEVICE.BAT, 0x89 => DEVICE.IOT, _ => DEVICE.BESST };
-                var node = target == DEVICE.BESST ? BoxInfo : Nodes[target];
-                if (version != "") node.Sw = version;
-                if (target == DEVICE.BESST) { BoxImage = body; return; }
+                if (crc != fwCrc || target == DEVICE.BESST) return;
                 int total = can ? fwLength + 16 : (fwLength + 16) / 120;
                 for (int i = 1; i <= 10; i++)
                 {

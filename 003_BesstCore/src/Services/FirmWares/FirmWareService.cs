@@ -540,6 +540,9 @@ namespace Besst.Core.Services.FirmWares
                             {
                                 fsWrite.Close();
                                 fsWrite.Dispose();
+                                File.Delete(binFilePath);
+                                binFilePath = "";
+                                break;
                             }
 
                             var lastCount = tempCount == readCount - 1 ? response.Length - tempCount * bufferSize : bufferSize;
@@ -601,6 +604,7 @@ namespace Besst.Core.Services.FirmWares
                 request.AddParameter("cr_sn", string.IsNullOrWhiteSpace(dto.CR_SN) ? "" : dto.CR_SN);
                 request.AddParameter("sr_sn", string.IsNullOrWhiteSpace(dto.SR_SN) ? "" : dto.SR_SN);
                 request.AddParameter("bst_sn", string.IsNullOrWhiteSpace(dto.BST_SN) ? "" : dto.BST_SN);
+                request.AddParameter("iot_sn", string.IsNullOrWhiteSpace(dto.IOT_SN) ? "" : dto.IOT_SN);
 
                 //Excute
                 var response = await client.ExecuteAsync<CloudFirmWareBinInfo>(request);

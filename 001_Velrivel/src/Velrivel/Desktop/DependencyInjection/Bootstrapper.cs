@@ -16,10 +16,12 @@ using Besst.Core.Services.FirmWares;
 using Besst.Core.Services.ParameterSettings;
 using Besst.Core.Services.SystemDiagnosis;
 using Besst.Core.ViewModels.Implementations;
+using Besst.Core.ViewModels.Implementations.MainWindow.FirmWareUpdates;
 using Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings;
 using Besst.Core.ViewModels.Implementations.MainWindow.SpecialFunctions;
 using Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis;
 using Besst.Core.ViewModels.Interfaces;
+using Besst.Core.ViewModels.Interfaces.MainWindow.FirmWareUpdates;
 using Besst.Core.ViewModels.Interfaces.MainWindow.ParameterSettings;
 using Besst.Core.ViewModels.Interfaces.MainWindow.SpecialFunctions;
 using Besst.Core.ViewModels.Interfaces.MainWindow.SystemDiagnosis;
@@ -72,6 +74,8 @@ namespace Velrivel.Desktop.DependencyInjection
                 resolver.GetService<ILocalizationService>(), resolver.GetService<ILanguageManager>()));
             services.RegisterLazySingleton<ISpecialFunctionsViewModel>(() => new SpecialFunctionsViewModel(
                 Get<ILogger>(), Get<ILoginService>(), Get<ICanWriteService>(), Get<ICanReadService>(), Get<INotityService>()));
+            services.RegisterLazySingleton<IFirmWareUpdateViewModel>(() => new FirmWareUpdateViewModel(
+                Get<IFirmWareService>(), Get<IDeviceToolService>(), Get<ILoginService>(), Get<IMainWindowProvider>()));
             services.RegisterLazySingleton<IMainWindowViewModel>(() => new MainWindowViewModel());
         }
     }

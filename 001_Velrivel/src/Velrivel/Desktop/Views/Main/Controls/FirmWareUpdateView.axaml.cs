@@ -64,10 +64,6 @@ namespace Velrivel.Desktop.Views.Main.Controls
 
         #region Init
 
-        private void InitializeComponent()
-        {
-            Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(this);
-        }
         /// <summary>
         /// This overload can skip loading the XAML but still binds SendReset by name.
         /// </summary>
