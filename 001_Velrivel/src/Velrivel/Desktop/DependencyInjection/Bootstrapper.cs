@@ -18,12 +18,14 @@ using Besst.Core.Services.SystemDiagnosis;
 using Besst.Core.ViewModels.Factories;
 using Besst.Core.ViewModels.Factories.Interfaces;
 using Besst.Core.ViewModels.Implementations;
+using Besst.Core.ViewModels.Implementations.MainWindow.FirmWareUpdates;
 using Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings;
 using Besst.Core.ViewModels.Implementations.MainWindow.SpecialFunctions;
 using Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis;
 using Besst.Core.ViewModels.Implementations.Settings;
 using Besst.Core.ViewModels.Implementations.Settings.General;
 using Besst.Core.ViewModels.Interfaces;
+using Besst.Core.ViewModels.Interfaces.MainWindow.FirmWareUpdates;
 using Besst.Core.ViewModels.Interfaces.MainWindow.ParameterSettings;
 using Besst.Core.ViewModels.Interfaces.MainWindow.SpecialFunctions;
 using Besst.Core.ViewModels.Interfaces.MainWindow.SystemDiagnosis;
@@ -88,6 +90,8 @@ namespace Velrivel.Desktop.DependencyInjection
             services.RegisterLazySingleton<ISettingsViewModel>(() => new SettingsViewModel(
                 new LanguageSettingsViewModel(Get<ILanguageManager>(), Get<ILocalizationService>()),
                 new ThemeSettingsViewModel(Get<IThemeService>(), Get<IThemeViewModelFactory>())));
+            services.RegisterLazySingleton<IFirmWareUpdateViewModel>(() => new FirmWareUpdateViewModel(
+                Get<IFirmWareService>(), Get<IDeviceToolService>(), Get<ILoginService>(), Get<IMainWindowProvider>()));
             services.RegisterLazySingleton<IMainWindowViewModel>(() => new MainWindowViewModel());
         }
     }

@@ -44,6 +44,8 @@ namespace Besst.Core.ViewModels.Implementations {
             _appSession = Splat.Locator.Current.GetService<ILoginService>();
             SpecialFunctions.OpenDialog += OnOpenDialog;
             SpecialFunctions.CloseDialog += OnCloseDialog;
+            FirmWareUpdate.OpenDialog += OnOpenDialog;
+            FirmWareUpdate.CloseDialog += OnCloseDialog;
             RegisterInfoInfo = new RegisterInfoInfo();
             CountryDatas = GetCountryList();
             _appSession.LoginState.Subscribe(state => LoginState = state);
