@@ -3,6 +3,7 @@ using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Markup.Xaml;
 using Besst.Avalonia.Interfaces;
 using Besst.Core.Services.Abstractions;
+using Besst.Core.Services.Abstractions.FirmWares;
 using Splat;
 using Velrivel.Desktop.DependencyInjection;
 
@@ -19,6 +20,8 @@ namespace Velrivel.Desktop
             var savedLanguage = Locator.Current.GetRequiredService<ILocalizationService>().GetSavedLanguage();
             if (savedLanguage != null)
                 Locator.Current.GetRequiredService<ILanguageManager>().SetLanguage(savedLanguage.Code);
+            // The box is opened once at start; the firmware service (a monitoring driver) follows its link.
+            _ = Locator.Current.GetRequiredService<IFirmWareService>().ConnectionAsync(false);
             if (ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop)
                 desktop.MainWindow = Locator.Current.GetRequiredService<IMainWindowProvider>().GetMainWindow();
 

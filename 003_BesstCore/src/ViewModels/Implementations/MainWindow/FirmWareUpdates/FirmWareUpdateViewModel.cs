@@ -56,7 +56,6 @@ public partial class FirmWareUpdateViewModel : ViewModelBase, IFirmWareUpdateVie
     public VersionInfo VersionInfo { get; } = new();
     public bool IsSendResetCommand { get; set; }
 
-    public ReactiveCommand<Unit, Unit> ReadCommand { get; }
     public ReactiveCommand<Unit, Unit> LoadFileCommand { get; }
     public ReactiveCommand<Unit, Unit> CloudCommand { get; }
     public ReactiveCommand<Unit, string> DownloadCommand { get; }
@@ -74,7 +73,6 @@ public partial class FirmWareUpdateViewModel : ViewModelBase, IFirmWareUpdateVie
         _mainWindowProvider = mainWindowProvider;
 
         var selected = this.WhenAnyValue(x => x.SelectedFirmware).Select(x => x != null);
-        ReadCommand = ReactiveCommand.CreateFromTask(GetFirmwareList);
         LoadFileCommand = ReactiveCommand.CreateFromTask(OpenBinFile, selected);
         CloudCommand = ReactiveCommand.CreateFromTask(GetCloudFiles);
         DownloadCommand = ReactiveCommand.CreateFromTask(DownloadCloudFile, selected);
