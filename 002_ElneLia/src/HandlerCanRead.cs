@@ -7,11 +7,13 @@ namespace ElneLia
     /// <summary>
     /// Sends a bus request and gathers its reply: the frames with the request's code, subcode and
     /// channel coming from its target. A reply longer than a frame comes as consecutive 8-byte
-    /// frames; the first frame of fewer than 8 bytes ends it.
+    /// frames; the first frame of fewer than 8 bytes ends it. One request is on the bus at a time, as
+    /// the replies to two alike requests cannot be told apart.
     /// </summary>
     public class HandlerCanRead
     {
         private static BSTDevice device = BSTDevice.GetSingleton();
+        private static readonly SemaphoreSlim oneAtATime = new SemaphoreSlim(1, 1);
 
         public async Task<ResponsePacket> readShortLongCmd(RequsetPacket request, int timeout)
         {
@@ -26,6 +28,7 @@ namespace ElneLia
                 data.Append(pack.Data);
                 if (pack.DataLen < 8) done.TrySetResult(true);
             };
+            await oneAtATime.WaitAsync();
             device.canpacketDelegate += onPacket;
             try
             {
@@ -43,6 +46,7 @@ namespace ElneLia
             finally
             {
                 device.canpacketDelegate -= onPacket;
+                oneAtATime.Release();
             }
             response.Code = request.Code;
             response.SubCode = request.SubCode;

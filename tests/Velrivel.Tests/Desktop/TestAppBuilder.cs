@@ -11,7 +11,7 @@ namespace Velrivel.Tests.Desktop;
 /// <summary>The app as Program builds it (incognito: nothing stored), on the headless platform.</summary>
 public static class TestAppBuilder
 {
-    public static AppBuilder BuildAvaloniaApp() =>
+    public static AppBuilder BuildAvaloniaApp() => Parameters.Picker.Use(
         Program.BuildAvaloniaApp(new CommandLineOptions { IsIncognitoModeEnabled = true })
-            .UseHeadless(new AvaloniaHeadlessPlatformOptions());
+            .UseHeadless(new AvaloniaHeadlessPlatformOptions()));
 }

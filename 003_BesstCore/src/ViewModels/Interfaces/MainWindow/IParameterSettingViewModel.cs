@@ -15,6 +15,8 @@ public interface IParameterSettingViewModel
 
     ReactiveCommand<Unit, Unit> CheckedCustomerCommand { get; }
 
+    ReactiveCommand<bool?, Unit> HandInputCheckCommand { get; }
+
     ReactiveCommand<Unit, ReadOrWriteParameterResult> WriteCommand { get; }
 
     ReactiveCommand<Unit, ReadOrWriteParameterResult> WriteCustomerParamCommand { get; }

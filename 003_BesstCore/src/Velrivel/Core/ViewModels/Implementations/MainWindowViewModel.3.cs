@@ -42,6 +42,8 @@ namespace Besst.Core.ViewModels.Implementations {
 
             _firmWareService = Splat.Locator.Current.GetService<IFirmWareService>();
             _appSession = Splat.Locator.Current.GetService<ILoginService>();
+            ParameterSetting.OpenDialog += OnOpenDialog;
+            ParameterSetting.CloseDialog += OnCloseDialog;
             RegisterInfoInfo = new RegisterInfoInfo();
             CountryDatas = GetCountryList();
             #endregion   

@@ -212,7 +212,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                     // this page and for the customer parameters alike. On failure the old base is
                     // kept.
                     _paramSetting1.OriginHex = result.OriginHex;
-                    _customerParameter.OriginHexCurrent = result.OriginHex;
+                    _customerParameter?.OriginHexCurrent = result.OriginHex;
                 }
             }
             catch (Exception ex)

@@ -198,18 +198,13 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                 ImportActive = !ReadActive;
                 ExportActive = !ReadActive;
 
-                // IsSuccess is never set to true on this path, so the result handler always sees a
-                // failed read here.
                 var readOrWriteParameterResult = new ReadOrWriteParameterResult()
                 {
                     IsSuccess = false,
                     Message = "",
                 };
-                var res = await Task.Run(async () =>
-                {
-                    await CalRead();
-                    return readOrWriteParameterResult;
-                }, ct);
+                // Read on the caller's thread: the read sets the page's lists and selections.
+                var res = await ReadAllParamInfo2(ct);
                 return res;
             }).TakeUntil(_cancel);
         }
@@ -240,8 +235,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
             {
                 VerifyProAuths();
             });
-            // HasRead follows the read outcome. For the basic read path it stays false, because
-            // that result is never marked successful.
+            // HasRead follows the read outcome.
             HasRead = isAllSuccess;
             //关闭弹框
             await CloseDialog?.Invoke(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel()));
@@ -277,12 +271,9 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                     Message = "",
                 };
 
-                var res = await Task.Run(async () =>
-                {
-                    // The success flag comes from CalReadCompleteInformation, which receives the
-                    // shared result object and the cancellation token.
-                    return await ReadAllParamInfo1(ct);
-                }, ct);
+                // The success flag comes from ReadAllParamInfo1, which fills the shared result
+                // object; like the dealer read it runs on the caller's thread.
+                var res = await ReadAllParamInfo1(ct);
                 return res;
             }).TakeUntil(_cancel);
         }

@@ -22,6 +22,8 @@ public partial class ParameterSettingViewModel : ViewModelBase, IParameterSettin
 {
     async void HandleActivation(CompositeDisposable disposable)
     {
+        // The page reads the box, so it is opened here when no other page has opened it yet.
+        await _parameterSettingService.ConnectionAsync(false);
         // Not awaited, so the value refresh runs alongside the authorisation check and the parser
         // restart below.
         Task.Run(async () =>

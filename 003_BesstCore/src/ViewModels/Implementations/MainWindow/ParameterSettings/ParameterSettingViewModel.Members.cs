@@ -15,15 +15,18 @@ using Besst.Core.Services.Abstractions.ParameterSettings;
 using Besst.Core.Services.CanDataAnalysis.CanResponseEntity;
 using Besst.Core.Services.CanResponse.CanDataStruct;
 using Besst.Events;
+using DynamicData;
 using Microsoft.Extensions.Logging;
+using ReactiveUI;
 using ReactiveUI.SourceGenerators;
+using ReactiveUI.Validation.Contexts;
 
 namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings;
 
 /// <summary>
 /// The services, state and events the other pieces of the parameter setting view model use.
 /// </summary>
-public partial class ParameterSettingViewModel
+public partial class ParameterSettingViewModel : IActivatableViewModel
 {
     private readonly ILogger _logger;
     private readonly ICanReadService _canReadService;
@@ -108,6 +111,11 @@ public partial class ParameterSettingViewModel
     [Reactive] public partial bool ImportCustomerActive { get; set; }
     [Reactive] public partial bool ExportCustomerActive { get; set; }
 
+    /// <summary>
+    /// The dealer import; its body is the ImportCommand method.
+    /// </summary>
+    public ReactiveCommand<Unit, string> ImportParamCommand { get; }
+
     public ParameterSettingViewModel(ILogger logger, ICanReadService canReadService, ICanWriteService canWriteService,
         IParameterSettingService parameterSettingService, ILoginService appSession, INotityService notifyService,
         IFirmWareService firmWareService, IMainWindowProvider mainWindowProvider, IResource resource)
@@ -121,6 +129,62 @@ public partial class ParameterSettingViewModel
         _firmWareService = firmWareService;
         _mainWindowProvider = mainWindowProvider;
         _resource = resource;
+        Activator = new ViewModelActivator();
+        ValidationContext = new ValidationContext();
+        this.WhenActivated(HandleActivation);
+
+        _totalGear = 9.0f;
+        WheelSizeCircumferenceDic = new();
+        ReadValidGearXml();
+        ReadInchInfoXml();
+        ReadRateLimitingXml();
+        ReadStartupAngleAndResponseTime();
+        ReadSpeedLimitXml();
+        ReadAssistPowersXml();
+        ReadAssistRatioXml();
+        ReadStartAccelerationXml();
+        UseSpeedLimits.Connect().Bind(out _viewSpeedLimits).Subscribe();
+        UseAssistPowers.Connect().Bind(out _viewAssistPowers).Subscribe();
+        UseAssistRatioes.Connect().Bind(out _viewAssistRatioes).Subscribe();
+        UseStartAccelerationes.Connect().Bind(out _viewStartAccelerationes).Subscribe();
+
+        _appSession.LoginState.Subscribe(x => LoginState = x);
+        _appSession.IsConnected.Subscribe(x => IsConnected = x);
+        // The controller's 32/03 broadcast: speed limit (km/h x 100), wheel diameter and circumference.
+        _notifyService.NotifyParsedEvent += (_, e) =>
+        {
+            if (e.NotifyParsed.TryGetValue("WheelDiam", out var wheelDiam))
+                (_wheelDiam, _wheelSize, _speedLimit) = (wheelDiam, e.NotifyParsed["WheelSize"], e.NotifyParsed["SpeedLimit"] / 100);
+        };
+        this.WhenAnyValue(x => x.HandInput, x => x.SelectedWheelSize, (handInput, _) => handInput).Subscribe(x => OnSelectedWheelSizeChanged(x));
+
+        ReadCommand = ReactiveCommand.CreateFromObservable(BuicReadCommandIObservable);
+        ReadCommand.IsExecuting.Subscribe(BuicReadCommandIsExecuting);
+        ReadCommand.Subscribe(BuicReadCommandNext);
+        WriteCommand = ReactiveCommand.CreateFromObservable(BuicWriteCommandIObservable);
+        WriteCommand.Subscribe(BuicWriteCommandNext);
+        ReadCustomerParamCommand = ReactiveCommand.CreateFromObservable(ReadCustomerCommand);
+        ReadCustomerParamCommand.IsExecuting.Subscribe(ReadCustomerCommandIsExecuting);
+        ReadCustomerParamCommand.Subscribe(ReadCustomerCommandNext);
+        WriteCustomerParamCommand = ReactiveCommand.CreateFromObservable(WriteCustomerCommand);
+        WriteCustomerParamCommand.Subscribe(WriteCustomerCommandNext);
+        ImportParamCommand = ReactiveCommand.CreateFromTask(ImportCommand);
+        ImportParamCommand.Subscribe(DisPlayInfoDialogMessageImport);
+        ExportCommand = ReactiveCommand.CreateFromTask(DisPlayInfoDialogMessageExportAsync);
+        ExportCommand.Subscribe(DisPlayInfoDialogMessageExport);
+        ImportCustomerParamCommand = ReactiveCommand.CreateFromTask(DisPlayInfoDialogMessageImportAsync);
+        ImportCustomerParamCommand.Subscribe(DisPlayInfoDialogMessageImportResult);
+        ExportCustomerParamCommand = ReactiveCommand.CreateFromTask(OnExportCommand);
+        ExportCustomerParamCommand.Subscribe(OnExportCommandResult);
+        ResetCtlParmCommand = ReactiveCommand.CreateFromTask(Reset);
+        ResetCtlCustomerParmCommand = ReactiveCommand.CreateFromTask(ResetCustomerParam);
+        CheckedDelearCommand = ReactiveCommand.CreateFromTask(OnSaveOriginalParametersCommand);
+        CheckedCustomerCommand = ReactiveCommand.CreateFromTask(OnSaveFakeParametersCommand);
+        HandInputCheckCommand = ReactiveCommand.CreateFromTask<bool?>(OnCheckBoxChanged);
+        StartNotifyParsedCommand = ReactiveCommand.CreateFromTask(OnTabItemSelected);
+        StopNotifyParsedCommand = ReactiveCommand.CreateFromTask(OnTabItemUnselected);
+        ShowTipCommand = ReactiveCommand.CreateFromTask(OnExportCommandShowTipDialog);
+        CancelCommand = ReactiveCommand.CreateFromTask(OnCancelCommand);
     }
 
     public event OpenDialogEventHandler OpenDialog;

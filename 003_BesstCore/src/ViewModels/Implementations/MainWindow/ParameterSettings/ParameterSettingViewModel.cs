@@ -192,7 +192,8 @@ public partial class ParameterSettingViewModel : ViewModelBase, IValidatableView
     /// <summary>
     /// 助力上限值
     /// </summary>
-    public int UseRatioUpperLimit { get; set; }
+    [Reactive]
+    public partial int UseRatioUpperLimit { get; set; }
 
     /// <summary>
     /// 起步助力角度

@@ -22,19 +22,21 @@ public partial class ParameterSettingView : ReactiveUserControl<IParameterSettin
     /// </summary>
     private void DealerRadioButton_Checked(object? sender, RoutedEventArgs e)
     {
-        ViewModel.CheckedDelearCommand.Execute();
+        ViewModel?.CheckedDelearCommand.Execute().Subscribe();
     }
 
     private void CustomerRadioButton_Checked(object? sender, RoutedEventArgs e)
     {
-        ViewModel.CheckedCustomerCommand.Execute();
+        ViewModel?.CheckedCustomerCommand.Execute().Subscribe();
     }
 
     private void HandInputCheckBox_Unchecked(object? sender, RoutedEventArgs e)
     {
+        ViewModel.HandInputCheckCommand.Execute(false).Subscribe();
     }
 
     private void HandInputCheckBox_Checked(object? sender, RoutedEventArgs e)
     {
+        ViewModel.HandInputCheckCommand.Execute(true).Subscribe();
     }
 }

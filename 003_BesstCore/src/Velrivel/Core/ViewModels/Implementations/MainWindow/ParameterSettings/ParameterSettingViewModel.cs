@@ -505,6 +505,7 @@ public partial class ParameterSettingViewModel : ViewModelBase, IParameterSettin
                 AssistRatio7 = AssistRatioes.Count>6?AssistRatioes[6].Value:0,
                 AssistRatio8 = AssistRatioes.Count>7?AssistRatioes[7].Value:0,
                 AssistRatio9 = AssistRatioes.Count>8?AssistRatioes[8].Value:0,
+                RatioUpperLimit = UseRatioUpperLimit,
                 
             };
             
@@ -566,7 +567,7 @@ public partial class ParameterSettingViewModel : ViewModelBase, IParameterSettin
             // OriginHexStartAccAndRatio keeps its previous value.
             if (res)
             {
-                _paramSetting1.OriginHex = setResult.OriginHex;
+                _paramSetting1?.OriginHex = setResult.OriginHex;
                 _customerParameter.OriginHexCurrent = setResult.OriginHex;
             }
         }
