@@ -46,6 +46,8 @@ namespace Besst.Core.ViewModels.Implementations {
             SpecialFunctions.CloseDialog += OnCloseDialog;
             FirmWareUpdate.OpenDialog += OnOpenDialog;
             FirmWareUpdate.CloseDialog += OnCloseDialog;
+            ParameterSetting.OpenDialog += OnOpenDialog;
+            ParameterSetting.CloseDialog += OnCloseDialog;
             RegisterInfoInfo = new RegisterInfoInfo();
             CountryDatas = GetCountryList();
             _appSession.LoginState.Subscribe(state => LoginState = state);
