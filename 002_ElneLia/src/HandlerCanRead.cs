@@ -8,7 +8,8 @@ namespace ElneLia
     /// Sends a bus request and gathers its reply: the frames with the request's code, subcode and
     /// channel coming from its target. A reply longer than a frame comes as consecutive 8-byte
     /// frames; the first frame of fewer than 8 bytes ends it. One request is on the bus at a time, as
-    /// the replies to two alike requests cannot be told apart.
+    /// the replies to two alike requests cannot be told apart. That turn is taken and given back on
+    /// pool threads, so a caller whose thread never resumes cannot keep it.
     /// </summary>
     public class HandlerCanRead
     {
@@ -28,7 +29,7 @@ namespace ElneLia
                 data.Append(pack.Data);
                 if (pack.DataLen < 8) done.TrySetResult(true);
             };
-            await oneAtATime.WaitAsync();
+            await oneAtATime.WaitAsync().ConfigureAwait(false);
             device.canpacketDelegate += onPacket;
             try
             {
@@ -37,7 +38,7 @@ namespace ElneLia
                     response.RequestStatus = REQUEST_RESULT.ERROR_SEND_FAIL;
                     return response;
                 }
-                if (await Task.WhenAny(done.Task, Task.Delay(timeout)) != done.Task)
+                if (await Task.WhenAny(done.Task, Task.Delay(timeout)).ConfigureAwait(false) != done.Task)
                 {
                     response.RequestStatus = REQUEST_RESULT.ERROR_TIME_OUT;
                     return response;
