@@ -58,6 +58,7 @@ public class SpecialFunctionsTests
         Assert.True(await vm.ResetServiceCommand.Execute());
         Assert.Equal("Set successfully", await Result());
         Assert.Equal(35000, box.ServiceMileage);
+        vm.ServiceMile = "";
         vm.TabTapped("SetServiceTip");
         await Until(() => vm.ServiceMile == "3500");
     }
