@@ -175,7 +175,8 @@ public class FirmwareJobTests
         main.OpenMainWindowDialog.RegisterHandler(c => c.SetOutput(""));
         var db = Locator.Current.GetRequiredService<DatabaseConfiguration>();
         var file = Path.Combine(Path.GetTempPath(), $"{Guid.NewGuid()}.db");
-        (db.UseInMemoryDatabase, db.ConnectionString) = (false, file);
+        // Shared, as the program opens its file: the email's user lookup and the records open it at once.
+        (db.UseInMemoryDatabase, db.ConnectionString) = (false, $"Filename={file};Connection=shared");
         try
         {
             Vm.FirmWares = new() { Controller() };
