@@ -23,7 +23,7 @@ namespace ElneLia
 
         public event DelegateHexData hexdataDeletage;
         public event DelegateHexCTLVolData hexCTLVolData;
-        public DelegatePacket canpacketDelegate;
+        public event DelegatePacket canpacketDelegate;
         public event DelegateBstConnetStatus bstConnetStatus;
         public static DelegateFirmwareStatus firmwareStatusDelegate;
         /// <summary>The box runs its work firmware: true from opening until the link drops (a box entering its boot loader re-enumerates).</summary>

@@ -59,7 +59,7 @@ namespace Besst.Core.Services.CanDataAnalysis.CanReadAndWrite
             // one. Calling this twice therefore subscribes twice, and each packet is then parsed
             // twice.
             BSTDevice.DelegatePacket delegatePacket = new BSTDevice.DelegatePacket(this.ProcessPacket);
-            device.canpacketDelegate = (BSTDevice.DelegatePacket)Delegate.Combine(device.canpacketDelegate, delegatePacket);
+            device.canpacketDelegate += delegatePacket;
         }
 
 
@@ -71,7 +71,7 @@ namespace Besst.Core.Services.CanDataAnalysis.CanReadAndWrite
             BSTDevice.DelegatePacket delegatePacket = new BSTDevice.DelegatePacket(this.ProcessPacket);
             // Delegate.Remove matches on target plus method, so this removes the handler added by
             // StartParseNotityCan. Each call removes only one occurrence.
-            device.canpacketDelegate = (BSTDevice.DelegatePacket)Delegate.Remove(device.canpacketDelegate, delegatePacket);
+            device.canpacketDelegate -= delegatePacket;
         }
 
         /// <summary>代理报文实体报文处理进程</summary>
