@@ -37,6 +37,8 @@ namespace BoxSimulator
         public int SpeedLimit = 2500, WheelDiam = 27 << 4 | 5, Circumference = 2200, Cycles = 120, MaxCharge = 240, CurrentCharge = 48;
         public int[] CellMv = Enumerable.Range(0, 10).Select(i => 3700 + i).ToArray();
         public bool Unlocked, KeyCardBound, PosCalibrated, TorqueCalibrated, Fault, RefuseFirmware;
+        /// <summary>Box mode (00 normal, 01 diagnosis) and the wake lines last set (0000 all, 0100 display, 0101 released).</summary>
+        public string Mode = "00", Wake = "0101";
         public Dictionary<string, byte[]> Blocks = Defaults();
         public byte[] BoxImage;
         public int Port;
@@ -147,6 +149,8 @@ namespace BoxSimulator
                 case (int)USB_CMD.USB_CMD_CLEAN_SCORE_SET: Reply(r[1], new byte[0]); break;
                 case (int)USB_CMD.USB_CMD_DATA_CLEAR_BOX: BoxImage = null; Reply(r[1], new byte[0]); break;
                 case (int)USB_CMD.USB_CMD_DATA_RESET: Unlocked = false; fwBody = null; break;
+                case (int)USB_CMD.USB_VERI_CMD_SEND: Mode = Convert.ToHexString(r, 4, 1); break;
+                case (int)USB_CMD.USB_CMD_DATA_WAKE: Wake = Convert.ToHexString(r, 4, 2); break;
                 case 0x24: case 0x29:
                     fwLength = r[5] << 24 | r[6] << 16 | r[7] << 8 | r[8];
                     fwCrc = r[9] << 8 | r[10];
@@ -284,7 +288,7 @@ namespace BoxSimulator
                     if (Nodes[node].On) frames.Add((Id(node, DEVICE.None, CAN.CAN0, codeSub), data));
                 }
                 From(DEVICE.HMI, "6300", 0x05, gear, (byte)(s % 2));
-                From(DEVICE.CTL, "3201", Le(gear == 6 ? 400 : 1500 + 100 * (s % 10), 2).Concat(Le(Fault ? 0 : 150, 2)).ToArray());
+                From(DEVICE.CTL, "3201", Le(gear == 6 ? 400 : 1500 + 100 * (s % 10), 2).Concat(Le(Fault ? 0 : 150, 2)).Concat(Le(3600, 2)).ToArray());
                 From(DEVICE.CTL, "3203", Le(SpeedLimit, 2).Concat(Le(WheelDiam, 2)).Concat(Le(Circumference, 2)).ToArray());
                 From(DEVICE.CTL, "1200", (byte)(s % 2 * 3));
                 From(DEVICE.DEVICE_SEN, "3200", 0, 0, 0, (byte)(Fault ? 0 : 60 + s % 20), 0xDC, 0x05);

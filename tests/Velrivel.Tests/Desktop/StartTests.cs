@@ -27,8 +27,6 @@ public class StartTests
         Assert.NotNull(viewModel.SpecialFunctions);
         Assert.NotNull(window.FindControl<TextBox>("UserName"));
 
-        // The diagnosis page may ask for its loading dialog on entry; nothing answers its OpenDialog yet.
-        viewModel.SystemDiagnosis.OpenDialog += (_, _) => Task.CompletedTask;
         var tabs = window.GetVisualDescendants().OfType<TabControl>().First();
         for (var i = 0; i < tabs.ItemCount; i++)
         {

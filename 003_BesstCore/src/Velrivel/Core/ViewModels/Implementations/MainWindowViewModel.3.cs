@@ -48,6 +48,8 @@ namespace Besst.Core.ViewModels.Implementations {
             FirmWareUpdate.CloseDialog += OnCloseDialog;
             ParameterSetting.OpenDialog += OnOpenDialog;
             ParameterSetting.CloseDialog += OnCloseDialog;
+            SystemDiagnosis.OpenDialog += OnOpenDialog;
+            SystemDiagnosis.CloseDialog += OnCloseDialog;
             RegisterInfoInfo = new RegisterInfoInfo();
             CountryDatas = GetCountryList();
             _appSession.LoginState.Subscribe(state => LoginState = state);
@@ -270,6 +272,10 @@ namespace Besst.Core.ViewModels.Implementations {
             {
                 await _firmWareService.SendEmailByFirmwareApply();
             });
+
+            _syncTimer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(Besst.Core.SystemDiagnosis.SystemDiagnosisSyncInterval) };
+            _syncTimer.Tick += Sync_Tick;
+            _syncTimer.Start();
         }
 
         public async Task SetUserLoginInfoWhenReset()

@@ -259,7 +259,7 @@ public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisV
                     x.CurrentGear = "";
                     x.CurrentSpeed = "";
                     x.RealTimeCurrent = "";
-                    x.RealTimeCurrent = "";
+                    x.CurrentVoltage = "";
                     x.CurrentCandence = "";
                     x.HeadLightState = false;
                     x.HeadLightCommunicationState = false;
