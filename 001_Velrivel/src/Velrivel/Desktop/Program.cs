@@ -21,7 +21,7 @@ namespace Velrivel.Desktop
         /// </summary>
         public static AppBuilder BuildAvaloniaApp(CommandLineOptions options)
         {
-            var dataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Velrivel");
+            var dataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create), "Velrivel");
             Directory.CreateDirectory(dataFolder);
             Locator.CurrentMutable.RegisterConstant(new DatabaseConfiguration
             {
