@@ -7,10 +7,12 @@ namespace Besst.Core.DataAccess.LiteDb
 	public class LiteDbUnitOfWork : IUnitOfWork
 	{
 		private readonly LiteDatabase _database;
+		private readonly bool _ownsDatabase;
 
-		public LiteDbUnitOfWork(LiteDatabase database)
+		public LiteDbUnitOfWork(LiteDatabase database, bool ownsDatabase = true)
 		{
 			_database = database;
+			_ownsDatabase = ownsDatabase;
 		}
 
 		/// <summary>
@@ -27,12 +29,11 @@ namespace Besst.Core.DataAccess.LiteDb
 		}
 
 		/// <summary>
-		/// This unit owns the database, so disposing it closes the database behind every repository
-		/// it handed out.
+		/// A unit that owns its database closes it, and with it every repository it handed out.
 		/// </summary>
 		public void Dispose()
 		{
-			_database.Dispose();
+			if (_ownsDatabase) _database.Dispose();
 		}
 	}
 }

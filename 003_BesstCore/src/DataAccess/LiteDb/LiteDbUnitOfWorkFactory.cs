@@ -9,6 +9,7 @@ namespace Besst.Core.DataAccess.LiteDb
 	{
 		private readonly DatabaseConfiguration _databaseConfiguration;
 		private readonly MemoryStream _memoryStream = new MemoryStream();
+		private LiteDatabase _memoryDatabase;
 
 		public LiteDbUnitOfWorkFactory(DatabaseConfiguration databaseConfiguration)
 		{
@@ -19,13 +20,16 @@ namespace Besst.Core.DataAccess.LiteDb
 		{
 			// Every call opens a new database. With the in-memory option, all units of this factory
 			// share one store, which is gone when the program ends.
-			return new LiteDbUnitOfWork(_databaseConfiguration.UseInMemoryDatabase ? CreateInMemoryDatabase() : CreateDatabaseFromConnectionString());
+			return _databaseConfiguration.UseInMemoryDatabase
+				? new LiteDbUnitOfWork(CreateInMemoryDatabase(), ownsDatabase: false)
+				: new LiteDbUnitOfWork(CreateDatabaseFromConnectionString());
 		}
 
 		private LiteDatabase CreateInMemoryDatabase()
 		{
-			// Disposing the database leaves the stream open; nothing reaches disk.
-			return new LiteDatabase(_memoryStream);
+			// One database over the store for the run: two databases over one stream, open at once, corrupt it
+			// and hang; LiteDB serialises the callers of one database itself. Nothing reaches disk.
+			return _memoryDatabase ??= new LiteDatabase(_memoryStream);
 		}
 
 		private LiteDatabase CreateDatabaseFromConnectionString()
