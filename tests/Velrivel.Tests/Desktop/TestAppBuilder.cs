@@ -2,7 +2,6 @@ using System.Reflection;
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Headless;
-using Avalonia.Threading;
 using Velrivel.Desktop;
 
 [assembly: AvaloniaTestApplication(typeof(Velrivel.Tests.Desktop.TestAppBuilder))]
@@ -36,7 +35,7 @@ public sealed class CloseLeftWindows : Xunit.Sdk.BeforeAfterTestAttribute
 
     public override void After(MethodInfo test)
     {
-        if (Dispatcher.UIThread.CheckAccess())
-            foreach (var w in open.ToList()) w.Close();
+        foreach (var w in open.ToList())
+            if (w.CheckAccess()) w.Close();
     }
 }
