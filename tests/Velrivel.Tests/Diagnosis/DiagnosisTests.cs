@@ -338,6 +338,7 @@ public class DiagnosisTests : IDisposable
             foreach (var shown in new[] { "E-BIKE DIAGNOSIS REPORT", "Diagnosis Controller", "CR2024000101", "CR750", "DP2024000202", Box.Odometer.ToString(),
                          "Charging cycle number", "120", "Description:Rear brake squeaks", "Frame or fork damaged", "E21" })
                 Assert.Contains(shown, text);
+            Assert.Contains("Wheel Diameter\t27.5\nCircumstance\t2200", text.Replace("\r", ""));
             var report = Assert.Single(StoredReports().Reports);
             Assert.Equal(("CR2024000101", false), (report.CTLSN, report.IsSync));
             Assert.Equal([(DiagonsisType.Defect, "B01", "B"), (DiagonsisType.Error, "E21", null)],
@@ -348,6 +349,7 @@ public class DiagnosisTests : IDisposable
             var saved = cloud.Received.First(r => r.Path.EndsWith("vehicle/report-save")).Form;
             var reportData = JObject.Parse(saved["report_data"]);
             Assert.Equal(("501", "VRBIKE0001", "CR2024000101"), (saved["vehicle_id"], (string)reportData["device"]["vehicle"]["sn"], (string)reportData["device"]["controller"]["sn"]));
+            Assert.Equal(("27.5", "2200"), ((string)reportData["device"]["controller"]["wheelDiameter"], (string)reportData["device"]["controller"]["circumference"]));
             var records = cloud.Received.First(r => r.Path.EndsWith("sysDiagonsisReport/adds")).Form;
             Assert.Contains("\"Code\":\"B01\"", records["inputs"]);
         }

@@ -412,8 +412,8 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                             }
                         }
                         initTableContentList4.Add(SpeedLimit);
-                        initTableContentList4.Add(WheelSize);
                         initTableContentList4.Add(WheelDiam);
+                        initTableContentList4.Add(WheelSize);
                         for (int row = 0; row < row4; row++)
                         {
                             var curText = initTableTextList4[row];
@@ -437,7 +437,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                         // "25" or "No speed limit" rather than the raw reading. Values pair with
                         // fieldList4 only by position. Both lists hold 13 entries and must keep
                         // the same order.
-                        List<string> valueList4 = new List<string>() { ctlSN, ctlDeviceType, ctlSoftwareVersion, ctlHardwareVersion, "", "", "", "", "", SpeedLimit, WheelSize, WheelDiam, "" };
+                        List<string> valueList4 = new List<string>() { ctlSN, ctlDeviceType, ctlSoftwareVersion, ctlHardwareVersion, "", "", "", "", "", SpeedLimit, WheelDiam, WheelSize, "" };
 
                         for (int i = 0; i < fieldList4.Count; i++)
                         {
