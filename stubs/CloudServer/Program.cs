@@ -93,10 +93,11 @@ public class Cloud
     {
         const string api = "/client/1/";
 
-        app.MapGet(api + "user/login", (HttpRequest r) =>
+        app.MapPost(api + "user/login", async (HttpRequest r) =>
         {
-            var u = Find(Q(r, "email"));
-            if (u == null || u.Password != Q(r, "password"))
+            await Keep(r);
+            var u = Find(r.Form["email"].ToString());
+            if (u == null || u.Password != r.Form["password"].ToString())
                 return Results.Json(new { code = 1, message = "Incorrect e-mail or password", data = (object)null });
             return Results.Json(new
             {

@@ -28,12 +28,12 @@ public class LoginService : ILoginService
     private readonly IUnitOfWorkFactory _unitOfWorkFactory;
 
 
-    private readonly ISubject<LoginState> _loginState = new Subject<LoginState>();
+    private readonly ISubject<LoginState> _loginState = new ReplaySubject<LoginState>(1);
     private readonly ISubject<LoginCountType> _loginCountType = new Subject<LoginCountType>();
     private readonly ISubject<AuthInfoModel> _authInfoModel = new Subject<AuthInfoModel>();
-    private readonly ISubject<bool> _isClosed = new Subject<bool>();
-    private readonly ISubject<bool> _isConnected = new Subject<bool>();
-    private readonly ISubject<bool> _isIndependent = new Subject<bool>();
+    private readonly ISubject<bool> _isClosed = new ReplaySubject<bool>(1);
+    private readonly ISubject<bool> _isConnected = new ReplaySubject<bool>(1);
+    private readonly ISubject<bool> _isIndependent = new ReplaySubject<bool>(1);
 
 
     private string _textLoginFailed = "Login failed";
@@ -74,7 +74,7 @@ public class LoginService : ILoginService
 
         try
         {
-            var loginClient = new RestClient(new RestClientOptions(BesstService.BesstApi + "user/login")
+            using var loginClient = new RestClient(new RestClientOptions(BesstService.BesstApi + "user/login")
             {
                 ThrowOnAnyError = true,
                 MaxTimeout = 10000
@@ -84,7 +84,7 @@ public class LoginService : ILoginService
             });
 
             var loginRequest = new RestRequest();
-            loginRequest.Method = Method.Get;
+            loginRequest.Method = Method.Post;
             loginRequest.AddParameter("email", userName);
             loginRequest.AddParameter("password", password);
 
@@ -231,7 +231,7 @@ public class LoginService : ILoginService
         InterfaceReturnResult verificationCodeResult = new InterfaceReturnResult() { Code = -1, Message = _textEmailSentFailed };
         try
         {
-            var loginClient = new RestClient(new RestClientOptions(BesstService.BesstApi + "common/email-verification-code-send")
+            using var loginClient = new RestClient(new RestClientOptions(BesstService.BesstApi + "common/email-verification-code-send")
             {
                 ThrowOnAnyError = true,
                 MaxTimeout = 10000
@@ -255,6 +255,7 @@ public class LoginService : ILoginService
         }
         catch (Exception e)
         {
+            _logger.LogError(e, nameof(SendEmailGetVerificationCode));
         }
 
         return verificationCodeResult;
@@ -265,7 +266,7 @@ public class LoginService : ILoginService
         InterfaceReturnResult resetResult = new InterfaceReturnResult() { Code = -1, Message = _textPasswordResetFailed };
         try
         {
-            var loginClient = new RestClient(new RestClientOptions(BesstService.BesstApi + "user/password-reset")
+            using var loginClient = new RestClient(new RestClientOptions(BesstService.BesstApi + "user/password-reset")
             {
                 ThrowOnAnyError = true,
                 MaxTimeout = 10000
@@ -288,6 +289,7 @@ public class LoginService : ILoginService
         }
         catch (Exception e)
         {
+            _logger.LogError(e, nameof(ResetCommit));
         }
 
         return resetResult;
@@ -323,6 +325,7 @@ public class LoginService : ILoginService
         }
         catch (Exception e)
         {
+            _logger.LogError(e, nameof(SaveObjectRecord));
         }
 
         return Task.FromResult(isSuccess);
@@ -358,7 +361,7 @@ public class LoginService : ILoginService
                 ObjectRecordInfoModel objectRecordInfoModel = needSyncList[i];
                 var recordLog = objectRecordInfoModel.ObjectRecordLog;
 
-                var syncClient = new RestClient(new RestClientOptions(BesstService.BesstApi + "object-record/save")
+                using var syncClient = new RestClient(new RestClientOptions(BesstService.BesstApi + "object-record/save")
                 {
                     ThrowOnAnyError = true,
                     MaxTimeout = 10000
@@ -398,6 +401,7 @@ public class LoginService : ILoginService
         }
         catch (Exception e)
         {
+            _logger.LogError(e, nameof(SyncObjectRecord));
         }
 
         return isSuccess;
@@ -405,9 +409,9 @@ public class LoginService : ILoginService
 
     private long ConvertDateTimeToLong()
     {
-        var currentDate = DateTime.Now;
-        DateTime date = new DateTime(1970, 1, 1, 8, 0, 0);
-        return Convert.ToInt32((currentDate - date).TotalSeconds);
+        var currentDate = DateTime.UtcNow;
+        DateTime date = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        return Convert.ToInt64((currentDate - date).TotalSeconds);
     }
 
     /// <summary>
@@ -426,7 +430,7 @@ public class LoginService : ILoginService
         try
         {
 
-            var loginClient = new RestClient(new RestClientOptions(BesstService.BesstApi + "orgAudit/save")
+            using var loginClient = new RestClient(new RestClientOptions(BesstService.BesstApi + "orgAudit/save")
             {
                 ThrowOnAnyError = true,
                 MaxTimeout = 10000
@@ -485,7 +489,7 @@ public class LoginService : ILoginService
 
         try
         {
-            var loginClient = new RestClient(new RestClientOptions(BesstService.BesstApi + "invite/detail")
+            using var loginClient = new RestClient(new RestClientOptions(BesstService.BesstApi + "invite/detail")
             {
                 ThrowOnAnyError = true,
                 MaxTimeout = 10000
@@ -526,7 +530,7 @@ public class LoginService : ILoginService
 
         try
         {
-            var loginClient = new RestClient(new RestClientOptions(BesstService.BesstApi + "orgAudit/selectAll")
+            using var loginClient = new RestClient(new RestClientOptions(BesstService.BesstApi + "orgAudit/selectAll")
             {
                 ThrowOnAnyError = true,
                 MaxTimeout = 10000
@@ -554,6 +558,7 @@ public class LoginService : ILoginService
         }
         catch (Exception ex)
         {
+            _logger.LogError(ex, nameof(GetAuditorList));
         }
 
 
