@@ -198,5 +198,8 @@ public class AccountTests
         vm.ResetPasswordInfo = new ResetPasswordInfo { Email = "tester@example.com", Code = "123456", Password = "short1", ConfirmPassword = "short1" };
         await vm.ResetCommitCommand.Execute();
         Assert.Equal("The password must be 8 to 16 letters or digits", vm.ResetPasswordInfo.ResetValidation);
+        (vm.ResetPasswordInfo.Password, vm.ResetPasswordInfo.ConfirmPassword) = ("NewPass123", "NewPass124");
+        await vm.ResetCommitCommand.Execute();
+        Assert.Equal("The passwords do not match", vm.ResetPasswordInfo.ResetValidation);
     }
 }

@@ -73,6 +73,7 @@ public partial class MainWindowViewModel
     private string _textEmailSentFailed = "Failed to send the e-mail";
     private string _textPleaseEnterVerificationCode = "Please enter the verification code";
     private string _textPleaseEnterConfirmPassword = "Please confirm the password";
+    private string _textPasswordNotMatch = "The passwords do not match";
     private string _textPasswordRule = "The password must be 8 to 16 letters or digits";
     private string _textPasswordResetSuccessfully = "The password has been reset";
     private string _textPasswordResetFailed = "Failed to reset the password";

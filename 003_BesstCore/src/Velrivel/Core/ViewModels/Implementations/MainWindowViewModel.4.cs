@@ -169,6 +169,11 @@ namespace Besst.Core.ViewModels.Implementations
                 ResetPasswordInfo.ResetValidation = _textPleaseEnterConfirmPassword;
                 return;
             }
+            if (ResetPasswordInfo.ConfirmPassword != ResetPasswordInfo.Password)
+            {
+                ResetPasswordInfo.ResetValidation = _textPasswordNotMatch;
+                return;
+            }
             var result = await _appSession.ResetCommit(ResetPasswordInfo.Code, ResetPasswordInfo.Email, ResetPasswordInfo.Password);
             if (result.Code == 0)
             {
