@@ -109,7 +109,7 @@ namespace Besst.Core.ViewModels.Implementations
                 // query carries "username=" with no value.
                 string name = LoginState == LoginState.OnLine ? UserName : "";
                 string checkUrl = "http://upgrade-server.example:9899/" +
-                                  $"upgrade/xml?os={(isWindows ? "win" : "mac")}&username={name}&version={BesstInfo.Version}";
+                                  $"upgrade/xml?os={(isWindows ? "win" : "mac")}&username={WebUtility.UrlEncode(name)}&version={BesstInfo.Version}";
                 _logger.LogInformation("check upgrade with: " + checkUrl);
                 // The URL is set on every check, because the username and login state can change
                 // between checks.
