@@ -1,5 +1,6 @@
 using Besst.Core.Services.CanDataAnalysis.CanReadAndWrite;
 using Besst.Core.Services.CanResponse;
+using ElneLia.BasePacket;
 using ElneLia.Common;
 using Microsoft.Extensions.Logging.Abstractions;
 using Xunit;
@@ -33,6 +34,24 @@ public class DeviceTests
         for (int i = 0; i < 50 && !Online(); i++) await Task.Delay(100);
         notity.StopParseNotityCan();
         Assert.True(Online());
+    }
+
+    [Fact]
+    public void APacketHandedInWhileAnotherIsPublishedCarriesOnlyItsOwnReadings()
+    {
+        var notity = new NotityService();
+        var published = new List<string>();
+        Task other = null;
+        notity.NotifyParsedEvent += (_, e) =>
+        {
+            published.Add(string.Join("+", e.NotifyParsed.Keys.Order()));
+            // While the brake reading is published, a second receive thread hands in an assistance reading.
+            if (published.Count == 1)
+                (other = Task.Run(() => notity.ProcessPacket(new Packet { Code = "32", SubCode = "02", Data = "05" }))).Wait(300);
+        };
+        notity.ProcessPacket(new Packet { Code = "12", SubCode = "00", Data = "03" });
+        other.Wait();
+        Assert.Equal(["Brake", "Assitance"], published);
     }
 
     [Fact]

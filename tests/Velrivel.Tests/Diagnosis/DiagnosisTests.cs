@@ -103,6 +103,14 @@ public class DiagnosisTests : IDisposable
     }
 
     [AvaloniaFact]
+    public async Task BatteryCurrentIsReadInMilliampsLikeTheVoltage()
+    {
+        // The battery sends 150 (10 mA steps) in bytes 0-1 and 3600 (10 mV steps) in bytes 2-3.
+        await Until(() => Vm.BatBasicInfo.BatteryVoltage == "36000");
+        Assert.Equal("1500", Vm.BatBasicInfo.BatCurrent);
+    }
+
+    [AvaloniaFact]
     public async Task ErrorCodesComeFromTheServerInTheChosenLanguageAndAreStored()
     {
         var cloud = StartCloud();

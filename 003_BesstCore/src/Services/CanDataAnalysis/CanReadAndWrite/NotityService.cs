@@ -49,6 +49,8 @@ namespace Besst.Core.Services.CanDataAnalysis.CanReadAndWrite
         /// </summary>
         public static string ClibPos;
         public static bool ClibFlag;
+        /// <summary>Packets from different receive threads fill and clear the cache one at a time.</summary>
+        private readonly object _lock = new object();
 
         /// <summary>
         /// 开启主动代理通知报文解析
@@ -78,10 +80,10 @@ namespace Besst.Core.Services.CanDataAnalysis.CanReadAndWrite
         public void ProcessPacket(Packet pack)
         {
             // Any exception, such as a payload shorter than the indexes read below, is swallowed.
-            // When that happens, no event is raised for that packet and the cache is not cleared.
+            // When that happens, no event is raised for that packet and the cache is cleared.
             try
             {
-                lock (new object())
+                lock (_lock)
                 {
                     #region 主机档位灯光
                     if (pack.Code.Equals("63") && pack.SubCode.Equals("00") && pack.Can == CAN.CAN0)
@@ -226,15 +228,14 @@ namespace Besst.Core.Services.CanDataAnalysis.CanReadAndWrite
                     {
                         byte[] barry = MyConverts.HexstrToBytes(pack.Data);
 
-                        // The hex text is reordered: for "AABBCC" the four characters from offset
-                        // 2 come first, then the first two, giving "BBCCAA". The payload needs at
-                        // least six hex characters or Substring throws.
-                        string strBatCurrentHex = pack.Data.Substring(2, 4) + pack.Data.Substring(0, 2);
+                        // Bytes 0-1 are little-endian: for "AABB" byte 1 comes first, giving "BBAA".
+                        // The payload needs at least four hex characters or Substring throws.
+                        string strBatCurrentHex = pack.Data.Substring(2, 2) + pack.Data.Substring(0, 2);
                         var strHexlength = MyConverts.HexString2BinString(strBatCurrentHex);
-                        // If the binary form is shorter than 16 digits, the value is taken as a
-                        // plain positive decimal. Otherwise the formula turns it into a negative
-                        // number scaled by 10.
-                        string BatCurrent = strHexlength.Length < 16 ? MyConverts.HexStringToDec(strBatCurrentHex) : (-(~Convert.ToInt32(strBatCurrentHex, 16) + 1 + Math.Pow(2, 16)) * 10).ToString();
+                        // If the binary form is shorter than 16 digits, the value is positive.
+                        // Otherwise the formula turns it into a negative number. Both are scaled
+                        // by 10, so 0x0096 gives 1500 and 0xFF6A gives -1500.
+                        string BatCurrent = strHexlength.Length < 16 ? (int.Parse(MyConverts.HexStringToDec(strBatCurrentHex)) * 10).ToString() : (-(~Convert.ToInt32(strBatCurrentHex, 16) + 1 + Math.Pow(2, 16)) * 10).ToString();
 
                         this.Concurrent.AddOrUpdate("BatCurrent", float.Parse(BatCurrent, CultureInfo.InvariantCulture), (key, oldValue) => oldValue = (float.Parse(BatCurrent, CultureInfo.InvariantCulture)));
 
@@ -271,6 +272,7 @@ namespace Besst.Core.Services.CanDataAnalysis.CanReadAndWrite
             }
             catch (Exception)
             {
+                lock (_lock) { this.Concurrent.Clear(); }
             }
         }
     }
