@@ -287,9 +287,10 @@ public partial class SpecialFunctionsViewModel : ViewModelBase, ISpecialFunction
                 {
                     // The 500 ms pause gives the controller time to report before the first poll,
                     // since any value other than "2" ends the wait at once. After that, ClibPos is
-                    // polled every 3 ms while it reads "2", and only "1" counts as success.
+                    // polled every 3 ms while it reads "2" and the job is not cancelled, and only
+                    // "1" counts as success.
                     System.Threading.Thread.Sleep(500);
-                    while (NotityService.ClibPos == "2")
+                    while (NotityService.ClibPos == "2" && !ct.IsCancellationRequested)
                     {
                         System.Threading.Thread.Sleep(3);
                     }
@@ -298,7 +299,7 @@ public partial class SpecialFunctionsViewModel : ViewModelBase, ISpecialFunction
                 return res;
                                 
             }, ct);
-        }).TakeUntil(_cancel)
+        }).TakeUntil(_cancel).Finally(_notityService.StopParseNotityCan)
         );
         
         this.PosCliabCommand.IsExecuting.Subscribe( async isExecuting =>
@@ -310,9 +311,8 @@ public partial class SpecialFunctionsViewModel : ViewModelBase, ISpecialFunction
         });
 
         this.PosCliabCommand.ObserveOn(RxApp.MainThreadScheduler).Subscribe(async x => {
-            // This stops the parsing started inside PosCliabCommand. It runs only when the command
-            // emits a result.
-            _notityService.StopParseNotityCan();
+            // The parsing started inside PosCliabCommand stops when the run ends, with a result,
+            // cancelled or failed.
             var isSuccess = x;
             await CloseDialog?.Invoke(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel()));
             string txt = isSuccess ? this._textCalibrateSuccessfully : this._textCalibrateFailed;
