@@ -333,7 +333,7 @@ public class CanReadService : ICanReadService
       {
         var bytes = MyConverts.GetBytes(response2.Data, ref start);
         //数据解析
-        if (bytes.Length < 57)
+        if (bytes.Length < 58)
         {
           paramSetting1.State = false;
           return paramSetting1;
@@ -397,7 +397,7 @@ public class CanReadService : ICanReadService
       {
         var bytes = MyConverts.GetBytes(response2.Data, ref start);
         //数据解析
-        if (bytes.Length < 54)
+        if (bytes.Length < 55)
         {
           paramSetting2.State = false;
           return paramSetting2;
