@@ -26,9 +26,9 @@ namespace Besst.Core
     {
         public AssemblyVersionDateAttribute()
         {
-            // Attribute constructors run when the attribute is read through reflection, so this
-            // records the date of that read.
-            Date = DateTime.Now.ToString("yyyy.MM.dd");
+            // Attribute constructors run when the attribute is read through reflection, so the
+            // date comes from the version constants rather than the clock.
+            Date = BesstInfo.VersionDate;
         }
 
         public AssemblyVersionDateAttribute(string date)

@@ -18,8 +18,8 @@ namespace Besst.Core.DataAccess.LiteDb
 
 		public IUnitOfWork Create()
 		{
-			// Every call opens a new database. With the in-memory option, all units of this factory
-			// share one store, which is gone when the program ends.
+			// Every call opens a new file database. With the in-memory option, all units of this factory
+			// share one database, which is gone when the program ends.
 			return _databaseConfiguration.UseInMemoryDatabase
 				? new LiteDbUnitOfWork(CreateInMemoryDatabase(), ownsDatabase: false)
 				: new LiteDbUnitOfWork(CreateDatabaseFromConnectionString());
