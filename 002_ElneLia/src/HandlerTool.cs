@@ -112,6 +112,14 @@ namespace ElneLia
                     {
                         response.ResponseMessage = "USB cmdHexString send fail";
                         response.RequestStatus = REQUEST_RESULT.ERROR_SEND_FAIL;
+                        if ((((int)request.UsbCommand).ToString("X2")).Equals("33"))
+                        {
+                            device.hexCTLVolData -= new BSTDevice.DelegateHexCTLVolData(ProcessPacket);
+                        }
+                        else
+                        {
+                            device.hexdataDeletage -= new BSTDevice.DelegateHexData(ProcessPacket);
+                        }
                         return response;
                     }
                     // A request with a preset message is treated as done once the write succeeds,
@@ -120,6 +128,14 @@ namespace ElneLia
                     {
                         response.ResponseMessage = request.ResponseMessage;
                         response.RequestStatus = REQUEST_RESULT.SUCCESS;
+                        if ((((int)request.UsbCommand).ToString("X2")).Equals("33"))
+                        {
+                            device.hexCTLVolData -= new BSTDevice.DelegateHexCTLVolData(ProcessPacket);
+                        }
+                        else
+                        {
+                            device.hexdataDeletage -= new BSTDevice.DelegateHexData(ProcessPacket);
+                        }
                         return response;
                     }
                     //计时器设为100ms
@@ -127,6 +143,11 @@ namespace ElneLia
                     waitRequestTimer.Interval = timeout;
                     waitRequestTimer.Elapsed += (f, i) =>
                     {
+                        // A reply already accepted keeps its success status.
+                        if (response.RequestStatus == REQUEST_RESULT.SUCCESS)
+                        {
+                            return;
+                        }
                         isHandlePacket = false;
                         waitRequestTimer.Stop();
                         response.ResponseMessage = "USB Waiting HexResponse Timeout";
@@ -166,6 +187,7 @@ namespace ElneLia
                             }
                         }
                     });
+                    waitRequestTimer.Dispose();
                     if ((((int)request.UsbCommand).ToString("X2")).Equals("33"))
                     {
                         device.hexCTLVolData -= new BSTDevice.DelegateHexCTLVolData(ProcessPacket);
@@ -205,8 +227,8 @@ namespace ElneLia
         }
 
         /// <summary>
-        /// Meant to strip trailing 00 bytes from a hex string. Empty input returns empty, and a
-        /// string with no trailing 00 is returned unchanged.
+        /// Strips trailing 00 bytes from a hex string. Empty input returns empty, and a string
+        /// with no trailing 00 is returned unchanged.
         /// </summary>
         private string removeZero(string hexStr)
         {
@@ -217,12 +239,12 @@ namespace ElneLia
                 {
                     if (hexStr.Substring(2 * i, 2).Equals("00"))
                     {
-                        newHexStr += hexStr.Substring(0, 2 * i);
+                        newHexStr = hexStr.Substring(0, 2 * i);
                         continue;
                     }
                     else
                     {
-                        return hexStr;
+                        return hexStr.Substring(0, 2 * i + 2);
                     }
                 }
             }

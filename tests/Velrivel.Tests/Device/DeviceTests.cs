@@ -1,5 +1,7 @@
 using Besst.Core.Services.CanDataAnalysis.CanReadAndWrite;
 using Besst.Core.Services.CanResponse;
+using System.Reflection;
+using ElneLia;
 using ElneLia.Common;
 using Microsoft.Extensions.Logging.Abstractions;
 using Xunit;
@@ -61,5 +63,14 @@ public class DeviceTests
     public async Task ReadsTheControllerVoltage()
     {
         Assert.Equal(SimBox.Box.CtlVoltage, await _read.GetCTLVoltage());
+    }
+
+    [Fact]
+    public async Task ABoxCommandWithAPresetReplyDetachesItsHandler()
+    {
+        var tool = new HandlerTool();
+        await tool.writeToolCmd(HandlerTool.wakeUp(""));
+        var handlers = (Delegate)typeof(BSTDevice).GetField("hexdataDeletage", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(BSTDevice.GetSingleton());
+        Assert.DoesNotContain(handlers?.GetInvocationList() ?? [], d => d.Target == tool);
     }
 }
