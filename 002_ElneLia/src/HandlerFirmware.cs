@@ -153,7 +153,7 @@ namespace ElneLia
                         // 0025 packet is reopened and sent a second time.
                         bool isNeedSend25 = device._isOnWorkMode;
                         // Packets whose hex form starts with 0025 are not answered by a reply;
-                        // success is set after a fixed six-second busy wait.
+                        // success is set after a fixed six-second busy wait, unless the write failed.
                         if (Utils.MyConverts.ByteArrayToHexString(requestdata).Replace(" ", "").StartsWith("0025"))
                         {
                             isVelrivelFirmware = true;
@@ -169,9 +169,10 @@ namespace ElneLia
                             if (isNeedSend25)
                             {
                                 // In work mode the device is reopened and the same 0025 packet is
-                                // written again, followed by another three-second wait.
+                                // written again, followed by another three-second wait; this write's
+                                // result counts.
                                 device.opendevice(false, 300);
-                                device.BytesWrite(requestdata);
+                                isSend = device.BytesWrite(requestdata);
                                 await Task.Run(() =>
                                 {
                                     DateTime nowtiime = DateTime.Now;
@@ -181,6 +182,10 @@ namespace ElneLia
                                         response.Data = 1;
                                     }
                                 });
+                            }
+                            if (isSend == false)
+                            {
+                                response.RequestStatus = REQUEST_RESULT.ERROR_SEND_FAIL;
                             }
                             return response;
                         }
@@ -215,22 +220,27 @@ namespace ElneLia
                         isHandleHexdata = true;
                     }
 
-                    System.Timers.Timer waitRequestTimer = new System.Timers.Timer();
+                    using System.Timers.Timer waitRequestTimer = new System.Timers.Timer();
                     waitRequestTimer.Interval = timeout;
                     // On timeout, a reply that was already parsed as success with data 1 keeps its
                     // success status.
                     waitRequestTimer.Elapsed += (f, i) =>
                     {
-                        if (response.RequestStatus != REQUEST_RESULT.SUCCESS || response.Data != 1)
+                        lock (response)
                         {
-                            response.RequestStatus = REQUEST_RESULT.ERROR_TIME_OUT;
+                            if (response.RequestStatus != REQUEST_RESULT.SUCCESS || response.Data != 1)
+                            {
+                                response.RequestStatus = REQUEST_RESULT.ERROR_TIME_OUT;
+                            }
+                            isHandleHexdata = false;
+                            waitRequestTimer.Stop();
                         }
-                        isHandleHexdata = false;
-                        waitRequestTimer.Stop();
                     };
                     await Task.Run(() =>
                     {
-                        var lockObj = new Object();
+                        // The same lock as the timeout, so a reply being parsed is not marked as
+                        // a timeout halfway.
+                        var lockObj = response;
                         string hexdata = string.Empty;
                         waitRequestTimer.Start();
                         while (isHandleHexdata)
