@@ -6,6 +6,7 @@ using Besst.Core.Services.Abstractions.FirmWares;
 using Besst.Core.Services.Abstractions.Models.Dialogs;
 using Besst.Core.Services.Abstractions.Models.Enums;
 using Besst.Core.Services.Abstractions.Models.FirmWare;
+using Besst.Core.Services.FirmWares;
 using Besst.Core.ViewModels.Implementations;
 using Besst.Core.ViewModels.Implementations.MainWindow.FirmWareUpdates;
 using Besst.Core.ViewModels.Interfaces;
@@ -114,6 +115,14 @@ public class FirmwareJobTests
         finally { service.CloudBinFileProgressUpdateEvent -= cancel; }
         Assert.False(File.Exists(path));
         Assert.Equal(("Download failed", false), (Vm.VersionInfo.CloudBinFileDownText, row.IsLoad));
+    });
+
+    [Fact]
+    public Task TheAppPackageIsKeptOnlyWhenItMatchesTheListedHash() => WithStandIns(async _ =>
+    {
+        var latest = await FirmWareService.GetBesstNewVersion();
+        Assert.NotEmpty(await FirmWareService.DownBesstNewVersion(latest.downloadUrl, latest.firmwareName, latest.sha256));
+        Assert.Empty(await FirmWareService.DownBesstNewVersion(latest.downloadUrl, latest.firmwareName, new string('0', 64)));
     });
 
     [AvaloniaFact]

@@ -23,6 +23,7 @@ using RestSharp.Serializers.NewtonsoftJson;
 
 using System.Net;
 using System.Runtime.InteropServices;
+using System.Security.Cryptography;
 
 namespace Besst.Core.Services.FirmWares
 {
@@ -471,7 +472,7 @@ namespace Besst.Core.Services.FirmWares
                 var url = firmware.CloudFile;
 
                 //创建restClient
-                var client = new RestClient(new RestClientOptions(url)
+                using var client = new RestClient(new RestClientOptions(url)
                 {
                     ThrowOnAnyError = true,
                     MaxTimeout = 10000,
@@ -564,6 +565,7 @@ namespace Besst.Core.Services.FirmWares
             }
             catch (Exception)
             {
+                binFilePath = "";
             }
 
             return binFilePath;
@@ -582,7 +584,7 @@ namespace Besst.Core.Services.FirmWares
                 var binFileUrl = BesstService.BesstApi + BesstService.GetBinFileAction;
 
                 //创建restClient
-                var client = new RestClient(new RestClientOptions(binFileUrl)
+                using var client = new RestClient(new RestClientOptions(binFileUrl)
                 {
                     ThrowOnAnyError = true,
                     MaxTimeout = 10000,
@@ -634,7 +636,7 @@ namespace Besst.Core.Services.FirmWares
                 var sendMessUrl = $"{BesstService.BesstApi}firmware/upgrade/list?hard_ver={dto.Hard_Ver}&sn={dto.SN}&token={BesstService.BesstToken}";
 
                 //创建restClient
-                var client = new RestClient(new RestClientOptions(sendMessUrl)
+                using var client = new RestClient(new RestClientOptions(sendMessUrl)
                 {
                     ThrowOnAnyError = true,
                     MaxTimeout = 10000,
@@ -935,7 +937,7 @@ namespace Besst.Core.Services.FirmWares
                 var url = "http://test.api.example/client/v2/firmware/upgrade/item/list";
 
                 //创建restClient
-                var client = new RestClient(new RestClientOptions(url)
+                using var client = new RestClient(new RestClientOptions(url)
                 {
                     ThrowOnAnyError = true,
                     MaxTimeout = 10000,
@@ -975,6 +977,7 @@ namespace Besst.Core.Services.FirmWares
                         upgradeBesstBaseInfo.publishDate = contentItem.publishDate;
                         upgradeBesstBaseInfo.remark = contentItem.remark;
                         upgradeBesstBaseInfo.downloadUrl = contentItem.downloadUrl;
+                        upgradeBesstBaseInfo.sha256 = contentItem.sha256;
                     }
                 }
             }
@@ -991,15 +994,16 @@ namespace Besst.Core.Services.FirmWares
         /// </summary>
         /// <param name="updateUrl"></param>
         /// <param name="versionName"></param>
+        /// <param name="sha256">更新列表给出的安装包SHA-256</param>
         /// <returns></returns>
-        public static async Task<string?> DownBesstNewVersion(string updateUrl, string versionName)
+        public static async Task<string?> DownBesstNewVersion(string updateUrl, string versionName, string sha256)
         {
             var binFilePath = "";
 
             try
             {
                 //创建restClient
-                var client = new RestClient(updateUrl);
+                using var client = new RestClient(updateUrl);
 
                 client.UseNewtonsoftJson(new JsonSerializerSettings
                 {
@@ -1011,6 +1015,12 @@ namespace Besst.Core.Services.FirmWares
                 request.Method = Method.Get;
 
                 var response = await client.DownloadDataAsync(request);
+
+                // 安装包须与更新列表的SHA-256一致
+                if (!string.Equals(Convert.ToHexString(SHA256.HashData(response)), sha256, StringComparison.OrdinalIgnoreCase))
+                {
+                    return binFilePath;
+                }
 
                 // 文件夹路径
                 var foldPath = AppDomain.CurrentDomain.BaseDirectory + "UpdatePackets/";
@@ -1039,6 +1049,7 @@ namespace Besst.Core.Services.FirmWares
             }
             catch (Exception)
             {
+                binFilePath = "";
             }
 
             return binFilePath;
@@ -1282,7 +1293,7 @@ namespace Besst.Core.Services.FirmWares
                 var sendMessUrl = $"{apiUrl}{methodUrl}";
 
                 //创建restClient
-                var client = new RestClient(new RestClientOptions(sendMessUrl)
+                using var client = new RestClient(new RestClientOptions(sendMessUrl)
                 {
                     ThrowOnAnyError = true,
                     MaxTimeout = 10000,
@@ -1360,7 +1371,7 @@ namespace Besst.Core.Services.FirmWares
                     MaxTimeout = 10000,
                 };
 
-                var client = new RestClient(options);
+                using var client = new RestClient(options);
 
                 var request = new RestRequest();
 

@@ -10,5 +10,6 @@ namespace Besst.Core.Services.Abstractions.Models.FirmWare
         public string publishDate { get; set; }
         public string remark { get; set; }
         public string downloadUrl { get; set; }
+        public string sha256 { get; set; }
     }
 }

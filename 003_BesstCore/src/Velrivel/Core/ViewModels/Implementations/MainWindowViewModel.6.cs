@@ -184,7 +184,7 @@ namespace Besst.Core.ViewModels.Implementations
 
             downloadUpgradeResult.IsSuccess =
                 !string.IsNullOrEmpty(await FirmWareService.DownBesstNewVersion(this.upgradeVelrivelBaseInfo.downloadUrl,
-                    this.upgradeVelrivelBaseInfo.firmwareName));
+                    this.upgradeVelrivelBaseInfo.firmwareName, this.upgradeVelrivelBaseInfo.sha256));
 
             return downloadUpgradeResult;
         }
