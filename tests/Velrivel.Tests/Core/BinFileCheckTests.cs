@@ -41,5 +41,6 @@ public class BinFileCheckTests
         image[50] ^= 0xFF;
         image[20] = 1;
         Assert.Equal(BinFileCheckResult.SUCCESS, await Service.BinFileCheck(image));
+        Assert.Equal(BinFileCheckResult.SUCCESS, ElneLia.GetFirmwareRequest.binFileCheck(image));
     }
 }

@@ -32,6 +32,17 @@ public class PacketTests
     }
 
     [Fact]
+    public void PrintInfoWritesAClassesProperties()
+    {
+        var console = Console.Out;
+        var text = new StringWriter();
+        Console.SetOut(text);
+        try { Printobj.PrintInfo(Request); }
+        finally { Console.SetOut(console); }
+        Assert.Contains("Payload:BF02", text.ToString());
+    }
+
+    [Fact]
     public void Crc16XmodemCheckValue()
     {
         Assert.Equal(0x31C3, CRC16.Crc16xmodem(Encoding.ASCII.GetBytes("123456789"), 0xFFFF, 0));
