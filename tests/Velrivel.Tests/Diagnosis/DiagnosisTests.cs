@@ -64,6 +64,11 @@ public class DiagnosisTests : IDisposable
 
         await Vm.ShowSelectListCommand.Execute();
         Assert.True(DialogOpen);
+        var battery = MainWindow.GetVisualDescendants().OfType<CheckBox>().Single(c => (string)c.Content == "Battery");
+        Box.Nodes[DEVICE.BAT].On = false;
+        await Until(() => battery.IsChecked == false);
+        Box.Nodes[DEVICE.BAT].On = true;
+        await Until(() => battery.IsChecked == true);
         await Choose(false, true, false, true, false);
         Assert.Equal(["Controller", "Pedal sensor"], Vm.DeviceBasices.Select(d => d.Name));
         Assert.False(DialogOpen);

@@ -1,5 +1,6 @@
 using ReactiveUI.SourceGenerators;
 using System;
+using System.Reflection;
 
 namespace Besst.Core.Services.Abstractions.Models.SystemDiagnosis
 {
@@ -41,35 +42,41 @@ namespace Besst.Core.Services.Abstractions.Models.SystemDiagnosis
     /// <summary>
     /// Selection flags, one per component group.
     /// </summary>
-    public class DiagnosisParts : ICloneable
+    public partial class DiagnosisParts : ReactiveUI.ReactiveObject, ICloneable
     {
-        public bool IsHMISelected { get; set; }
-        public bool IsControlSelected { get; set; }
-        public bool IsBatterySelected { get; set; }
-        public bool IsSensorSelected { get; set; }
+        [Reactive] public partial bool IsHMISelected { get; set; }
+        [Reactive] public partial bool IsControlSelected { get; set; }
+        [Reactive] public partial bool IsBatterySelected { get; set; }
+        [Reactive] public partial bool IsSensorSelected { get; set; }
 
-        public bool IsBrakeSelected { get; set; }
+        [Reactive] public partial bool IsBrakeSelected { get; set; }
 
-        public bool IsHeadLightSelected { get; set; }
+        [Reactive] public partial bool IsHeadLightSelected { get; set; }
 
-        public bool IsGearModeSelected { get; set; }
+        [Reactive] public partial bool IsGearModeSelected { get; set; }
 
-        public bool IsSpeedSingalSelected { get; set; }
+        [Reactive] public partial bool IsSpeedSingalSelected { get; set; }
 
-        public bool IsPedalSensorSelected { get; set; }
+        [Reactive] public partial bool IsPedalSensorSelected { get; set; }
 
-        public bool IsWalkAssistanceSelected { get; set; }
+        [Reactive] public partial bool IsWalkAssistanceSelected { get; set; }
 
-        public bool IsMotorSelected { get; set; }
+        [Reactive] public partial bool IsMotorSelected { get; set; }
 
-        public bool IsIOTSelected { get; set; }
+        [Reactive] public partial bool IsIOTSelected { get; set; }
    
         /// <summary>
-        /// Every property is a bool, so the MemberwiseClone copy shares no state with the original.
+        /// The flags are copied onto a new object: a MemberwiseClone copy would share the
+        /// original's change notification state and never notify its own bindings.
         /// </summary>
         public object Clone()
         {
-            return this.MemberwiseClone();
+            var copy = new DiagnosisParts();
+            foreach (var property in typeof(DiagnosisParts).GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+            {
+                property.SetValue(copy, property.GetValue(this));
+            }
+            return copy;
         }
     }
 

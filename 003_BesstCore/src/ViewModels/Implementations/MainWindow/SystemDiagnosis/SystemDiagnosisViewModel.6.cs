@@ -634,17 +634,17 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
         private async Task DiagnosisProjectSettingConfirm()
         {
 
-            var items = SelectedDiagnosisParts.GetType().GetProperties();
+            var items = SelectedDiagnosisParts.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
             List<bool> list = new List<bool>();
             foreach (PropertyInfo pi in items)
             {
                 list.Add((bool)pi.GetValue(SelectedDiagnosisParts, null));
             }
 
-            // Only the flags after the first four public properties of the parts model are kept.
+            // Only the flags after the first four properties the parts model declares are kept.
             // They are matched to items by position, so an item with Sort 0 reads the fifth
             // property. This depends on the order reflection returns the properties in, and every
-            // public property must be a bool or the cast above throws.
+            // declared property must be a bool or the cast above throws.
             var xxx = list.Skip(4).ToArray();
 
             DiagnosisItems.Clear();

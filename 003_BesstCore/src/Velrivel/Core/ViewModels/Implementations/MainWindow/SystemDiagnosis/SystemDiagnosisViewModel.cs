@@ -185,7 +185,7 @@ public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisV
         CommitSlectedDiagnosisCommand = ReactiveCommand.CreateFromTask(async () =>
         {
             List<bool> diagnosisPartList = new List<bool>();
-            foreach (PropertyInfo property in SelectedDiagnosisParts.GetType().GetProperties())
+            foreach (PropertyInfo property in SelectedDiagnosisParts.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
             {
                 diagnosisPartList.Add((bool)property.GetValue(SelectedDiagnosisParts, null));
             }
@@ -219,9 +219,9 @@ public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisV
                     No = no,
                     IsReaded = false
                 };
-                // Reflection returns SelectedDiagnosisParts' properties in declaration order; an
+                // Reflection returns the properties SelectedDiagnosisParts declares, in order; an
                 // item with Sort n is kept only when the flag at index n + 4 is true, so the first
-                // four flags are skipped and, for example, Sort 0 reads flag 4. Every property
+                // four flags are skipped and, for example, Sort 0 reads flag 4. Every such property
                 // must be a bool or the cast above throws, and a Sort that points past the flag
                 // list throws an index error.
                 if (DiagnosisItems.FirstOrDefault(x => x.Sort == sort) == null && diagnosisPartList[sort + 4])
