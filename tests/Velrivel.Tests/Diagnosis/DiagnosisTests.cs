@@ -295,6 +295,8 @@ public class DiagnosisTests : IDisposable
         await Run(Vm.CloseDialogCommand, "");
         info.Problem = "";
 
+        Picker.File = Path.GetFullPath("v.mp4");
+        await Run(Vm.UploadImageCommand, "Video");
         foreach (var photo in new[] { "a.jpg", "b.png", "c.bmp", "d.jpg", "e.jpeg", "f.png" })
         {
             Picker.File = Path.GetFullPath(photo);
@@ -302,6 +304,10 @@ public class DiagnosisTests : IDisposable
         }
         Assert.Equal(["a.jpg", "b.png", "c.bmp", "d.jpg", "e.jpeg"], info.ImageList.Select(i => Path.GetFileName(i.Path)));
         Assert.Equal("Upload up to five photos", Main.DialogText);
+        // Videos count against their own list, before any photo and beside five.
+        Picker.File = Path.GetFullPath("v.mp4");
+        await Run(Vm.UploadImageCommand, "Video");
+        Assert.Equal(2, info.VideoList.Count);
         await Run(Vm.DeleteImageCommand, info.ImageList[1].Guid);
         Assert.Equal(["a.jpg", "c.bmp", "d.jpg", "e.jpeg"], info.ImageList.Select(i => Path.GetFileName(i.Path)));
         await Run(Vm.DeleteImageCommand, "All");

@@ -211,7 +211,7 @@ public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisV
         var files = await fileDialog.ShowAsync(window);
         if (files != null)
         {
-            var num = MechanicalDiagnosisInfo.ImageList.Count;
+            var num = uploadFiles.Count;
             // A selection is all-or-nothing. If the total would pass five files, nothing is added;
             // for example, three existing plus three picked is rejected.
             if (files.Length + num > 5)
@@ -240,7 +240,7 @@ public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisV
                     uploadFiles.Add(fs);
                 }
                 // HasImage is recomputed from ImageList after every change.
-                MechanicalDiagnosisInfo.HasImage = MechanicalDiagnosisInfo.ImageList.Count > 0;
+                MechanicalDiagnosisInfo.HasImage = MechanicalDiagnosisInfo.ImageList?.Count > 0;
             }
         }
     }

@@ -420,10 +420,9 @@ public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisV
 
             if (result != null)
             {
-                // The limit of five counts photos already attached plus the new picks, for example
-                // 3 attached and 3 chosen gives 6 and rejects the whole batch. The count is taken
-                // from ImageList even when videos are being uploaded.
-                var imageCount = MechanicalDiagnosisInfo.ImageList.Count;
+                // The limit of five counts files already in the list being added to plus the new
+                // picks, for example 3 attached and 3 chosen gives 6 and rejects the whole batch.
+                var imageCount = uploadFiles.Count;
                 if (result.Length + imageCount > 5)
                 {
                     await OpenDialog?.Invoke(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel() { Identity = "ErrorDialog", Message = _textMaximumPicture, IsNeedClose = true }));
@@ -440,7 +439,7 @@ public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisV
                     uploadFiles.Add(templeElement);
                 }
                 // HasImage follows the photo list only; adding videos does not change it.
-                MechanicalDiagnosisInfo.HasImage = MechanicalDiagnosisInfo.ImageList.Count > 0;
+                MechanicalDiagnosisInfo.HasImage = MechanicalDiagnosisInfo.ImageList?.Count > 0;
             }
         });
 
