@@ -361,6 +361,7 @@ public class DiagnosisTests : IDisposable
             var reportData = JObject.Parse(saved["report_data"]);
             Assert.Equal(("501", "VRBIKE0001", "CR2024000101"), (saved["vehicle_id"], (string)reportData["device"]["vehicle"]["sn"], (string)reportData["device"]["controller"]["sn"]));
             Assert.Equal(("27.5", "2200"), ((string)reportData["device"]["controller"]["wheelDiameter"], (string)reportData["device"]["controller"]["circumference"]));
+            Assert.Equal(("120", ""), ((string)reportData["device"]["battery"]["loopTime"], (string)reportData["device"]["battery"]["packChargerCapacity"]));
             var records = cloud.Received.First(r => r.Path.EndsWith("sysDiagonsisReport/adds")).Form;
             Assert.Contains("\"Code\":\"B01\"", records["inputs"]);
         }

@@ -580,9 +580,9 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                         {
                             batSN, batDeviceType, batSoftwareVersion, batHardwareVersion,
                             Asoc, Rsoc,
-                            ChargingCyclenumber, FullChargeCapacity, RemainingCapacity,
+                            "", FullChargeCapacity, RemainingCapacity,
                             Temperature,
-                            BatCurrent, "", Cell1To7Voltage, Cell8To14Voltage, CurrentUnchargeDinterval, MaxUnchargeDinterval,
+                            BatCurrent, ChargingCyclenumber, Cell1To7Voltage, Cell8To14Voltage, CurrentUnchargeDinterval, MaxUnchargeDinterval,
                             "", BatteryVoltage, "", ""
                         };
 
