@@ -480,9 +480,12 @@ namespace Besst.Core.Services.SystemDiagnosis
                         if (bikeData.Vehicle != null && bikeData.Vehicle.Id != -1)
                         {
                             long vehicle_id = bikeData.Vehicle.Id;
+                            // A timeout or HTTP error comes back in the response rather than as an
+                            // exception, so it fails only this report and the uploaded ones are still
+                            // cleared below.
                             var options = new RestClientOptions(BesstService.BesstApi + "vehicle/report-save")
                             {
-                                ThrowOnAnyError = true,
+                                ThrowOnAnyError = false,
                                 MaxTimeout = 10000
                             };
                             var client = new RestClient(options);
