@@ -263,13 +263,13 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
             NotityService.OnlineChanging = false;
             // The dialog closes itself half a second after the online check interval, so it covers
             // one full check cycle.
-            await OpenDialog?.Invoke(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel()
+            await (OpenDialog?.Invoke(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel()
             {
                 Identity = "InProgress",
                 IsNeedClose = true,
                 Message = "Loading",
                 AutoCloseTime = _checkOnlineSecond + 0.5,
-            }));
+            })) ?? Task.CompletedTask);
         }
         #endregion
 

@@ -798,12 +798,12 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                 // below runs at once without waiting for it.
                 Observable.Start(() => { }, RxApp.TaskpoolScheduler).ObserveOn(RxApp.MainThreadScheduler).Subscribe(async x =>
                 {
-                    await OpenDialog?.Invoke(this, new BesstEventArgs<Besst.Core.Services.Abstractions.Models.Dialogs.MainDialogModel>(new Core.Services.Abstractions.Models.Dialogs.MainDialogModel()
+                    await (OpenDialog?.Invoke(this, new BesstEventArgs<Besst.Core.Services.Abstractions.Models.Dialogs.MainDialogModel>(new Core.Services.Abstractions.Models.Dialogs.MainDialogModel()
                     {
                         Identity = "TestBreakDialog",
                         Model = "SystemDiagnosis",
                         IsNeedClose = true
-                    }));
+                    })) ?? Task.CompletedTask);
                 });
 
                 //退出监听当前灯光状态的CAN数据包解析
