@@ -434,36 +434,47 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
         /// <param name="state"></param>
         private async void CheckConnection(object state)
         {
-            var ctlvol = await _canReadService.GetCTLVoltage();
-            // The raw reading is scaled by 0.109 before the comparisons with 10. Raw 92 gives
-            // 10.03 and counts as up; raw 91 gives 9.92 and counts as low. A scaled value of
-            // exactly 10 meets neither branch.
-            double ctlvolm = ctlvol * 0.109;
-            //如果就绪则使用CTL工具唤醒HMI
-            if (ctlvolm > 10 && isCTLOnHIMOff)
+            try
             {
-                await _deviceToolService.WakeUpAsync("0100");
-            }
-            if (ctlvolm < 10)
-            {
-                ctlvolCount++;
-                // ctlvolCount is not reset by a reading of 10 or more, only here and on start or
-                // stop. So any 21 low readings since then, not necessarily in a row, trigger the
-                // "0000" wake; at the 100 ms period that takes at least about 2.1 s.
-                if (ctlvolCount > 20)
+                // The timer is paused while this tick awaits, so ticks do not overlap; it is re-armed
+                // at the end.
+                _checkCTLVolTimer?.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
+                var ctlvol = await _canReadService.GetCTLVoltage();
+                // The raw reading is scaled by 0.109 before the comparisons with 10. Raw 92 gives
+                // 10.03 and counts as up; raw 91 gives 9.92 and counts as low. A scaled value of
+                // exactly 10 meets neither branch.
+                double ctlvolm = ctlvol * 0.109;
+                //如果就绪则使用CTL工具唤醒HMI
+                if (ctlvolm > 10 && isCTLOnHIMOff)
                 {
-                    await _deviceToolService.WakeUpAsync("0000");
-                    ctlvolCount = 0;
+                    await _deviceToolService.WakeUpAsync("0100");
+                }
+                if (ctlvolm < 10)
+                {
+                    ctlvolCount++;
+                    // ctlvolCount is not reset by a reading of 10 or more, only here and on start or
+                    // stop. So any 21 low readings since then, not necessarily in a row, trigger the
+                    // "0000" wake; at the 100 ms period that takes at least about 2.1 s.
+                    if (ctlvolCount > 20)
+                    {
+                        await _deviceToolService.WakeUpAsync("0000");
+                        ctlvolCount = 0;
+                    }
+                }
+                // The flag is cleared on every tick, so the "0100" wake is sent only when
+                // ProcessPacket saw the condition since the previous tick.
+                isCTLOnHIMOff = false;
+                if (_checkCTLVolTimer != null)
+                {
+                    // Stopping disposes the timer and sets it to null while a callback may still be
+                    // awaiting, hence the check before re-arming; a timer disposed between the two
+                    // ends in the catch below.
+                    _checkCTLVolTimer.Change(100, 100);
                 }
             }
-            // The flag is cleared on every tick, so the "0100" wake is sent only when
-            // ProcessPacket saw the condition since the previous tick.
-            isCTLOnHIMOff = false;
-            if (_checkCTLVolTimer != null)
+            catch (Exception ex)
             {
-                // Stopping disposes the timer and sets it to null while a callback may still be
-                // awaiting, hence the check before re-arming.
-                _checkCTLVolTimer.Change(100, 100);
+                _logger.LogError("【CheckConnection】发生错误：" + ex.Message);
             }
         }
 
