@@ -629,6 +629,8 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
             catch (Exception E)
             {
                 DeviceIsReading = false;
+                // The entry being read is released too, so its progress bar does not stay up.
+                foreach (var deviceBasic in DeviceBasices) { deviceBasic.DeviceInfoIsReading = false; }
                 _logger.LogError("【ReadAllDeviceBasicInfo】发生错误：" + E.Message);
             }
         }

@@ -339,6 +339,9 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
             catch (Exception ex)
             {
                 DeviceIsReading = false;
+                // The entry is released too, so its progress bar does not stay up.
+                var deviceInfoObj = DeviceBasices.FirstOrDefault(x => x.Device == device);
+                if (deviceInfoObj != null) { deviceInfoObj.DeviceInfoIsReading = false; }
                 _logger.LogError("【ReadSingleDeviceBasicInfo】发生错误：" + ex.Message);
             }
         }
@@ -718,14 +721,11 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                                             rightNum++;
                                         }
                                     }
-                                    // Math.Round turns the ratio into 0 or 1, so this passes only
-                                    // when close pairs make up more than half of the samples.
-                                    // Exactly half rounds to 0 under the default midpoint rule.
-                                    // With 7 samples and 6 close pairs, 6/7 = 0.86 rounds to 1 and
-                                    // the step passes; with 3 close pairs, 3/7 = 0.43 rounds to 0.
-                                    // The divisor is the sample count, while only sumNum - 1 pairs
-                                    // are compared.
-                                    if (Math.Round(rightNum * 1.0 / sumNum) > 0.9 && SelectedDiagnosisItem.Sort == 4)
+                                    // This passes only when close pairs make up more than 90% of
+                                    // the samples. The divisor is the sample count, while only
+                                    // sumNum - 1 pairs are compared, so at least 11 samples are
+                                    // needed: 10/11 = 0.91 passes, 9/10 = 0.9 does not.
+                                    if (rightNum * 1.0 / sumNum > 0.9 && SelectedDiagnosisItem.Sort == 4)
                                     {
                                         SelectedDiagnosisItem.IsReaded = true;//展示正常/异常状态
                                         SelectedDiagnosisItem.IsNormal = true;//设定状态为正常

@@ -937,7 +937,10 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                                         //根据图片真实大小设定跟word文档那个大小，可以不设置
                                         int width = (int)(ImageWidth / 587.00 * 38.4 * 9525);
                                         int height = (int)(ImageHeight / 587.00 * 38.4 * 9525);
-                                        srceenShotRun1.AddPicture(file, (int)PictureType.JPEG, "MechanicalDiagnosis" + i.ToString() + ".png", width, height);
+                                        // The picture type and name follow the photo's own format.
+                                        var extension = Path.GetExtension(MechanicalDiagnosisInfo.ImageList[i].Path).ToLower();
+                                        var pictureType = extension == ".png" ? PictureType.PNG : extension == ".bmp" ? PictureType.BMP : PictureType.JPEG;
+                                        srceenShotRun1.AddPicture(file, (int)pictureType, "MechanicalDiagnosis" + i.ToString() + extension, width, height);
                                     }
                                 }
                             }

@@ -30,7 +30,7 @@ public class SystemDiagnosisView : ReactiveUserControl<ISystemDiagnosisViewModel
         this.WhenActivated(d =>
         {
             ViewModel.GoToMechanicalEvent += ViewModel_GoToMechanicalEvent;
-            Disposable.Create(() => {}).DisposeWith(d);
+            Disposable.Create(ViewModel, viewModel => viewModel.GoToMechanicalEvent -= ViewModel_GoToMechanicalEvent).DisposeWith(d);
         });
     }
 
