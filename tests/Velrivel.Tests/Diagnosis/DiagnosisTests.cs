@@ -64,6 +64,11 @@ public class DiagnosisTests : IDisposable
 
         await Vm.ShowSelectListCommand.Execute();
         Assert.True(DialogOpen);
+        var battery = MainWindow.GetVisualDescendants().OfType<CheckBox>().Single(c => (string)c.Content == "Battery");
+        Box.Nodes[DEVICE.BAT].On = false;
+        await Until(() => battery.IsChecked == false);
+        Box.Nodes[DEVICE.BAT].On = true;
+        await Until(() => battery.IsChecked == true);
         await Choose(false, true, false, true, false);
         Assert.Equal(["Controller", "Pedal sensor"], Vm.DeviceBasices.Select(d => d.Name));
         Assert.False(DialogOpen);
@@ -298,6 +303,8 @@ public class DiagnosisTests : IDisposable
         await Run(Vm.CloseDialogCommand, "");
         info.Problem = "";
 
+        Picker.File = Path.GetFullPath("v.mp4");
+        await Run(Vm.UploadImageCommand, "Video");
         foreach (var photo in new[] { "a.jpg", "b.png", "c.bmp", "d.jpg", "e.jpeg", "f.png" })
         {
             Picker.File = Path.GetFullPath(photo);
@@ -305,6 +312,10 @@ public class DiagnosisTests : IDisposable
         }
         Assert.Equal(["a.jpg", "b.png", "c.bmp", "d.jpg", "e.jpeg"], info.ImageList.Select(i => Path.GetFileName(i.Path)));
         Assert.Equal("Upload up to five photos", Main.DialogText);
+        // Videos count against their own list, before any photo and beside five.
+        Picker.File = Path.GetFullPath("v.mp4");
+        await Run(Vm.UploadImageCommand, "Video");
+        Assert.Equal(2, info.VideoList.Count);
         await Run(Vm.DeleteImageCommand, info.ImageList[1].Guid);
         Assert.Equal(["a.jpg", "c.bmp", "d.jpg", "e.jpeg"], info.ImageList.Select(i => Path.GetFileName(i.Path)));
         await Run(Vm.DeleteImageCommand, "All");
@@ -358,6 +369,7 @@ public class DiagnosisTests : IDisposable
             var reportData = JObject.Parse(saved["report_data"]);
             Assert.Equal(("501", "VRBIKE0001", "CR2024000101"), (saved["vehicle_id"], (string)reportData["device"]["vehicle"]["sn"], (string)reportData["device"]["controller"]["sn"]));
             Assert.Equal(("27.5", "2200"), ((string)reportData["device"]["controller"]["wheelDiameter"], (string)reportData["device"]["controller"]["circumference"]));
+            Assert.Equal(("120", ""), ((string)reportData["device"]["battery"]["loopTime"], (string)reportData["device"]["battery"]["packChargerCapacity"]));
             var records = cloud.Received.First(r => r.Path.EndsWith("sysDiagonsisReport/adds")).Form;
             Assert.Contains("\"Code\":\"B01\"", records["inputs"]);
         }

@@ -339,6 +339,9 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
             catch (Exception ex)
             {
                 DeviceIsReading = false;
+                // The entry is released too, so its progress bar does not stay up.
+                var deviceInfoObj = DeviceBasices.FirstOrDefault(x => x.Device == device);
+                if (deviceInfoObj != null) { deviceInfoObj.DeviceInfoIsReading = false; }
                 _logger.LogError("【ReadSingleDeviceBasicInfo】发生错误：" + ex.Message);
             }
         }
@@ -434,36 +437,47 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
         /// <param name="state"></param>
         private async void CheckConnection(object state)
         {
-            var ctlvol = await _canReadService.GetCTLVoltage();
-            // The raw reading is scaled by 0.109 before the comparisons with 10. Raw 92 gives
-            // 10.03 and counts as up; raw 91 gives 9.92 and counts as low. A scaled value of
-            // exactly 10 meets neither branch.
-            double ctlvolm = ctlvol * 0.109;
-            //如果就绪则使用CTL工具唤醒HMI
-            if (ctlvolm > 10 && isCTLOnHIMOff)
+            try
             {
-                await _deviceToolService.WakeUpAsync("0100");
-            }
-            if (ctlvolm < 10)
-            {
-                ctlvolCount++;
-                // ctlvolCount is not reset by a reading of 10 or more, only here and on start or
-                // stop. So any 21 low readings since then, not necessarily in a row, trigger the
-                // "0000" wake; at the 100 ms period that takes at least about 2.1 s.
-                if (ctlvolCount > 20)
+                // The timer is paused while this tick awaits, so ticks do not overlap; it is re-armed
+                // at the end.
+                _checkCTLVolTimer?.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
+                var ctlvol = await _canReadService.GetCTLVoltage();
+                // The raw reading is scaled by 0.109 before the comparisons with 10. Raw 92 gives
+                // 10.03 and counts as up; raw 91 gives 9.92 and counts as low. A scaled value of
+                // exactly 10 meets neither branch.
+                double ctlvolm = ctlvol * 0.109;
+                //如果就绪则使用CTL工具唤醒HMI
+                if (ctlvolm > 10 && isCTLOnHIMOff)
                 {
-                    await _deviceToolService.WakeUpAsync("0000");
-                    ctlvolCount = 0;
+                    await _deviceToolService.WakeUpAsync("0100");
+                }
+                if (ctlvolm < 10)
+                {
+                    ctlvolCount++;
+                    // ctlvolCount is not reset by a reading of 10 or more, only here and on start or
+                    // stop. So any 21 low readings since then, not necessarily in a row, trigger the
+                    // "0000" wake; at the 100 ms period that takes at least about 2.1 s.
+                    if (ctlvolCount > 20)
+                    {
+                        await _deviceToolService.WakeUpAsync("0000");
+                        ctlvolCount = 0;
+                    }
+                }
+                // The flag is cleared on every tick, so the "0100" wake is sent only when
+                // ProcessPacket saw the condition since the previous tick.
+                isCTLOnHIMOff = false;
+                if (_checkCTLVolTimer != null)
+                {
+                    // Stopping disposes the timer and sets it to null while a callback may still be
+                    // awaiting, hence the check before re-arming; a timer disposed between the two
+                    // ends in the catch below.
+                    _checkCTLVolTimer.Change(100, 100);
                 }
             }
-            // The flag is cleared on every tick, so the "0100" wake is sent only when
-            // ProcessPacket saw the condition since the previous tick.
-            isCTLOnHIMOff = false;
-            if (_checkCTLVolTimer != null)
+            catch (Exception ex)
             {
-                // Stopping disposes the timer and sets it to null while a callback may still be
-                // awaiting, hence the check before re-arming.
-                _checkCTLVolTimer.Change(100, 100);
+                _logger.LogError("【CheckConnection】发生错误：" + ex.Message);
             }
         }
 
@@ -707,14 +721,11 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                                             rightNum++;
                                         }
                                     }
-                                    // Math.Round turns the ratio into 0 or 1, so this passes only
-                                    // when close pairs make up more than half of the samples.
-                                    // Exactly half rounds to 0 under the default midpoint rule.
-                                    // With 7 samples and 6 close pairs, 6/7 = 0.86 rounds to 1 and
-                                    // the step passes; with 3 close pairs, 3/7 = 0.43 rounds to 0.
-                                    // The divisor is the sample count, while only sumNum - 1 pairs
-                                    // are compared.
-                                    if (Math.Round(rightNum * 1.0 / sumNum) > 0.9 && SelectedDiagnosisItem.Sort == 4)
+                                    // This passes only when close pairs make up more than 90% of
+                                    // the samples. The divisor is the sample count, while only
+                                    // sumNum - 1 pairs are compared, so at least 11 samples are
+                                    // needed: 10/11 = 0.91 passes, 9/10 = 0.9 does not.
+                                    if (rightNum * 1.0 / sumNum > 0.9 && SelectedDiagnosisItem.Sort == 4)
                                     {
                                         SelectedDiagnosisItem.IsReaded = true;//展示正常/异常状态
                                         SelectedDiagnosisItem.IsNormal = true;//设定状态为正常
@@ -798,12 +809,12 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                 // below runs at once without waiting for it.
                 Observable.Start(() => { }, RxApp.TaskpoolScheduler).ObserveOn(RxApp.MainThreadScheduler).Subscribe(async x =>
                 {
-                    await OpenDialog?.Invoke(this, new BesstEventArgs<Besst.Core.Services.Abstractions.Models.Dialogs.MainDialogModel>(new Core.Services.Abstractions.Models.Dialogs.MainDialogModel()
+                    await (OpenDialog?.Invoke(this, new BesstEventArgs<Besst.Core.Services.Abstractions.Models.Dialogs.MainDialogModel>(new Core.Services.Abstractions.Models.Dialogs.MainDialogModel()
                     {
                         Identity = "TestBreakDialog",
                         Model = "SystemDiagnosis",
                         IsNeedClose = true
-                    }));
+                    })) ?? Task.CompletedTask);
                 });
 
                 //退出监听当前灯光状态的CAN数据包解析

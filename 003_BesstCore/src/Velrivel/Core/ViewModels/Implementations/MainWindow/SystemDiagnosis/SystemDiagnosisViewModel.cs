@@ -185,7 +185,7 @@ public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisV
         CommitSlectedDiagnosisCommand = ReactiveCommand.CreateFromTask(async () =>
         {
             List<bool> diagnosisPartList = new List<bool>();
-            foreach (PropertyInfo property in SelectedDiagnosisParts.GetType().GetProperties())
+            foreach (PropertyInfo property in SelectedDiagnosisParts.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
             {
                 diagnosisPartList.Add((bool)property.GetValue(SelectedDiagnosisParts, null));
             }
@@ -219,9 +219,9 @@ public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisV
                     No = no,
                     IsReaded = false
                 };
-                // Reflection returns SelectedDiagnosisParts' properties in declaration order; an
+                // Reflection returns the properties SelectedDiagnosisParts declares, in order; an
                 // item with Sort n is kept only when the flag at index n + 4 is true, so the first
-                // four flags are skipped and, for example, Sort 0 reads flag 4. Every property
+                // four flags are skipped and, for example, Sort 0 reads flag 4. Every such property
                 // must be a bool or the cast above throws, and a Sort that points past the flag
                 // list throws an index error.
                 if (DiagnosisItems.FirstOrDefault(x => x.Sort == sort) == null && diagnosisPartList[sort + 4])
@@ -420,10 +420,9 @@ public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisV
 
             if (result != null)
             {
-                // The limit of five counts photos already attached plus the new picks, for example
-                // 3 attached and 3 chosen gives 6 and rejects the whole batch. The count is taken
-                // from ImageList even when videos are being uploaded.
-                var imageCount = MechanicalDiagnosisInfo.ImageList.Count;
+                // The limit of five counts files already in the list being added to plus the new
+                // picks, for example 3 attached and 3 chosen gives 6 and rejects the whole batch.
+                var imageCount = uploadFiles.Count;
                 if (result.Length + imageCount > 5)
                 {
                     await OpenDialog?.Invoke(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel() { Identity = "ErrorDialog", Message = _textMaximumPicture, IsNeedClose = true }));
@@ -440,7 +439,7 @@ public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisV
                     uploadFiles.Add(templeElement);
                 }
                 // HasImage follows the photo list only; adding videos does not change it.
-                MechanicalDiagnosisInfo.HasImage = MechanicalDiagnosisInfo.ImageList.Count > 0;
+                MechanicalDiagnosisInfo.HasImage = MechanicalDiagnosisInfo.ImageList?.Count > 0;
             }
         });
 
