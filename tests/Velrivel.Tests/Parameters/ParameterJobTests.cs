@@ -124,6 +124,17 @@ public class ParameterJobTests : IDisposable
     }
 
     [AvaloniaFact]
+    public async Task AModeSwitchHasRefreshedTheLevelsWhenItsCommandEnds()
+    {
+        await Ready();
+        var (level, changes) = (_vm.AssistRatioes[1], 0);
+        level.Value = 5;
+        level.PropertyChanged += (_, e) => changes += e.PropertyName == "Value" ? 1 : 0;
+        await _vm.CheckedCustomerCommand.Execute();
+        Assert.Equal((1, 2, 5), (_vm.SelectedParamNum, changes, level.Value));
+    }
+
+    [AvaloniaFact]
     public async Task AWriteAsksForALoginFirstThenWritesTheWheelAndBothBlocks()
     {
         await _login.LogoutAsync();
@@ -159,6 +170,7 @@ public class ParameterJobTests : IDisposable
     public async Task CustomerParametersReadAndWriteBack()
     {
         await Login();
+        Assert.True(await _vm.InitCustomerParamForRead());
         Assert.True((await _vm.ReadCustomerParamCommand.Execute()).IsSuccess);
         Assert.Equal(Block("6010")[1..10].Select(b => (int)b), _vm.ViewStartAccelerationes.Select(x => x.Value));
         Assert.Equal(BitConverter.ToUInt16(Block("6010"), 10), _vm.AssistRatioes[0].Value);

@@ -551,7 +551,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
         public Task<bool> InitCustomerParamForRead()
 
         {
-            bool result = false;
+            bool result = true;
             try
             {
                 for (int i = 0; i < AssistRatioes.Count; i++)

@@ -16,6 +16,7 @@ using Microsoft.Extensions.Logging;
 using System.IO;
 using ElneLia.Common;
 using Avalonia;
+using Avalonia.Threading;
 using DynamicData.Binding;
 using System.Globalization;
 using System.Collections.ObjectModel;
@@ -96,10 +97,10 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                 // 如果没有连接
                 if (!IsConnected)
                 {
-                    // Tries to connect with a 300 timeout; the short sleep gives the connection
+                    // Tries to connect with a 300 timeout; the short delay gives the connection
                     // state time to update before IsConnected is checked again.
                     await _parameterSettingService.ConnectionAsync(true, 300);
-                    Thread.Sleep(200);
+                    await Task.Delay(200);
                 }
 
 
@@ -448,7 +449,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
 
         private async Task OnSaveFakeParametersCommand()
         {
-            Task.Run(() =>
+            await Dispatcher.UIThread.InvokeAsync(async () =>
             {
                 // The parameter set is switched before the snapshot; the pause below gives the
                 // switch time to take effect before values are rewritten.
@@ -458,7 +459,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                 var oldValue_AssistRatioes = DeepCopy<ObservableCollection<AssistRatio>>.DeepCopyObjectByXml(AssistRatioes);
                 var oldValue_StartAccelerationes = DeepCopy<ObservableCollection<StartAcceleration>>.DeepCopyObjectByXml(StartAccelerationes);
                 var oldValue_AssistPowers = DeepCopy<ObservableCollection<AssistPower>>.DeepCopyObjectByXml(AssistPowers);
-                Thread.Sleep(200);
+                await Task.Delay(200);
                 for (int i = 0; i < oldValue_AssistRatioes.Count; i++)
                 {
                     // Writing Min first and then the saved value makes each Value change even when
@@ -484,14 +485,14 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
 
         private async Task OnSaveOriginalParametersCommand()
         {
-            Task.Run(() =>
+            await Dispatcher.UIThread.InvokeAsync(async () =>
             {
                 // Same pattern as the other save command, for parameter set 0 with speed limits
                 // and assist powers.
                 SelectedParamNum = 0;
                 var oldValue_SpeedLimits = DeepCopy<ObservableCollection<SpeedLimit>>.DeepCopyObjectByXml(SpeedLimits);
                 var oldValue_AssistPowers = DeepCopy<ObservableCollection<AssistPower>>.DeepCopyObjectByXml(AssistPowers);
-                Thread.Sleep(200);
+                await Task.Delay(200);
                 for (int i = 0; i < oldValue_SpeedLimits.Count; i++)
                 {
                     // Forces a Value change per item, including unchanged ones, by passing through
