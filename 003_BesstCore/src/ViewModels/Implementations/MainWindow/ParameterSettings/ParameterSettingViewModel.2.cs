@@ -70,9 +70,9 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                             IsDefault = false,
                         };
                         // The unknown diameter goes in before the first larger one. If no entry is
-                        // larger, FirstOrDefault gives null and IndexOf gives -1. That -1, like 0,
-                        // is clamped to insert at the front.
-                        WheelSizes.Insert(indexOf_WheelSizes <= 0 ? 0 : indexOf_WheelSizes, insertWheelSize);
+                        // larger, FirstOrDefault gives null and IndexOf gives -1, and it goes at
+                        // the end.
+                        WheelSizes.Insert(indexOf_WheelSizes < 0 ? WheelSizes.Count : indexOf_WheelSizes, insertWheelSize);
                         this.SelectedWheelSize = insertWheelSize;
                         this.OldSelectedWheelSize = insertWheelSize;
                     }
@@ -106,7 +106,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                                 Name = _tempWheelSize,
                                 Value = _tempWheelSize
                             };
-                            circumference.Insert(indexOf_WheelSizeCircumferenceDic <= 0 ? 0 : indexOf_WheelSizeCircumferenceDic, insertCircumference);
+                            circumference.Insert(indexOf_WheelSizeCircumferenceDic < 0 ? circumference.Count : indexOf_WheelSizeCircumferenceDic, insertCircumference);
                             this.SelectedCircumference = insertCircumference;
                             this.CircumferenceMin = circumference.OrderBy(x => x.Value).FirstOrDefault();
                             this.CircumferenceMax = circumference.OrderByDescending(x => x.Value).FirstOrDefault();

@@ -127,9 +127,9 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
         /// <returns></returns>
         private async Task CalRead()
         {
-            // This work is started and not awaited, so CalRead returns before the values are
-            // loaded, and the caller's read result does not reflect whether loading succeeded.
-            _ = Task.Run(() =>
+            // The work runs on a pool thread and is awaited, so CalRead returns once the values
+            // are loaded, and an exception reaches the caller.
+            await Task.Run(() =>
             {
                 //读取出所有动力分级等级相关参数值
                 _totalGear = 9.0f;
@@ -668,9 +668,8 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                                 {
                                     var res1 = circumferenceList.FirstOrDefault(x => x.Value == value);
                                     // The first circumference is used when the value isn't in the
-                                    // list, and also when nothing was selected before, even if a
-                                    // match was found.
-                                    if (res1 == null || SelectedCircumference == null)
+                                    // list.
+                                    if (res1 == null)
                                     {
                                         res1 = circumferenceList.FirstOrDefault();
                                     }
