@@ -8,6 +8,8 @@ public static class SimBox
 {
     static readonly Lazy<Box> box = new(() =>
     {
+        // The box shares this process: its timed replies must not wait for pool threads the jobs sleep on.
+        ThreadPool.SetMinThreads(16, 16);
         var b = new Box();
         b.Start(0);
         Environment.SetEnvironmentVariable("VELRIVEL_BOX", $"127.0.0.1:{b.Port}");

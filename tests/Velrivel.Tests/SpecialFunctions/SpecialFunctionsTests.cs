@@ -24,8 +24,6 @@ public class SpecialFunctionsTests
 
     SpecialFunctionsViewModel Vm()
     {
-        // The box shares this process: its timed replies must not wait for pool threads the jobs sleep on.
-        ThreadPool.SetMinThreads(16, 16);
         var vm = (SpecialFunctionsViewModel)Locator.Current.GetRequiredService<ISpecialFunctionsViewModel>();
         vm.OpenDialog += (_, e) => { dialogs.Add(e.Value); return Task.CompletedTask; };
         vm.CloseDialog += (_, _) => Task.CompletedTask;

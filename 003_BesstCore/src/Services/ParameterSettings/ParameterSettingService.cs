@@ -150,7 +150,7 @@ namespace Besst.Core.Services.ParameterSettings
                     MaxTimeout = 10*1000,//10 seconds timeout
                 };
 
-                var client = new RestClient(options);
+                using var client = new RestClient(options);
                 // Camel-case names so the JSON fields bind to Success, Message and Data.
                 client.UseNewtonsoftJson(new JsonSerializerSettings { ContractResolver = new CamelCasePropertyNamesContractResolver() });
                 var request = new RestRequest { Method = Method.Get };

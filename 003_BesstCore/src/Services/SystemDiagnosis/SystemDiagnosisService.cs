@@ -488,7 +488,7 @@ namespace Besst.Core.Services.SystemDiagnosis
                                 ThrowOnAnyError = false,
                                 MaxTimeout = 10000
                             };
-                            var client = new RestClient(options);
+                            using var client = new RestClient(options);
                             client.UseNewtonsoftJson(new JsonSerializerSettings()
                             {
                                 ContractResolver = new CamelCasePropertyNamesContractResolver()

@@ -478,6 +478,8 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
             catch (Exception ex)
             {
                 _logger.LogError("【CheckConnection】发生错误：" + ex.Message);
+                // A failed tick re-arms the timer too, unless stopping has disposed it.
+                try { _checkCTLVolTimer?.Change(100, 100); } catch (ObjectDisposedException) { }
             }
         }
 

@@ -291,7 +291,7 @@ public partial class ParameterSettingViewModel
             {
                 // Single connection attempt, then a short pause before IsConnected is read again.
                 await _parameterSettingService.ConnectionAsync(true, 300);
-                System.Threading.Thread.Sleep(200);
+                await Task.Delay(200);
             }
             if (IsConnected)
             {
