@@ -29,6 +29,7 @@ public class DeviceTests
     [Fact]
     public async Task OnlineFlagsTurnOnFromTheBroadcasts()
     {
+        Diagnosis.Stage.Retire();
         NotityService.HMIOnline = NotityService.CTLOnline = NotityService.BATOnline = NotityService.IOTOnline = false;
         var notity = new NotityService();
         notity.StartParseNotityCan();

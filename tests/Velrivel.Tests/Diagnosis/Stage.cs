@@ -56,7 +56,7 @@ public static class Stage
     /// The apps of earlier tests leave their diagnosis pages behind, whose online timers would go on clearing the
     /// static online flags this page reads: they are stopped.
     /// </summary>
-    static void Retire()
+    public static void Retire()
     {
         var timer = typeof(SystemDiagnosisViewModel).GetField("_autoCheckOnlineTimer", BindingFlags.NonPublic | BindingFlags.Instance);
         foreach (var other in Locator.Current.GetServices<ISystemDiagnosisViewModel>().Where(v => v != Vm))
