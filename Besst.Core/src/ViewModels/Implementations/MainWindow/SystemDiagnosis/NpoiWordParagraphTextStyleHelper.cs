@@ -1,14 +1,14 @@
 using NPOI.OpenXmlFormats.Wordprocessing;
 using NPOI.XWPF.UserModel;
 
-namespace YY_Utility;
+namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis;
 
 /// <summary>
 /// Builds the styled paragraphs of the diagnosis report (Word, NPOI).
 /// </summary>
 public class NpoiWordParagraphTextStyleHelper
 {
-    public static readonly NpoiWordParagraphTextStyleHelper _ = new();
+    public static readonly NpoiWordParagraphTextStyleHelper Instance = new();
 
     /// <summary>
     /// A body paragraph of the document.

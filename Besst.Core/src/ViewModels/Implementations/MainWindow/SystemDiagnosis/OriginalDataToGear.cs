@@ -9,7 +9,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis;
 /// </summary>
 public class OriginalDataToGear
 {
-    private List<Groups> gearFliter = new ();//档位数据集合
+    private List<Groups> gearFilter = new ();//档位数据集合
     private float gearMode = 5.0f;
     public OriginalDataToGear()
     {
@@ -35,14 +35,14 @@ public class OriginalDataToGear
                 // gearMode keeps the mode from the latest call, and the lookup below reads it
                 // straight back.
                 gearMode = mode;
-                result = gearFliter.Find(gp => gp.Index == gearMode).Items.Find(itm => itm.Name == gearCode).Value;
+                result = gearFilter.Find(gp => gp.Index == gearMode).Items.Find(itm => itm.Name == gearCode).Value;
             }
             else//没有固定的档位模式
             {
                 gearMode = mode;
                 // Any other mode has no group, so the method returns the empty string instead of
                 // throwing.
-                var groupData = gearFliter.Find(gp => gp.Index == gearMode);
+                var groupData = gearFilter.Find(gp => gp.Index == gearMode);
                 if (groupData == null) return result;
                 result = groupData.Items.Find(itm => itm.Name == gearCode).Value;
             }
@@ -60,7 +60,7 @@ public class OriginalDataToGear
     public void ParamsInfoInit()
     {
         // Clearing first stops a repeated call from adding each group a second time.
-        gearFliter.Clear();
+        gearFilter.Clear();
         //-------档位3----------------------------------------
         Groups gear3 = new Groups();
         // The same raw code means a different level in each mode. Code 21 is "3" in mode 4 but "6"
@@ -92,7 +92,7 @@ public class OriginalDataToGear
         itemg3.Value = "walk";
         gear3.Items.Add(itemg3);
 
-        gearFliter.Add(gear3);
+        gearFilter.Add(gear3);
         //-------------------------------------------
         //-------档位4----------------------------------------
         Groups gear4 = new Groups();
@@ -128,7 +128,7 @@ public class OriginalDataToGear
         itemg4.Value = "walk";
         gear4.Items.Add(itemg4);
 
-        gearFliter.Add(gear4);
+        gearFilter.Add(gear4);
 
         //-------------------------------------------
         //-------档位5----------------------------------------
@@ -170,7 +170,7 @@ public class OriginalDataToGear
         itemg5.Value = "walk";
         gear5.Items.Add(itemg5);
 
-        gearFliter.Add(gear5);
+        gearFilter.Add(gear5);
 
         //-------------------------------------------
         //-------档位9----------------------------------------
@@ -232,7 +232,7 @@ public class OriginalDataToGear
         itemg9.Value = "walk";
         gear9.Items.Add(itemg9);
 
-        gearFliter.Add(gear9);
+        gearFilter.Add(gear9);
 
     }
 }

@@ -144,10 +144,9 @@ public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisV
     /// <returns></returns>
     private async Task GoToMechanicalAsync()
     {
-        var goToMecalEvent = new GoToMechanicalEventArgs { Type = "Mechanical" };
         // Raise the navigation event before closing the dialog, so listeners see the target type
         // while the dialog is still open.
-        GoToMechanicalEvent.Raise(this, goToMecalEvent);
+        GoToMechanicalEvent.Raise(this, new GoToMechanicalEventArgs { Type = "Mechanical" });
         if (CloseDialog != null)
         {
             await CloseDialog(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel()));
@@ -159,8 +158,7 @@ public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisV
     /// <returns></returns>
     private async Task GoToElectronicAsync()
     {
-        var goToElecEvent = new GoToMechanicalEventArgs { Type = "Electronic" };
-        GoToMechanicalEvent.Raise(this, goToElecEvent);
+        GoToMechanicalEvent.Raise(this, new GoToMechanicalEventArgs { Type = "Electronic" });
         if (CloseDialog != null)
         {
             await CloseDialog(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel()));

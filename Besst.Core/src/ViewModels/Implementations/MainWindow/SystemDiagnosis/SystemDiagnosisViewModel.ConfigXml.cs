@@ -275,8 +275,8 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
 
                     // The same item instance goes into both collections, so a later change to one
                     // entry is visible through the other.
-                    var inswx = AllDiagnosisItems.FirstOrDefault(x => x.Sort == sort);
-                    if (inswx == null)
+                    var existingAllItem = AllDiagnosisItems.FirstOrDefault(x => x.Sort == sort);
+                    if (existingAllItem == null)
                     {
                         AllDiagnosisItems.Add(diagnosisItem);
                     }
@@ -322,19 +322,19 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
 
                 foreach (XmlNode node in xml.SelectSingleNode("UnitProblem").SelectNodes("UnitInfo"))
                 {
-                    var hi = new FirmWareInfo();
+                    var firmWareInfo = new FirmWareInfo();
 
                     var e = (XmlElement)node;
                     var name = e.GetAttribute("Name").ToString();
                     var union = e.GetAttribute("Union").ToString();
                     var code = e.GetAttribute("Code").ToString();
-                    hi.Name = name;
-                    hi.Union = union;
-                    hi.Code = code;
-                    hi.Device = GetDeviceBasiceCommonDevice(union);
-                    if (hi.FirmWareProblemItems == null)
+                    firmWareInfo.Name = name;
+                    firmWareInfo.Union = union;
+                    firmWareInfo.Code = code;
+                    firmWareInfo.Device = GetDeviceBasiceCommonDevice(union);
+                    if (firmWareInfo.FirmWareProblemItems == null)
                     {
-                        hi.FirmWareProblemItems = new ObservableCollection<FirmWareProblemItem>();
+                        firmWareInfo.FirmWareProblemItems = new ObservableCollection<FirmWareProblemItem>();
                     }
 
                     // Only child elements named Problem count. Text, comments and other elements
@@ -352,14 +352,14 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                                 Code= problemCode,
                                 IsChecked=false
                             };                        
-                            hi.FirmWareProblemItems.Add(firmWareProblemItem);
+                            firmWareInfo.FirmWareProblemItems.Add(firmWareProblemItem);
                         }
                     }
 
 
                     // The list is never cleared here, so each call appends the whole catalogue
                     // again.
-                    MechanicalDiagnosisInfo.FirmWareInfos.Add(hi);
+                    MechanicalDiagnosisInfo.FirmWareInfos.Add(firmWareInfo);
 
                 }
 
@@ -645,7 +645,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
             // They are matched to items by position, so an item with Sort 0 reads the fifth
             // property. This depends on the order reflection returns the properties in, and every
             // declared property must be a bool or the cast above throws.
-            var xxx = list.Skip(4).ToArray();
+            var testItemFlags = list.Skip(4).ToArray();
 
             DiagnosisItems.Clear();
 
@@ -687,7 +687,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                 // Sort indexes the kept flags directly, so it must be below their count. With nine
                 // bool properties, Sort may be 0 to 4. A missing or unparsable Sort becomes 0 and
                 // reads the first kept flag.
-                if (ins == null && xxx[sort])
+                if (ins == null && testItemFlags[sort])
                 {
                     DiagnosisItems.Add(diagnosisItem);
                 }

@@ -66,7 +66,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
         /// </summary>
         private DateTime lastCTLOnTime;
         private DateTime lastHMIOnTime;
-        private bool isCTLOnHIMOff;
+        private bool isCTLOnHMIOff;
 
         /// <summary>
         /// Starts at zero, like every field here, with no initializer.
@@ -118,6 +118,6 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
         /// An ObservableAsPropertyHelper exposes the latest value of an observable through Value.
         /// Until the first value arrives, Value holds the default login state.
         /// </summary>
-        private ObservableAsPropertyHelper<LoginState> _isLogin;
+        private ObservableAsPropertyHelper<LoginState> _loginState;
     }
 }

@@ -208,8 +208,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                             for (var i = 0; i < batStrNumInt; i++)
                             {
                                 // Frame numbers sent are 1-based, from 1 to batStrNumInt.
-                                var toHex = (i + 1).ToString();
-                                var CellVolList = await _canReadService.getCellVol(toHex);
+                                var CellVolList = await _canReadService.getCellVol((i + 1).ToString());
                                 CellVol += string.Join(",", CellVolList);
                                 if (i != batStrNumInt - 1)
                                 {
@@ -250,7 +249,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                     //提取中 全局控制灯光变化（偶尔会出现写入功能码后无法提取数据的情况，先提再写保证用户体验）
                     tokenSource.Cancel();
                     // The 100 ms pause is longer than one 50 ms step, so the progress loop
-                    // normally sees the cancellation and stops before 241 writes 100. If the read
+                    // normally sees the cancellation and stops before the line below writes 100. If the read
                     // took longer than about 5 s, the loop has already ended at 99.
                     System.Threading.Thread.Sleep(100);
                     deviceInfoObj.ReadDeviceInfoProgress = 100;
@@ -382,14 +381,14 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
         private async Task<bool> SystemDiagnosis(bool isStart)
         {
             //用于判定开启或关闭系统诊断的结果，默认为fasle
-            var switchResutl = false;
+            var switchResult = false;
             //44=唤醒 所有ECU
             var setKeyHighLow = false;
             try
             {
                 if (isStart)
                 {
-                    switchResutl = await _deviceToolService.SwitchModel("01");//01代表进入诊断模式
+                    switchResult = await _deviceToolService.SwitchModel("01");//01代表进入诊断模式
                     System.Threading.Thread.Sleep(500);//写入功能码后必须要延迟一段时间后才能写入下一个功能码
 
                     setKeyHighLow = await _deviceToolService.WakeUpAsync("0000");
@@ -414,7 +413,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                     device.canpacketDelegate -= ProcessPacket;
 
                     setKeyHighLow = await _deviceToolService.WakeUpAsync("0101");
-                    switchResutl = await _deviceToolService.SwitchModel("00");
+                    switchResult = await _deviceToolService.SwitchModel("00");
                     //释放定时器
                     if (_checkCTLVolTimer != null) { _checkCTLVolTimer.Dispose(); }
                     _checkCTLVolTimer = null;
@@ -428,7 +427,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
             }
             // This returns true only when both the mode switch and the wake call returned true.
             // Results already stored are kept even if a later step throws.
-            return switchResutl && setKeyHighLow;
+            return switchResult && setKeyHighLow;
         }
 
         /// <summary>
@@ -448,7 +447,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                 // exactly 10 meets neither branch.
                 double ctlvolm = ctlvol * 0.109;
                 //如果就绪则使用CTL工具唤醒HMI
-                if (ctlvolm > 10 && isCTLOnHIMOff)
+                if (ctlvolm > 10 && isCTLOnHMIOff)
                 {
                     await _deviceToolService.WakeUpAsync("0100");
                 }
@@ -466,7 +465,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                 }
                 // The flag is cleared on every tick, so the "0100" wake is sent only when
                 // ProcessPacket saw the condition since the previous tick.
-                isCTLOnHIMOff = false;
+                isCTLOnHMIOff = false;
                 if (_checkCTLVolTimer != null)
                 {
                     // Stopping disposes the timer and sets it to null while a callback may still be
@@ -505,7 +504,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
             // has been silent for more than 100 ms. CheckConnection acts on it at its next tick.
             if (ctlms <= 100 && hmims > 100)
             {
-                isCTLOnHIMOff = true;
+                isCTLOnHMIOff = true;
             }
         }
 

@@ -153,7 +153,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                                 }
                                 else
                                 {
-                                    LoadDeviceBaseice(DEVICE.BAT, _batOnline);
+                                    LoadDeviceBasic(DEVICE.BAT, _batOnline);
                                 }
                             }
                             else
@@ -174,7 +174,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                                 }
                                 else
                                 {
-                                    LoadDeviceBaseice(DEVICE.CTL, _ctlOnline);
+                                    LoadDeviceBasic(DEVICE.CTL, _ctlOnline);
                                 }
                             }
                             else
@@ -194,7 +194,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                                 }
                                 else
                                 {
-                                    LoadDeviceBaseice(DEVICE.HMI, _hmiOnline);
+                                    LoadDeviceBasic(DEVICE.HMI, _hmiOnline);
                                 }
                             }
                             else
@@ -213,7 +213,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                                 }
                                 else
                                 {
-                                    LoadDeviceBaseice(DEVICE.IOT, _iotOnline);
+                                    LoadDeviceBasic(DEVICE.IOT, _iotOnline);
                                 }
                             }
                             else
@@ -251,11 +251,11 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                 NotityService.HMIOnline = false;
                 NotityService.IOTOnline = false;
             }
-            catch (Exception err3)
+            catch (Exception ex)
             {
                 // Errors are swallowed so a failed check never stops the timer callback from
                 // running again.
-                string mes = err3.Message;
+                string mes = ex.Message;
             }
         }
         public async void ShowLoading()
@@ -277,9 +277,9 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
         /// Copies display data from the AllDeviceBasices template for one unit and adds it with
         /// empty read results; if no template exists for that unit nothing is added.
         /// </summary>
-        private void LoadDeviceBaseice(DEVICE dEVICE, bool isSelected)
+        private void LoadDeviceBasic(DEVICE device, bool isSelected)
         {
-            var sourceDeviceBasic = AllDeviceBasices.FirstOrDefault(x => x.Device == dEVICE);
+            var sourceDeviceBasic = AllDeviceBasices.FirstOrDefault(x => x.Device == device);
             if (sourceDeviceBasic != null)
             {
                 var deviceBasic = new DeviceBasic()
@@ -287,7 +287,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                     Name = sourceDeviceBasic.Name,
                     ImagePath = sourceDeviceBasic.ImagePath,
                     InfoImagePath = sourceDeviceBasic.InfoImagePath,
-                    Device = dEVICE,
+                    Device = device,
                     IsSelected = isSelected,
                     Union = sourceDeviceBasic.Union,
                     Sort = sourceDeviceBasic.Sort,
@@ -338,17 +338,17 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                     SelectedErrorCode = ErrorCodes[0];
                 }
 
-                var cloudErrorCodei_ByLanguage = await _systemDiagnosisService.GetAllErrorCodeFromCloudBySingle(languageCode);
+                var cloudErrorCodes = await _systemDiagnosisService.GetAllErrorCodeFromCloudBySingle(languageCode);
                 // A Code of 0 means the cloud call succeeded; with a null Data nothing is saved
                 // and the local list already shown stays.
-                if (cloudErrorCodei_ByLanguage != null && cloudErrorCodei_ByLanguage.Code == 0)
+                if (cloudErrorCodes != null && cloudErrorCodes.Code == 0)
                 {
-                    if (cloudErrorCodei_ByLanguage != null && cloudErrorCodei_ByLanguage.Code == 0)
+                    if (cloudErrorCodes != null && cloudErrorCodes.Code == 0)
                     {
-                        if (cloudErrorCodei_ByLanguage.Data != null)
+                        if (cloudErrorCodes.Data != null)
                         {
                             List<AllErrorInfo> allCloudErrorInfos = new List<AllErrorInfo>();
-                            foreach (var item in cloudErrorCodei_ByLanguage.Data)
+                            foreach (var item in cloudErrorCodes.Data)
                             {
                                 allCloudErrorInfos.Add(item);
                             }

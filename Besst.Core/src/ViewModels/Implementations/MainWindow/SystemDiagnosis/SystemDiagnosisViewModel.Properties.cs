@@ -50,7 +50,7 @@ public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisV
     [Reactive] private partial DiagnosisParts CopySelectedDiagnosisParts { get; set; }
 
     /// 当前的登录状态
-    public LoginState LoginState => _isLogin?.Value ?? default;
+    public LoginState LoginState => _loginState?.Value ?? default;
 
     /// 当前选择的型号
     public DeviceBasic SelectedDevice

@@ -20,7 +20,6 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using YY_Utility;
 
 
 namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
@@ -41,7 +40,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
             // again after the user confirms, so the two can differ.
             string createDate = "DIAGNOSIS REPORT " + DateTime.Now.ToString("yyyyMMdd_HHmmssfff");
             
-            SaveFileDialog openFileDialog1 = new SaveFileDialog 
+            SaveFileDialog saveFileDialog = new SaveFileDialog 
             {
                 Filters = new List<FileDialogFilter>()
                 {
@@ -51,21 +50,21 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                 InitialFileName = createDate
             };
             var mainWindow = _mainWindowProvider.GetMainWindow();
-            var openFileResult = await openFileDialog1.ShowAsync(mainWindow);
+            var savePath = await saveFileDialog.ShowAsync(mainWindow);
             
             // A cancelled dialog returns null, so nothing is written, sent or cleared.
-            if (openFileResult != null)
+            if (savePath != null)
             {
                 try
                 {
-                    string filePath = Path.Combine(openFileResult);
+                    string filePath = Path.Combine(savePath);
 
                     // FileMode.Create replaces an existing file of that name. The file exists from
                     // this point on, so a failure before document.Write leaves it empty on disk.
                     using (FileStream stream = new FileStream(filePath, FileMode.Create, FileAccess.Write))
                     {
                         XWPFDocument document = new XWPFDocument();
-                        document.SetParagraph(NpoiWordParagraphTextStyleHelper._.ParagraphInstanceSetting(document, "E-BIKE DIAGNOSIS REPORT", true, 26, "宋体", ParagraphAlignment.CENTER, false), 0);
+                        document.SetParagraph(NpoiWordParagraphTextStyleHelper.Instance.ParagraphInstanceSetting(document, "E-BIKE DIAGNOSIS REPORT", true, 26, "宋体", ParagraphAlignment.CENTER, false), 0);
 
                         // This JSON object is built alongside the document and handed to
                         // SaveReport. It has device, test and result sections plus four number
@@ -132,27 +131,27 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                         // two-column tables use 1700 + 3300 for the same total.
                         Table0.Width = defaultTableWidth;
                         Table0.SetColumnWidth(0, defaultFirstColumnWidth);
-                        Table0.SetColumnWidth(1, (ulong)1100);
-                        Table0.SetColumnWidth(2, (ulong)1100);
-                        Table0.SetColumnWidth(3, (ulong)1100);
-                        Table0.GetRow(0).GetCell(0).SetParagraph(NpoiWordParagraphTextStyleHelper._.SetTableParagraphInstanceSetting(document, Table0, "Store Info", pLeft, textPosition24, true, fontSize12));
+                        Table0.SetColumnWidth(1, 1100);
+                        Table0.SetColumnWidth(2, 1100);
+                        Table0.SetColumnWidth(3, 1100);
+                        Table0.GetRow(0).GetCell(0).SetParagraph(NpoiWordParagraphTextStyleHelper.Instance.SetTableParagraphInstanceSetting(document, Table0, "Store Info", pLeft, textPosition24, true, fontSize12));
                         // After columns 1 to 3 are merged, row 0 holds two cells, so GetCell(1)
                         // below is the merged cell. Row 2 has no merge, and its cells 2 and 3 stay
                         // blank.
                         Table0.GetRow(0).MergeCells(1, 3);
-                        Table0.GetRow(0).GetCell(1).SetParagraph(NpoiWordParagraphTextStyleHelper._.SetTableParagraphInstanceSetting(document, Table0, "", pLeft, textPosition24));
+                        Table0.GetRow(0).GetCell(1).SetParagraph(NpoiWordParagraphTextStyleHelper.Instance.SetTableParagraphInstanceSetting(document, Table0, "", pLeft, textPosition24));
 
-                        Table0.GetRow(1).GetCell(0).SetParagraph(NpoiWordParagraphTextStyleHelper._.SetTableParagraphInstanceSetting(document, Table0, "Store Name", pLeft, textPosition24));
-                        Table0.GetRow(1).GetCell(1).SetParagraph(NpoiWordParagraphTextStyleHelper._.SetTableParagraphInstanceSetting(document, Table0, storeInfoStoreName, pLeft, textPosition24));
-                        Table0.GetRow(1).GetCell(2).SetParagraph(NpoiWordParagraphTextStyleHelper._.SetTableParagraphInstanceSetting(document, Table0, "Store Email", pLeft, textPosition24));
-                        Table0.GetRow(1).GetCell(3).SetParagraph(NpoiWordParagraphTextStyleHelper._.SetTableParagraphInstanceSetting(document, Table0, storeInfoEmail, pLeft, textPosition24));
+                        Table0.GetRow(1).GetCell(0).SetParagraph(NpoiWordParagraphTextStyleHelper.Instance.SetTableParagraphInstanceSetting(document, Table0, "Store Name", pLeft, textPosition24));
+                        Table0.GetRow(1).GetCell(1).SetParagraph(NpoiWordParagraphTextStyleHelper.Instance.SetTableParagraphInstanceSetting(document, Table0, storeInfoStoreName, pLeft, textPosition24));
+                        Table0.GetRow(1).GetCell(2).SetParagraph(NpoiWordParagraphTextStyleHelper.Instance.SetTableParagraphInstanceSetting(document, Table0, "Store Email", pLeft, textPosition24));
+                        Table0.GetRow(1).GetCell(3).SetParagraph(NpoiWordParagraphTextStyleHelper.Instance.SetTableParagraphInstanceSetting(document, Table0, storeInfoEmail, pLeft, textPosition24));
 
-                        Table0.GetRow(2).GetCell(0).SetParagraph(NpoiWordParagraphTextStyleHelper._.SetTableParagraphInstanceSetting(document, Table0, "Store Tel.", pLeft, textPosition24));
-                        Table0.GetRow(2).GetCell(1).SetParagraph(NpoiWordParagraphTextStyleHelper._.SetTableParagraphInstanceSetting(document, Table0, storeInfoTel, pLeft, textPosition24));
+                        Table0.GetRow(2).GetCell(0).SetParagraph(NpoiWordParagraphTextStyleHelper.Instance.SetTableParagraphInstanceSetting(document, Table0, "Store Tel.", pLeft, textPosition24));
+                        Table0.GetRow(2).GetCell(1).SetParagraph(NpoiWordParagraphTextStyleHelper.Instance.SetTableParagraphInstanceSetting(document, Table0, storeInfoTel, pLeft, textPosition24));
 
-                        Table0.GetRow(3).GetCell(0).SetParagraph(NpoiWordParagraphTextStyleHelper._.SetTableParagraphInstanceSetting(document, Table0, "Store Address", pLeft, textPosition24));
+                        Table0.GetRow(3).GetCell(0).SetParagraph(NpoiWordParagraphTextStyleHelper.Instance.SetTableParagraphInstanceSetting(document, Table0, "Store Address", pLeft, textPosition24));
                         Table0.GetRow(3).MergeCells(1, 3);
-                        Table0.GetRow(3).GetCell(1).SetParagraph(NpoiWordParagraphTextStyleHelper._.SetTableParagraphInstanceSetting(document, Table0, storeInfoAddress, pLeft, textPosition24));
+                        Table0.GetRow(3).GetCell(1).SetParagraph(NpoiWordParagraphTextStyleHelper.Instance.SetTableParagraphInstanceSetting(document, Table0, storeInfoAddress, pLeft, textPosition24));
 
                         var row1 = 1;
                         var coulumn1 = 2;
@@ -171,7 +170,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                         // table has rows, or indexing throws.
                         for (int row = 0; row < row1; row++)
                         {
-                            ((CT_TrPrBase)(Table1.GetRow(row).GetCTRow().AddNewTrPr())).AddNewTrHeight().val = 426;
+                            Table1.GetRow(row).GetCTRow().AddNewTrPr().AddNewTrHeight().val = 426;
                             var curText = initTableTextList1[row];
                             var midText = initTableContentList1[row];
                             for (int column = 0; column < coulumn1; column++)
@@ -179,8 +178,8 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                                 var isBold = (row == 0 && column == 0);
                                 var fontSize = (row == 0 && column == 0) ? 12 : 10;
                                 var nowText = (column == 0) ? curText : midText;
-                                Table1.GetRow(row).GetCell(column).SetParagraph(NpoiWordParagraphTextStyleHelper._.SetTableParagraphInstanceSetting(document, Table1, nowText, pLeft, textPosition20, isBold, fontSize));
-                                ((CT_TcPrBase)(Table1.GetRow(row).GetCell(column).GetCTTc().AddNewTcPr())).AddNewVAlign().val = ST_VerticalJc.center;
+                                Table1.GetRow(row).GetCell(column).SetParagraph(NpoiWordParagraphTextStyleHelper.Instance.SetTableParagraphInstanceSetting(document, Table1, nowText, pLeft, textPosition20, isBold, fontSize));
+                                Table1.GetRow(row).GetCell(column).GetCTTc().AddNewTcPr().AddNewVAlign().val = ST_VerticalJc.center;
                             }
 
                         }
@@ -215,8 +214,8 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                                 var isBold = (row == 0 && column == 0);
                                 var fontSize = (row == 0 && column == 0) ? 12 : 10;
                                 var nowText = (column == 0) ? curText : midText;
-                                Table2.GetRow(row).GetCell(column).SetParagraph(NpoiWordParagraphTextStyleHelper._.SetTableParagraphInstanceSetting(document, Table2, nowText, pLeft, textPosition20, isBold, fontSize));
-                                ((CT_TcPrBase)(Table2.GetRow(row).GetCell(column).GetCTTc().AddNewTcPr())).AddNewVAlign().val = ST_VerticalJc.center;
+                                Table2.GetRow(row).GetCell(column).SetParagraph(NpoiWordParagraphTextStyleHelper.Instance.SetTableParagraphInstanceSetting(document, Table2, nowText, pLeft, textPosition20, isBold, fontSize));
+                                Table2.GetRow(row).GetCell(column).GetCTTc().AddNewTcPr().AddNewVAlign().val = ST_VerticalJc.center;
                             }
                         }
 
@@ -304,8 +303,8 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                                 var isBold = (row == 0 && column == 0);
                                 var fontSize = (row == 0 && column == 0) ? 12 : 10;
                                 var nowText = (column == 0) ? curText : midText;
-                                Table3.GetRow(row).GetCell(column).SetParagraph(NpoiWordParagraphTextStyleHelper._.SetTableParagraphInstanceSetting(document, Table3, nowText, pLeft, textPosition20, isBold, fontSize));
-                                ((CT_TcPrBase)(Table3.GetRow(row).GetCell(column).GetCTTc().AddNewTcPr())).AddNewVAlign().val = ST_VerticalJc.center;
+                                Table3.GetRow(row).GetCell(column).SetParagraph(NpoiWordParagraphTextStyleHelper.Instance.SetTableParagraphInstanceSetting(document, Table3, nowText, pLeft, textPosition20, isBold, fontSize));
+                                Table3.GetRow(row).GetCell(column).GetCTTc().AddNewTcPr().AddNewVAlign().val = ST_VerticalJc.center;
                             }
                         }
 
@@ -407,8 +406,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                             }
                             else if (tempSpeedValue > 0)
                             {
-                                var tempSpeedValue2 = tempSpeedValue / 100;
-                                SpeedLimit = tempSpeedValue2.ToString();
+                                SpeedLimit = (tempSpeedValue / 100).ToString();
                             }
                         }
                         initTableContentList4.Add(SpeedLimit);
@@ -423,7 +421,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                                 var isBold = (row == 0 && column == 0);
                                 var fontSize = (row == 0 && column == 0) ? 12 : 10;
                                 var nowText = (column == 0) ? curText : midText;
-                                Table4.GetRow(row).GetCell(column).SetParagraph(NpoiWordParagraphTextStyleHelper._.SetTableParagraphInstanceSetting(document, Table4, nowText, pLeft, textPosition20, isBold, fontSize));
+                                Table4.GetRow(row).GetCell(column).SetParagraph(NpoiWordParagraphTextStyleHelper.Instance.SetTableParagraphInstanceSetting(document, Table4, nowText, pLeft, textPosition20, isBold, fontSize));
                             }
                         }
 
@@ -559,7 +557,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                                 var isBold = (row == 0 && column == 0);
                                 var fontSize = (row == 0 && column == 0) ? 12 : 10;
                                 var nowText = (column == 0) ? curText : midText;
-                                Table5.GetRow(row).GetCell(column).SetParagraph(NpoiWordParagraphTextStyleHelper._.SetTableParagraphInstanceSetting(document, Table5, nowText, pLeft, textPosition20, isBold, fontSize));
+                                Table5.GetRow(row).GetCell(column).SetParagraph(NpoiWordParagraphTextStyleHelper.Instance.SetTableParagraphInstanceSetting(document, Table5, nowText, pLeft, textPosition20, isBold, fontSize));
                             }
                         }
 
@@ -666,7 +664,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                                 var isBold = (row == 0 && column == 0);
                                 var fontSize = (row == 0 && column == 0) ? 12 : 10;
                                 var nowText = (column == 0) ? curText : midText;
-                                Table7.GetRow(row).GetCell(column).SetParagraph(NpoiWordParagraphTextStyleHelper._.SetTableParagraphInstanceSetting(document, Table7, nowText, pLeft, textPosition20, isBold, fontSize));
+                                Table7.GetRow(row).GetCell(column).SetParagraph(NpoiWordParagraphTextStyleHelper.Instance.SetTableParagraphInstanceSetting(document, Table7, nowText, pLeft, textPosition20, isBold, fontSize));
                             }
                         }
 
@@ -723,7 +721,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
 
                         // A part that is not connected, or connected but not read, is reported as
                         // "None" whatever its ReadStatus holds.
-                        var dispalyStatus = (displayDevice != null && displayDevice.IsReaded) ? displayDevice.ReadStatus : "None";
+                        var displayStatus = (displayDevice != null && displayDevice.IsReaded) ? displayDevice.ReadStatus : "None";
                         var ctlStatus = (controlerDevice != null && controlerDevice.IsReaded) ? controlerDevice.ReadStatus : "None";
                         var batStatus = (batteryDevice != null && batteryDevice.IsReaded) ? batteryDevice.ReadStatus : "None";
                         var pedStatus = (pedalDevice != null && pedalDevice.IsReaded) ? pedalDevice.ReadStatus : "None";
@@ -731,7 +729,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                         // ldic is indexed directly, so it must hold a key for every ReadStatus
                         // value and for "None". A missing key throws KeyNotFoundException, which
                         // lands in the catch and shows the failure dialog.
-                        result_initTableContentList.Add(ldic[dispalyStatus]);
+                        result_initTableContentList.Add(ldic[displayStatus]);
                         result_initTableContentList.Add(ldic[ctlStatus]);
                         result_initTableContentList.Add(ldic[batStatus]);
                         result_initTableContentList.Add(ldic[pedStatus]);
@@ -744,7 +742,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                                 var isBold = (row == 0 && column == 0);
                                 var fontSize = (row == 0 && column == 0) ? 12 : 10;
                                 var nowText = (column == 0) ? curText : midText;
-                                ResultTable.GetRow(row).GetCell(column).SetParagraph(NpoiWordParagraphTextStyleHelper._.SetTableParagraphInstanceSetting(document, ResultTable, nowText, pLeft, textPosition20, isBold, fontSize));
+                                ResultTable.GetRow(row).GetCell(column).SetParagraph(NpoiWordParagraphTextStyleHelper.Instance.SetTableParagraphInstanceSetting(document, ResultTable, nowText, pLeft, textPosition20, isBold, fontSize));
                             }
                         }
 
@@ -766,7 +764,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                         // "false" and "Fail".
                         List<string> valueList10 = new List<string>()
                         {
-                            (dispalyStatus == _textReadStatusSuccess) ? "true" : "false",
+                            (displayStatus == _textReadStatusSuccess) ? "true" : "false",
                             (ctlStatus == _textReadStatusSuccess) ? "true" : "false",
                             (batStatus == _textReadStatusSuccess) ? "true" : "false",
                             (pedStatus == _textReadStatusSuccess) ? "true" : "false",
@@ -842,7 +840,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                                 var isBold = (row == 0 && column == 0);
                                 var fontSize = (row == 0 && column == 0) ? 12 : 10;
                                 var nowText = (column == 0) ? curText : midText;
-                                TestTable.GetRow(row).GetCell(column).SetParagraph(NpoiWordParagraphTextStyleHelper._.SetTableParagraphInstanceSetting(document, TestTable, nowText, pLeft, textPosition20, isBold, fontSize));
+                                TestTable.GetRow(row).GetCell(column).SetParagraph(NpoiWordParagraphTextStyleHelper.Instance.SetTableParagraphInstanceSetting(document, TestTable, nowText, pLeft, textPosition20, isBold, fontSize));
                             }
                         }
 
@@ -903,14 +901,14 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                             XWPFTable Table00 = document.CreateTable(1, 1);
                             Table00.Width = defaultTableWidth;
                             Table00.SetColumnWidth(0, (ulong)defaultTableWidth);
-                            Table00.GetRow(0).GetCell(0).SetParagraph(NpoiWordParagraphTextStyleHelper._.SetTableParagraphInstanceSetting(document, Table00, "Mechanical Diagnosis", pLeft, textPosition20, true, 14));
+                            Table00.GetRow(0).GetCell(0).SetParagraph(NpoiWordParagraphTextStyleHelper.Instance.SetTableParagraphInstanceSetting(document, Table00, "Mechanical Diagnosis", pLeft, textPosition20, true, 14));
 
                             if (isProblemNotEmpty)
                             {
                                 XWPFTable Table01 = document.CreateTable(1, 1);
                                 Table01.Width = defaultTableWidth;
                                 Table01.SetColumnWidth(0, (ulong)defaultTableWidth);
-                                Table01.GetRow(0).GetCell(0).SetParagraph(NpoiWordParagraphTextStyleHelper._.SetTableParagraphInstanceSetting(document, Table01, "Description:" + MechanicalDiagnosisInfo.Problem, pLeft, textPosition20));
+                                Table01.GetRow(0).GetCell(0).SetParagraph(NpoiWordParagraphTextStyleHelper.Instance.SetTableParagraphInstanceSetting(document, Table01, "Description:" + MechanicalDiagnosisInfo.Problem, pLeft, textPosition20));
                             }
 
                             if (hasImage)
@@ -921,7 +919,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                                     ImageTable.Width = defaultTableWidth;
                                     ImageTable.SetColumnWidth(0, (ulong)defaultTableWidth);
 
-                                    ImageTable.GetRow(0).GetCell(0).SetParagraph(NpoiWordParagraphTextStyleHelper._.SetTableParagraphInstanceSetting(document, ImageTable, "Image ", pLeft, textPosition20, false, 10));
+                                    ImageTable.GetRow(0).GetCell(0).SetParagraph(NpoiWordParagraphTextStyleHelper.Instance.SetTableParagraphInstanceSetting(document, ImageTable, "Image ", pLeft, textPosition20, false, 10));
 
                                     XWPFTableCell Cell1 = ImageTable.GetRow(1).GetCell(0);
 
@@ -933,14 +931,14 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                                     // document.Write.
                                     using (FileStream file = new FileStream(MechanicalDiagnosisInfo.ImageList[i].Path, FileMode.Open, FileAccess.Read))
                                     {
-                                        XWPFRun srceenShotRun1 = Cell1.AddParagraph().CreateRun();
+                                        XWPFRun imageRun = Cell1.AddParagraph().CreateRun();
                                         //根据图片真实大小设定跟word文档那个大小，可以不设置
                                         int width = (int)(ImageWidth / 587.00 * 38.4 * 9525);
                                         int height = (int)(ImageHeight / 587.00 * 38.4 * 9525);
                                         // The picture type and name follow the photo's own format.
                                         var extension = Path.GetExtension(MechanicalDiagnosisInfo.ImageList[i].Path).ToLower();
                                         var pictureType = extension == ".png" ? PictureType.PNG : extension == ".bmp" ? PictureType.BMP : PictureType.JPEG;
-                                        srceenShotRun1.AddPicture(file, (int)pictureType, "MechanicalDiagnosis" + i.ToString() + extension, width, height);
+                                        imageRun.AddPicture(file, (int)pictureType, "MechanicalDiagnosis" + i.ToString() + extension, width, height);
                                     }
                                 }
                             }
@@ -954,28 +952,28 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
 
                                     var FirmWareProblemItems = FirmWareInfo.FirmWareProblemItems.Where(x => x.IsChecked == true).ToList();
                                     var row7 = FirmWareProblemItems.Count;
-                                    var coulumn7 = 2;
+                                    var headerRowCount = 2;
 
                                     // An entry with neither a serial number nor a checked item
                                     // prints nothing.
                                     if (!string.IsNullOrWhiteSpace(SeriesNumber) || row7 > 0)
                                     {
-                                        // coulumn7 serves as a row offset here: two rows hold the
+                                        // headerRowCount is a row offset: two rows hold the
                                         // type and serial, then there is one row per checked item.
                                         // Example: three checked items give a 5-row table with the
                                         // items in rows 2 to 4.
-                                        XWPFTable FirmWareTable = document.CreateTable(row7 + coulumn7, 1);
+                                        XWPFTable FirmWareTable = document.CreateTable(row7 + headerRowCount, 1);
                                         FirmWareTable.Width = defaultTableWidth;
                                         FirmWareTable.SetColumnWidth(0, (ulong)defaultTableWidth);
 
-                                        FirmWareTable.GetRow(0).GetCell(0).SetParagraph(NpoiWordParagraphTextStyleHelper._.SetTableParagraphInstanceSetting(document, FirmWareTable, "Type:" + name, pLeft, textPosition20, true, 12));
-                                        FirmWareTable.GetRow(1).GetCell(0).SetParagraph(NpoiWordParagraphTextStyleHelper._.SetTableParagraphInstanceSetting(document, FirmWareTable, "SeriesNumber:" + SeriesNumber, pLeft, textPosition20));
+                                        FirmWareTable.GetRow(0).GetCell(0).SetParagraph(NpoiWordParagraphTextStyleHelper.Instance.SetTableParagraphInstanceSetting(document, FirmWareTable, "Type:" + name, pLeft, textPosition20, true, 12));
+                                        FirmWareTable.GetRow(1).GetCell(0).SetParagraph(NpoiWordParagraphTextStyleHelper.Instance.SetTableParagraphInstanceSetting(document, FirmWareTable, "SeriesNumber:" + SeriesNumber, pLeft, textPosition20));
 
                                         if (row7 > 0)
                                         {
                                             for (int i = 0; i < row7; i++)
                                             {
-                                                FirmWareTable.GetRow(i + coulumn7).GetCell(0).SetParagraph(NpoiWordParagraphTextStyleHelper._.SetTableParagraphInstanceSetting(document, FirmWareTable, FirmWareProblemItems[i].Title, pLeft, textPosition20));
+                                                FirmWareTable.GetRow(i + headerRowCount).GetCell(0).SetParagraph(NpoiWordParagraphTextStyleHelper.Instance.SetTableParagraphInstanceSetting(document, FirmWareTable, FirmWareProblemItems[i].Title, pLeft, textPosition20));
                                             }
                                         }
                                     }
@@ -987,21 +985,21 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.SystemDiagnosis
                             {
                                 var filteredErrorCodes = MechanicalDiagnosisInfo.FirmWareErrorCodes.Where(x => x.IsChecked == true).ToList();
                                 var row7 = filteredErrorCodes.Count;
-                                var coulumn7 = 2;
+                                var headerRowCount = 2;
 
                                 // This follows the same layout as the part blocks: row 1 carries
                                 // only the "SeriesNumber:" label, and the codes fill rows 2
                                 // onward.
-                                XWPFTable ErrorCodeTable = document.CreateTable(row7 + coulumn7, 1);
+                                XWPFTable ErrorCodeTable = document.CreateTable(row7 + headerRowCount, 1);
                                 ErrorCodeTable.Width = defaultTableWidth;
                                 ErrorCodeTable.SetColumnWidth(0, (ulong)defaultTableWidth);
 
-                                ErrorCodeTable.GetRow(0).GetCell(0).SetParagraph(NpoiWordParagraphTextStyleHelper._.SetTableParagraphInstanceSetting(document, ErrorCodeTable, "Type:Error Code", pLeft, textPosition20, true, 12));
-                                ErrorCodeTable.GetRow(1).GetCell(0).SetParagraph(NpoiWordParagraphTextStyleHelper._.SetTableParagraphInstanceSetting(document, ErrorCodeTable, "SeriesNumber:", pLeft, textPosition20));
+                                ErrorCodeTable.GetRow(0).GetCell(0).SetParagraph(NpoiWordParagraphTextStyleHelper.Instance.SetTableParagraphInstanceSetting(document, ErrorCodeTable, "Type:Error Code", pLeft, textPosition20, true, 12));
+                                ErrorCodeTable.GetRow(1).GetCell(0).SetParagraph(NpoiWordParagraphTextStyleHelper.Instance.SetTableParagraphInstanceSetting(document, ErrorCodeTable, "SeriesNumber:", pLeft, textPosition20));
 
                                 for (int i = 0; i < row7; i++)
                                 {
-                                    ErrorCodeTable.GetRow(i + coulumn7).GetCell(0).SetParagraph(NpoiWordParagraphTextStyleHelper._.SetTableParagraphInstanceSetting(document, ErrorCodeTable, filteredErrorCodes[i].Name, pLeft, textPosition20));
+                                    ErrorCodeTable.GetRow(i + headerRowCount).GetCell(0).SetParagraph(NpoiWordParagraphTextStyleHelper.Instance.SetTableParagraphInstanceSetting(document, ErrorCodeTable, filteredErrorCodes[i].Name, pLeft, textPosition20));
                                 }
                             }
                         }

@@ -108,8 +108,8 @@ public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisV
                 string union = element.GetAttribute("Union").ToString();
                 // GetDeviceBasiceIsSelected decides whether the item is added at all; IsAuth on
                 // the new item is always true.
-                bool isAuth = GetDeviceBasiceIsSelected(union);
-                var deviceTemp = new Besst.Core.Services.Abstractions.Models.Diagnosis.DeviceBasic()
+                bool isSelected = GetDeviceBasiceIsSelected(union);
+                var deviceBasic = new Besst.Core.Services.Abstractions.Models.Diagnosis.DeviceBasic()
                 {
                     Name = name,
                     ImagePath = imagePath,
@@ -131,9 +131,9 @@ public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisV
                 };
                 // Only the first item with a given Sort is kept, and only when its Union is
                 // selected; later duplicates of a Sort are ignored.
-                if (DeviceBasices.FirstOrDefault(x => x.Sort == sort) == null && isAuth)
+                if (DeviceBasices.FirstOrDefault(x => x.Sort == sort) == null && isSelected)
                 {
-                    DeviceBasices.Add(deviceTemp);
+                    DeviceBasices.Add(deviceBasic);
                 }
             }
             // The first selected device is preferred, then the first loaded device, then the first
@@ -208,7 +208,7 @@ public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisV
                 int.TryParse(element.GetAttribute("Sort").ToString(), out sort);
                 string name = element.GetAttribute("Name").ToString();
                 string imagePath = element.GetAttribute("ImagePath").ToString();
-                DiagnosisItem deviceTemp = new DiagnosisItem()
+                DiagnosisItem diagnosisItem = new DiagnosisItem()
                 {
                     ImagePath = imagePath,
                     Name = name,
@@ -226,7 +226,7 @@ public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisV
                 // list throws an index error.
                 if (DiagnosisItems.FirstOrDefault(x => x.Sort == sort) == null && diagnosisPartList[sort + 4])
                 {
-                    DiagnosisItems.Add(deviceTemp);
+                    DiagnosisItems.Add(diagnosisItem);
                 }
             }
             if (DiagnosisItems.Count > 0)
@@ -431,12 +431,12 @@ public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisV
                 }
                 foreach (var path in result)
                 {
-                    UploadFileInfo templeElement = new UploadFileInfo()
+                    UploadFileInfo uploadFile = new UploadFileInfo()
                     {
                         Path = path,
                         Guid = Guid.NewGuid().ToString()
                     };
-                    uploadFiles.Add(templeElement);
+                    uploadFiles.Add(uploadFile);
                 }
                 // HasImage follows the photo list only; adding videos does not change it.
                 MechanicalDiagnosisInfo.HasImage = MechanicalDiagnosisInfo.ImageList?.Count > 0;
@@ -474,7 +474,7 @@ public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisV
         });
 
         //更新登录状态
-        _isLogin = _loginService.LoginState.DistinctUntilChanged().ObserveOn(RxApp.MainThreadScheduler).ToProperty(this, x => x.LoginState, false);
+        _loginState = _loginService.LoginState.DistinctUntilChanged().ObserveOn(RxApp.MainThreadScheduler).ToProperty(this, x => x.LoginState, false);
         //激活事件
         this.WhenActivated(async disposable =>
         {
@@ -500,12 +500,12 @@ public partial class SystemDiagnosisViewModel : ViewModelBase, ISystemDiagnosisV
             MechanicalDiagnosisInfo.FirmWareErrorCodes = new ObservableCollection<Core.Services.Abstractions.Models.SystemDiagnosis.FirmWareErrorCode>();
             // A fresh, unchecked copy of each error code is built on every activation, so earlier
             // choices are not carried over.
-            foreach (var temple in ErrorCodes)
+            foreach (var item in ErrorCodes)
             {
                 var errorCode = new Besst.Core.Services.Abstractions.Models.SystemDiagnosis.FirmWareErrorCode()
                 {
-                    Id = temple.Id,
-                    Name = temple.Name,
+                    Id = item.Id,
+                    Name = item.Name,
                     IsChecked = false
                 };
                 MechanicalDiagnosisInfo.FirmWareErrorCodes.Add(errorCode);
