@@ -37,7 +37,7 @@ namespace Besst.Core
 		public const string ShowPowerOn = "ShowPowerOnDialog";
 		public const string UpdatePrompt = "UpdatePromptsDialog";
 		public const string RegGuide = "RegGuideDialog";
-		public const string PosCliabTip = "PosCliabTipDialog";
+		public const string PosCalibTip = "PosCliabTipDialog";
 		public const string SetServiceTip = "SetServiceTipDialog";
 		public const string TestBreak = "TestBreakDialog";
 		public const string Register = "RegisterDialog";

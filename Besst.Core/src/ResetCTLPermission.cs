@@ -1,7 +1,7 @@
 namespace Besst.Core
 {
     /// <summary>
-    /// One code per role, separate from the codes in WriteReaCTLdPermission.
+    /// One code per role, separate from the codes in WriteReadCTLPermission.
     /// </summary>
     public class ResetCTLPermission
     {

@@ -21,7 +21,7 @@ namespace BoxSimulator
     /// </summary>
     public class Box
     {
-        // WriteReaCTLdPermission and ResetCTLPermission codes.
+        // WriteReadCTLPermission and ResetCTLPermission codes.
         static readonly string[] Permissions = { "BF02", "1121", "1487", "1247" }, ResetCodes = { "1097", "1628" };
         public readonly Dictionary<DEVICE, Node> Nodes = new()
         {

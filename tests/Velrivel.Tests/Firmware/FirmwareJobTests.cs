@@ -140,7 +140,7 @@ public class FirmwareJobTests
             await Until(() => row.IsBurn && !SimBox.Box.Unlocked);
             Assert.Equal("CR-S9.9.9", row.SoftwareVersion);
             Assert.Equal((100, "Upgrade successfully", 100, "SUCCESS"), (Vm.VersionInfo.FromLocalToBeestProgress, Vm.VersionInfo.FromLocalToBeestDownText,
-                Vm.VersionInfo.FromBeestToFrimWareProgress, Vm.VersionInfo.FromBeestToFrimWareDownText));
+                Vm.VersionInfo.FromBeestToFirmWareProgress, Vm.VersionInfo.FromBeestToFirmWareDownText));
             Assert.False(SimBox.Box.Unlocked);
         }
         finally

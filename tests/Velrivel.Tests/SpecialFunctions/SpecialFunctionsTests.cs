@@ -99,7 +99,7 @@ public class SpecialFunctionsTests
     public async Task Calibrations_succeed_after_the_controller_reports_busy_then_done()
     {
         var vm = Vm();
-        Assert.True(await vm.PosCliabCommand.Execute());
+        Assert.True(await vm.PosCalibCommand.Execute());
         Assert.Equal("Calibrate the position sensor successfully", await Result());
         Assert.True(await vm.TorqueCliabCommand.Execute());
         Assert.Equal("Calibrate the torque successfully", await Result());
@@ -112,7 +112,7 @@ public class SpecialFunctionsTests
         box.Fault = true;
         try
         {
-            Assert.False(await vm.PosCliabCommand.Execute());
+            Assert.False(await vm.PosCalibCommand.Execute());
             Assert.Equal("Fail to calibrate the position sensor", await Result());
             Assert.False(await vm.TorqueCliabCommand.Execute());
             Assert.Equal("Fail to calibrate the torque", await Result());
@@ -124,13 +124,13 @@ public class SpecialFunctionsTests
     public async Task Closing_the_dialog_with_No_cancels_the_running_job_and_other_results_do_not()
     {
         var vm = Vm();
-        vm.PosCliabCommand.Execute().Subscribe();
+        vm.PosCalibCommand.Execute().Subscribe();
         await Until(() => dialogs.Any());
         vm.DialogClosingCallback(null, new DialogClosingEventArgs("LoginConfirm"));
         vm.DialogClosingCallback(null, new DialogClosingEventArgs(DialogResult.Yes));
         Assert.Equal("Calibrate the position sensor successfully", await Result());
 
-        vm.PosCliabCommand.Execute().Subscribe();
+        vm.PosCalibCommand.Execute().Subscribe();
         await Until(() => dialogs.Any());
         vm.DialogClosingCallback(null, new DialogClosingEventArgs(DialogResult.No));
         await Task.Delay(2000);

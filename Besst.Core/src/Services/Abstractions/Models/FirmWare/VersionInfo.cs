@@ -23,7 +23,7 @@ namespace Besst.Core.Services.Abstractions.Models.FirmWare
         public partial string WarnNotesMatchName { get; set; }
         /// <summary>
         /// Three transfers each have their own flag, text and progress: local to Beest, Beest to
-        /// FrimWare, and the cloud bin file.
+        /// FirmWare, and the cloud bin file.
         /// </summary>
         [Reactive]
         public partial bool FromLocalToBeestDownloading { get; set; }
@@ -34,15 +34,15 @@ namespace Besst.Core.Services.Abstractions.Models.FirmWare
         [Reactive]
         public partial int FromLocalToBeestProgress { get; set; }
         [Reactive]
-        public partial bool FromBeestToFrimWareDownloading { get; set; }
+        public partial bool FromBeestToFirmWareDownloading { get; set; }
         [Reactive]
-        public partial string FromBeestToFrimWareDownText { get; set; }
+        public partial string FromBeestToFirmWareDownText { get; set; }
         [Reactive]
-        public partial string FromBeestToFrimWareDownTextDevice { get; set; }
+        public partial string FromBeestToFirmWareDownTextDevice { get; set; }
         [Reactive]
-        public partial string FromBeestToFrimWareDownTextNum { get; set; }
+        public partial string FromBeestToFirmWareDownTextNum { get; set; }
         [Reactive]
-        public partial int FromBeestToFrimWareProgress { get; set; }
+        public partial int FromBeestToFirmWareProgress { get; set; }
         [Reactive]
         public partial bool CloudBinFileDownloading { get; set; }
         [Reactive]

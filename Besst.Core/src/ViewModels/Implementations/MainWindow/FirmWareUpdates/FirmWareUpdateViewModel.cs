@@ -96,7 +96,7 @@ public partial class FirmWareUpdateViewModel : ViewModelBase, IFirmWareUpdateVie
         _firmWareService.DownTextUpdateEvent += (_, e) =>
         {
             if (e.Type == 1) VersionInfo.FromLocalToBeestDownText = e.DownText;
-            else VersionInfo.FromBeestToFrimWareDownText = e.DownText;
+            else VersionInfo.FromBeestToFirmWareDownText = e.DownText;
         };
         _firmWareService.FromBeestToFirmWareProgressUpdateEvent += OnBeestToFirmWareProgress;
     }
@@ -231,23 +231,23 @@ public partial class FirmWareUpdateViewModel : ViewModelBase, IFirmWareUpdateVie
         await _firmWareService.BinFileCheck(buffer);
         row.IsBurn = false;
         VersionInfo.Device = row.Device;
-        VersionInfo.FromLocalToBeestProgress = VersionInfo.FromBeestToFrimWareProgress = 0;
-        VersionInfo.FromLocalToBeestDownText = VersionInfo.FromBeestToFrimWareDownText = "";
+        VersionInfo.FromLocalToBeestProgress = VersionInfo.FromBeestToFirmWareProgress = 0;
+        VersionInfo.FromLocalToBeestDownText = VersionInfo.FromBeestToFirmWareDownText = "";
         VersionInfo.FromLocalToBeestDownloading = true;
         var result = await Task.Run(() => _firmWareService.UplodaFileFromLocalToBeest(row, _firmWareService.ConvertBufferToPacketList(buffer)));
         VersionInfo.FromLocalToBeestDownloading = false;
-        VersionInfo.FromBeestToFrimWareDownloading = result == FIRMWARE_RESULT.SUCCESS && row.Device != DEVICE.BESST;
+        VersionInfo.FromBeestToFirmWareDownloading = result == FIRMWARE_RESULT.SUCCESS && row.Device != DEVICE.BESST;
         if (result == FIRMWARE_RESULT.SUCCESS && row.Device == DEVICE.BESST) await Burned(row);
         return result;
     }
 
     private void OnBeestToFirmWareProgress(object sender, UpdateBeestToFirmWareEventArgs e)
     {
-        VersionInfo.FromBeestToFrimWareProgress = e.Progress * 100 / e.BinFileBuffLength;
-        VersionInfo.FromBeestToFrimWareDownText = e.ProcessStatus;
+        VersionInfo.FromBeestToFirmWareProgress = e.Progress * 100 / e.BinFileBuffLength;
+        VersionInfo.FromBeestToFirmWareDownText = e.ProcessStatus;
         if (e.Progress < e.BinFileBuffLength) return;
         _firmWareService.CancelFromBeestToFirmWareProgress();
-        VersionInfo.FromBeestToFrimWareDownloading = false;
+        VersionInfo.FromBeestToFirmWareDownloading = false;
         // Off the box's read thread: the version is read back through it.
         Task.Run(() => Burned(_burning));
     }

@@ -274,8 +274,8 @@ public partial class SpecialFunctionsViewModel : ViewModelBase, ISpecialFunction
         });
         #endregion
         
-        #region POSCliab
-        this.PosCliabCommand = ReactiveCommand.CreateFromObservable(() => Observable.StartAsync(async ct =>
+        #region POSCalib
+        this.PosCalibCommand = ReactiveCommand.CreateFromObservable(() => Observable.StartAsync(async ct =>
         {
             return await Task.Run(async () =>
             {
@@ -302,7 +302,7 @@ public partial class SpecialFunctionsViewModel : ViewModelBase, ISpecialFunction
         }).TakeUntil(_cancel).Finally(_notityService.StopParseNotityCan)
         );
         
-        this.PosCliabCommand.IsExecuting.Subscribe( async isExecuting =>
+        this.PosCalibCommand.IsExecuting.Subscribe( async isExecuting =>
         {
             if (isExecuting)
             {
@@ -310,8 +310,8 @@ public partial class SpecialFunctionsViewModel : ViewModelBase, ISpecialFunction
             }                 
         });
 
-        this.PosCliabCommand.ObserveOn(RxApp.MainThreadScheduler).Subscribe(async x => {
-            // The parsing started inside PosCliabCommand stops when the run ends, with a result,
+        this.PosCalibCommand.ObserveOn(RxApp.MainThreadScheduler).Subscribe(async x => {
+            // The parsing started inside PosCalibCommand stops when the run ends, with a result,
             // cancelled or failed.
             var isSuccess = x;
             await CloseDialog?.Invoke(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel()));
@@ -320,7 +320,7 @@ public partial class SpecialFunctionsViewModel : ViewModelBase, ISpecialFunction
         });
         #endregion
         
-        #region ShowPOSCliabTip
+        #region ShowPOSCalibTip
         this.ShowPosTipCommand = ReactiveCommand.CreateFromTask(async () =>
         {
             await OpenDialog?.Invoke(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel  { Identity = "PosCliabTipDialog"}));                     
@@ -391,11 +391,11 @@ public partial class SpecialFunctionsViewModel : ViewModelBase, ISpecialFunction
     public ReactiveCommand<Unit, bool> ResetPassWordCommand { get; }
     #endregion
     
-    #region POSCliab
-    public ReactiveCommand<Unit, bool> PosCliabCommand { get; }
+    #region POSCalib
+    public ReactiveCommand<Unit, bool> PosCalibCommand { get; }
     #endregion
     
-    #region POSCliabTip
+    #region POSCalibTip
     public ReactiveCommand<Unit, Unit> ShowPosTipCommand { get; }
     #endregion
     

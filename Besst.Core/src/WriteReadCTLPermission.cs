@@ -3,7 +3,7 @@ namespace Besst.Core
 	/// <summary>
 	/// Four roles, each with its own four-character code held as text.
 	/// </summary>
-	public class WriteReaCTLdPermission
+	public class WriteReadCTLPermission
 	{
 		public const string CustomerPermission = "BF02";
 		public const string DealerPermission = "1121";
