@@ -21,7 +21,7 @@ namespace ElneLia
         public delegate void DelegateBstConnetStatus(BST_TOOL_CONNEC_STATUS status);
         public delegate void DelegateFirmwareStatus(int progress, string processStatus);
 
-        public event DelegateHexData hexdataDeletage;
+        public event DelegateHexData hexdataDelegate;
         public event DelegateHexCTLVolData hexCTLVolData;
         public event DelegatePacket canpacketDelegate;
         public event DelegateBstConnetStatus bstConnetStatus;
@@ -101,7 +101,7 @@ namespace ElneLia
                             foreach (var pack in PacketParse.hexStrToPacket(hex)) canpacketDelegate?.Invoke(pack);
                         else if (report[1] == FIRMWARE_STATUS)
                             firmwareStatusDelegate?.Invoke(report[2] << 24 | report[3] << 16 | report[4] << 8 | report[5], System.Text.Encoding.ASCII.GetString(report, 7, report[6]));
-                        else hexdataDeletage?.Invoke(hex);
+                        else hexdataDelegate?.Invoke(hex);
                     }
                     catch (Exception e) { Console.WriteLine(e.Message); }
                 }

@@ -80,7 +80,7 @@ namespace ElneLia
             isVelrivelFirmware = false;
             // The handler is attached for the whole upload and detached on every return path
             // below; an equal delegate instance removes it.
-            device.hexdataDeletage += new BSTDevice.DelegateHexData(ProcessHexdata);
+            device.hexdataDelegate += new BSTDevice.DelegateHexData(ProcessHexdata);
             int count = 0;
             int i = 0;
             foreach (var request in packs)
@@ -111,20 +111,20 @@ namespace ElneLia
                 switch (response.RequestStatus)
                 {
                     case REQUEST_RESULT.ERROR_TIME_OUT:
-                        device.hexdataDeletage -= new BSTDevice.DelegateHexData(ProcessHexdata);
+                        device.hexdataDelegate -= new BSTDevice.DelegateHexData(ProcessHexdata);
                         return FIRMWARE_RESULT.ERROR_TIME_OUT;
                     case REQUEST_RESULT.ERROR_SEND_FAIL:
-                        device.hexdataDeletage -= new BSTDevice.DelegateHexData(ProcessHexdata);
+                        device.hexdataDelegate -= new BSTDevice.DelegateHexData(ProcessHexdata);
                         return FIRMWARE_RESULT.ERROR_FAIL_UPLOATE_PART;
                     case REQUEST_RESULT.ERROR_DEVICE_OFFLINE:
-                        device.hexdataDeletage -= new BSTDevice.DelegateHexData(ProcessHexdata);
+                        device.hexdataDelegate -= new BSTDevice.DelegateHexData(ProcessHexdata);
                         return FIRMWARE_RESULT.ERROR_DEVICE_OFFLINE;
                     default:
-                        device.hexdataDeletage -= new BSTDevice.DelegateHexData(ProcessHexdata);
+                        device.hexdataDelegate -= new BSTDevice.DelegateHexData(ProcessHexdata);
                         return FIRMWARE_RESULT.ERROR_UNKNOWN;
                 }
             }
-            device.hexdataDeletage -= new BSTDevice.DelegateHexData(ProcessHexdata);
+            device.hexdataDelegate -= new BSTDevice.DelegateHexData(ProcessHexdata);
             return FIRMWARE_RESULT.SUCCESS;
         }
 

@@ -27,8 +27,7 @@ namespace ElneLia
         public static RequestTool wakeUp(string hex)
         {
             // An empty hex string falls back to the default wake payload.
-            var cmdHexstr = hex.Equals("") ? "01010000" : hex;
-            return new RequestTool(USB_CMD.USB_CMD_VELRIVEL_KEY, "USB controller woken up", cmdHexstr);
+            return new RequestTool(USB_CMD.USB_CMD_VELRIVEL_KEY, "USB controller woken up", hex.Equals("") ? "01010000" : hex);
         }
         /// <summary>
         /// 重置
@@ -36,8 +35,7 @@ namespace ElneLia
         /// <returns></returns>
         public static RequestTool reset()
         {
-            var cmdHexstr = "00000000";
-            return new RequestTool(USB_CMD.USB_CMD_VELRIVEL_REST, "USB controller reset sucessful", cmdHexstr);
+            return new RequestTool(USB_CMD.USB_CMD_VELRIVEL_REST, "USB controller reset sucessful", "00000000");
         }
         /// <summary>
         /// 设置模式
@@ -48,15 +46,14 @@ namespace ElneLia
         {
             // The mode string is padded with six zero characters to make the 4-byte command field,
             // so it should be two hex characters long.
-            var cmdHexstr = mode + "000000";
-            return new RequestTool(USB_CMD.USB_CMD_PC_MODEL, "Switch completed", cmdHexstr);
+            return new RequestTool(USB_CMD.USB_CMD_PC_MODEL, "Switch completed", mode + "000000");
         }
 
 
         /// <summary>
         /// Device callback; it queues a packet only while a reply is being waited for.
         /// </summary>
-        public void ProcessPacket(string pack)
+        public void ProcessPacket(string hexdata)
         {
             try
             {
@@ -65,7 +62,7 @@ namespace ElneLia
                 {
                     if (isHandlePacket == true)
                     {
-                        packetCurrentQueue.Enqueue(pack);
+                        packetCurrentQueue.Enqueue(hexdata);
                     }
                 }
             }
@@ -83,13 +80,13 @@ namespace ElneLia
             System.Timers.Timer waitRequestTimer;
             // Command 0x33 replies arrive on the voltage-data event, while all other commands use
             // the hex-data event. Each return path below detaches the same one.
-            if ((((int)request.UsbCommand).ToString("X2")).Equals("33"))
+            if (request.UsbCommand == USB_CMD.USB_CMD_GET_CTL_VOL)
             {
                 device.hexCTLVolData += new BSTDevice.DelegateHexCTLVolData(ProcessPacket);
             }
             else
             {
-                device.hexdataDeletage += new BSTDevice.DelegateHexData(ProcessPacket);
+                device.hexdataDelegate += new BSTDevice.DelegateHexData(ProcessPacket);
             }
             // Starts as a send failure, so a path that never sets a status still reports a
             // failure.
@@ -98,27 +95,26 @@ namespace ElneLia
             {
                 if (device.isConnected())
                 {
-                    string hexStrCommond = request.Hex;
-                    string command = PacketParse.buildRequestData((0).ToString("X2"), ((int)request.UsbCommand).ToString("X2"), (0).ToString("X2"), hexStrCommond, "");
+                    string command = PacketParse.buildRequestData((0).ToString("X2"), ((int)request.UsbCommand).ToString("X2"), (0).ToString("X2"), request.Hex, "");
                     tagetvalue = ((int)request.UsbCommand).ToString("X2");
                     System.Threading.Thread.Sleep(5);
                     int size = 0;
-                    byte[] reqStrCommond = MyConverts.GetBytes(command, ref size);
+                    byte[] requestBytes = MyConverts.GetBytes(command, ref size);
                     String hexstr = string.Empty;
                     while (packetCurrentQueue.TryDequeue(out hexstr)) ;
                     // Set before the write, so a reply that comes back at once is kept.
                     isHandlePacket = request.ResponseMessage.Equals("");
-                    if (device.BytesWrite(reqStrCommond) == false)
+                    if (device.BytesWrite(requestBytes) == false)
                     {
                         response.ResponseMessage = "USB cmdHexString send fail";
                         response.RequestStatus = REQUEST_RESULT.ERROR_SEND_FAIL;
-                        if ((((int)request.UsbCommand).ToString("X2")).Equals("33"))
+                        if (request.UsbCommand == USB_CMD.USB_CMD_GET_CTL_VOL)
                         {
                             device.hexCTLVolData -= new BSTDevice.DelegateHexCTLVolData(ProcessPacket);
                         }
                         else
                         {
-                            device.hexdataDeletage -= new BSTDevice.DelegateHexData(ProcessPacket);
+                            device.hexdataDelegate -= new BSTDevice.DelegateHexData(ProcessPacket);
                         }
                         return response;
                     }
@@ -128,13 +124,13 @@ namespace ElneLia
                     {
                         response.ResponseMessage = request.ResponseMessage;
                         response.RequestStatus = REQUEST_RESULT.SUCCESS;
-                        if ((((int)request.UsbCommand).ToString("X2")).Equals("33"))
+                        if (request.UsbCommand == USB_CMD.USB_CMD_GET_CTL_VOL)
                         {
                             device.hexCTLVolData -= new BSTDevice.DelegateHexCTLVolData(ProcessPacket);
                         }
                         else
                         {
-                            device.hexdataDeletage -= new BSTDevice.DelegateHexData(ProcessPacket);
+                            device.hexdataDelegate -= new BSTDevice.DelegateHexData(ProcessPacket);
                         }
                         return response;
                     }
@@ -188,25 +184,25 @@ namespace ElneLia
                         }
                     });
                     waitRequestTimer.Dispose();
-                    if ((((int)request.UsbCommand).ToString("X2")).Equals("33"))
+                    if (request.UsbCommand == USB_CMD.USB_CMD_GET_CTL_VOL)
                     {
                         device.hexCTLVolData -= new BSTDevice.DelegateHexCTLVolData(ProcessPacket);
                     }
                     else
                     {
-                        device.hexdataDeletage -= new BSTDevice.DelegateHexData(ProcessPacket);
+                        device.hexdataDelegate -= new BSTDevice.DelegateHexData(ProcessPacket);
                     }
                     return response;
                 }
                 response.ResponseMessage = "Unable to find USB device ";
                 response.RequestStatus = REQUEST_RESULT.ERROR_DEVICE_OFFLINE;
-                if ((((int)request.UsbCommand).ToString("X2")).Equals("33"))
+                if (request.UsbCommand == USB_CMD.USB_CMD_GET_CTL_VOL)
                 {
                     device.hexCTLVolData -= new BSTDevice.DelegateHexCTLVolData(ProcessPacket);
                 }
                 else
                 {
-                    device.hexdataDeletage -= new BSTDevice.DelegateHexData(ProcessPacket);
+                    device.hexdataDelegate -= new BSTDevice.DelegateHexData(ProcessPacket);
                 }
                 return response;
             }
@@ -214,13 +210,13 @@ namespace ElneLia
             {
                 response.ResponseMessage = "Unknow error " + error.Message;
                 response.RequestStatus = REQUEST_RESULT.ERROR_UNKNOWN;
-                if ((((int)request.UsbCommand).ToString("X2")).Equals("33"))
+                if (request.UsbCommand == USB_CMD.USB_CMD_GET_CTL_VOL)
                 {
                     device.hexCTLVolData -= new BSTDevice.DelegateHexCTLVolData(ProcessPacket);
                 }
                 else
                 {
-                    device.hexdataDeletage -= new BSTDevice.DelegateHexData(ProcessPacket);
+                    device.hexdataDelegate -= new BSTDevice.DelegateHexData(ProcessPacket);
                 }
                 return response;
             }

@@ -117,12 +117,8 @@ namespace ElneLia
         /// <returns></returns>
         public static byte[] buildRequestByte(RequsetPacket request)
         {
-            var usbCmd = request.UsbCommand;
-            var code = request.Code;
-            var subCode = request.SubCode;
-            var payLoad = request.Payload;
-            var cmdHexStr = buildHexStringCommand(request.SourceCode, request.TargetCode, request.CanCode, code, subCode);
-            var reqString = buildRequestData((0).ToString("X2"), ((int)usbCmd).ToString("X2"), (0).ToString("X2"), cmdHexStr, payLoad);
+            var cmdHexStr = buildHexStringCommand(request.SourceCode, request.TargetCode, request.CanCode, request.Code, request.SubCode);
+            var reqString = buildRequestData((0).ToString("X2"), ((int)request.UsbCommand).ToString("X2"), (0).ToString("X2"), cmdHexStr, request.Payload);
             int size = 0;
             return Utils.MyConverts.GetBytes(reqString, ref size);
         }

@@ -212,10 +212,6 @@ namespace ElneLia.BasePacket
 
         public RequsetPacket(USB_CMD usbCommand, DEVICE source, DEVICE target, CAN can, string code, string subcode)
         {
-            bool   _doNotWait = false;
-            string _payload = string.Empty;
-            string _deferred = string.Empty;
-
             this.UsbCommand = usbCommand;
             this.Source = source;
             // Source, target and channel are turned into codes through their enum names. Renaming
@@ -227,9 +223,9 @@ namespace ElneLia.BasePacket
             this.CanCode = Utils.EnumHelper.getCanValue(can.ToString());
             this.Code = code;
             this.SubCode = subcode;
-            this.Payload = _payload;
-            this.Deferred = _deferred;
-            this.DoNotWait = _doNotWait;
+            this.Payload = string.Empty;
+            this.Deferred = string.Empty;
+            this.DoNotWait = false;
             this.Data = string.Empty;
         }
 
@@ -239,10 +235,6 @@ namespace ElneLia.BasePacket
         /// </summary>
         public RequsetPacket(string codeAndSubcode, USB_CMD usbCommand, DEVICE source, DEVICE target, CAN can)
         {
-            bool _doNotWait = false;
-            string _payload = string.Empty;
-            string _deferred = string.Empty;
-
             // Either separator is accepted. Parts after the second are dropped. Input with no
             // separator has only one element and throws IndexOutOfRangeException at codes[1]. A
             // null string throws before the split.
@@ -258,9 +250,9 @@ namespace ElneLia.BasePacket
             this.CanCode = Utils.EnumHelper.getCanValue(can.ToString());
             this.Code = code;
             this.SubCode = subcode;
-            this.Payload = _payload;
-            this.Deferred = _deferred;
-            this.DoNotWait = _doNotWait;
+            this.Payload = string.Empty;
+            this.Deferred = string.Empty;
+            this.DoNotWait = false;
             this.Data = string.Empty;
         }
 
@@ -270,10 +262,6 @@ namespace ElneLia.BasePacket
         /// </summary>
         public RequsetPacket(string codeAndSubcode, string newvalue, USB_CMD usbCommand, DEVICE source, DEVICE target, CAN can)
         {
-            bool _doNotWait = false;
-            string _payload = newvalue;
-            string _deferred = string.Empty;
-
             string[] codes = (codeAndSubcode.Split(',', ';'));
             string code = codes[0];
             string subcode = codes[1];
@@ -286,9 +274,9 @@ namespace ElneLia.BasePacket
             this.CanCode = Utils.EnumHelper.getCanValue(can.ToString());
             this.Code = code;
             this.SubCode = subcode;
-            this.Payload = _payload;
-            this.Deferred = _deferred;
-            this.DoNotWait = _doNotWait;
+            this.Payload = newvalue;
+            this.Deferred = string.Empty;
+            this.DoNotWait = false;
             this.Data = string.Empty;
         }
 
@@ -298,9 +286,6 @@ namespace ElneLia.BasePacket
         public RequsetPacket(USB_CMD usbCommand, DEVICE source, DEVICE target, CAN can , 
                     string code, string subcode, string payload)
         {
-            bool _doNotWait = false;
-            string _deferred = string.Empty;
-
             this.UsbCommand = usbCommand;
             this.Source = source;
             this.SourceCode = Utils.EnumHelper.getDeviceValue(source.ToString());
@@ -311,8 +296,8 @@ namespace ElneLia.BasePacket
             this.Code = code;
             this.SubCode = subcode;
             this.Payload = payload;
-            this.Deferred = _deferred;
-            this.DoNotWait = _doNotWait;
+            this.Deferred = string.Empty;
+            this.DoNotWait = false;
             this.Data = string.Empty;
         }
 

@@ -108,7 +108,7 @@ namespace ElneLia.Utils
             for (i = Index; i < size; i++)
             {
 
-                crc_val = UpdateCRC16(crc_val, (byte)data[(int)i]);
+                crc_val = UpdateCRC16(crc_val, data[(int)i]);
             }
             crc_val = UpdateCRC16(crc_val, 0);
             crc_val = UpdateCRC16(crc_val, 0);

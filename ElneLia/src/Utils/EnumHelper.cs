@@ -45,7 +45,7 @@ namespace ElneLia.Utils
             //除去元素名，即为枚举类型的具体数值
             var list = GetNamesArr<T>().ToList();
             //先将枚举值解析为指定枚举对象类型的元素（Parse）;再将元素格式化为十进制数值返回（Format）
-            list.ForEach(x => dic.Add(x, int.Parse(Enum.Format((Type)type, Enum.Parse((Type)type, x), "d"))));
+            list.ForEach(x => dic.Add(x, int.Parse(Enum.Format(type, Enum.Parse(type, x), "d"))));
             return dic;
         }
 

@@ -90,7 +90,7 @@ public class DeviceTests
     {
         var tool = new HandlerTool();
         await tool.writeToolCmd(HandlerTool.wakeUp(""));
-        var handlers = (Delegate)typeof(BSTDevice).GetField("hexdataDeletage", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(BSTDevice.GetSingleton());
+        var handlers = (Delegate)typeof(BSTDevice).GetField("hexdataDelegate", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(BSTDevice.GetSingleton());
         Assert.DoesNotContain(handlers?.GetInvocationList() ?? [], d => d.Target == tool);
     }
 }
