@@ -16,8 +16,8 @@ public class SystemDiagnosisView : ReactiveUserControl<ISystemDiagnosisViewModel
 {
 
     internal RadioButton ElectronicRadioButton;
-    internal ListBox list1;
-    internal ListBox list2;
+    internal ListBox DeviceListBox;
+    internal ListBox DiagnosisItemListBox;
     internal ContentControl DiagnosisItemCtl;
     internal ComboBox codeComboBox;
     internal RadioButton MechanicalRadioButton;
@@ -61,8 +61,8 @@ public class SystemDiagnosisView : ReactiveUserControl<ISystemDiagnosisViewModel
             AvaloniaXamlLoader.Load(this);
         }
         this.ElectronicRadioButton = this.FindControl<global::Avalonia.Controls.RadioButton>("ElectronicRadioButton");
-        this.list1 = this.FindControl<global::Avalonia.Controls.ListBox>("list1");
-        this.list2 = this.FindControl<global::Avalonia.Controls.ListBox>("list2");
+        this.DeviceListBox = this.FindControl<global::Avalonia.Controls.ListBox>("DeviceListBox");
+        this.DiagnosisItemListBox = this.FindControl<global::Avalonia.Controls.ListBox>("DiagnosisItemListBox");
         this.DiagnosisItemCtl = this.FindControl<global::Avalonia.Controls.ContentControl>("DiagnosisItemCtl");
         this.codeComboBox = this.FindControl<global::Avalonia.Controls.ComboBox>("codeComboBox");
         this.MechanicalRadioButton = this.FindControl<global::Avalonia.Controls.RadioButton>("MechanicalRadioButton");

@@ -46,8 +46,8 @@ namespace Velrivel.Desktop.Views.Main.Controls
         private void FirmWareFocus(object sender, GotFocusEventArgs e)
         {
             var currFirmWare = (FirmWare)((sender as TextBox).DataContext);
-            var cmbfirmWare = ViewModel.SelectedFirmware;
-            if (currFirmWare != null && cmbfirmWare != null && cmbfirmWare != currFirmWare )
+            var selectedFirmWare = ViewModel.SelectedFirmware;
+            if (currFirmWare != null && selectedFirmWare != null && selectedFirmWare != currFirmWare )
             {
                 ViewModel.SelectedFirmware = currFirmWare;
             }

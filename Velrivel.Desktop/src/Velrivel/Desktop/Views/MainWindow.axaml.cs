@@ -37,7 +37,7 @@ namespace Velrivel.Desktop.Views
                 // Handlers are registered only once a non-null view model is set, because the
                 // interactions live on it.
                 this.WhenAnyValue(x => x.ViewModel)
-                .Where(contenxt => contenxt != null)
+                .Where(viewModel => viewModel != null)
                 .Subscribe((IMainWindowViewModel viewModel) =>
                 {
                     ViewModel!.OpenMainWindowDialog
@@ -47,7 +47,7 @@ namespace Velrivel.Desktop.Views
                     viewModel.Confirm.RegisterHandler(GetConfimDialogResult).DisposeWith(disposables);
                 }).DisposeWith(disposables);
 
-                UserName.ObservableForProperty(x => x.Text).Subscribe(Password_PropertyChanged).DisposeWith(disposables);
+                UserName.ObservableForProperty(x => x.Text).Subscribe(UserName_TextChanged).DisposeWith(disposables);
 
                 #endregion
             });
@@ -193,18 +193,18 @@ namespace Velrivel.Desktop.Views
         }
         #endregion
 
-        private void Password_PropertyChanged(ReactiveUI.IObservedChange<TextBox, string> x)
+        private void UserName_TextChanged(ReactiveUI.IObservedChange<TextBox, string> change)
         {
             // A name that differs from the stored user clears the password. A name matching a
             // remembered user fills in the stored password.
-            if (x.Value != null && ViewModel.DBUserModel != null && x.Value != ViewModel.DBUserModel.UserName)
+            if (change.Value != null && ViewModel.DBUserModel != null && change.Value != ViewModel.DBUserModel.UserName)
             {
                 ViewModel.Password = string.Empty;
 
                 return;
             }
 
-            if (ViewModel.DBUserModel != null && ViewModel.DBUserModel.IsRemember && x.Value == ViewModel.DBUserModel.UserName)
+            if (ViewModel.DBUserModel != null && ViewModel.DBUserModel.IsRemember && change.Value == ViewModel.DBUserModel.UserName)
             {
                 ViewModel.Password = ViewModel.DBUserModel.Password;
             }
