@@ -77,7 +77,7 @@ public class LoginService : ILoginService
             using var loginClient = new RestClient(new RestClientOptions(BesstService.BesstApi + "user/login")
             {
                 ThrowOnAnyError = true,
-                MaxTimeout = 10000
+                MaxTimeout = BesstService.Timeout
             }).UseNewtonsoftJson(new JsonSerializerSettings()
             {
                 ContractResolver = new CamelCasePropertyNamesContractResolver()
@@ -131,8 +131,7 @@ public class LoginService : ILoginService
                 }
                 else
                 {
-                    string? message = loginResponse.Data.Message;
-                    loginResult.Message = message;
+                    loginResult.Message = loginResponse.Data.Message;
                 }
             }
         }
@@ -186,8 +185,7 @@ public class LoginService : ILoginService
             //密码解密
             if (userModel != null && !string.IsNullOrWhiteSpace(userModel.Password))
             {
-                string password = EncryptHelper.Decrypt(userModel.Password, PasswordKey.PrivateKey);
-                userModel.Password = password;
+                userModel.Password = EncryptHelper.Decrypt(userModel.Password, PasswordKey.PrivateKey);
             }
         }
         catch (Exception e)
@@ -231,26 +229,26 @@ public class LoginService : ILoginService
         InterfaceReturnResult verificationCodeResult = new InterfaceReturnResult() { Code = -1, Message = _textEmailSentFailed };
         try
         {
-            using var loginClient = new RestClient(new RestClientOptions(BesstService.BesstApi + "common/email-verification-code-send")
+            using var client = new RestClient(new RestClientOptions(BesstService.BesstApi + "common/email-verification-code-send")
             {
                 ThrowOnAnyError = true,
-                MaxTimeout = 10000
+                MaxTimeout = BesstService.Timeout
             }).UseNewtonsoftJson(new JsonSerializerSettings()
             {
                 ContractResolver = new CamelCasePropertyNamesContractResolver()
             });
 
-            var loginRequest = new RestRequest();
-            loginRequest.Method = Method.Post;
-            loginRequest.AddParameter("client", 3);
-            loginRequest.AddParameter("version", 1);
-            loginRequest.AddParameter("email", email);
-            loginRequest.AddParameter("token", BesstService.BesstToken);
-            var loginResponse = await loginClient.ExecuteAsync<InterfaceReturnResult>(loginRequest);
-            if (loginResponse != null && loginResponse.Data != null &&
-                loginResponse.StatusCode == HttpStatusCode.OK)
+            var request = new RestRequest();
+            request.Method = Method.Post;
+            request.AddParameter("client", 3);
+            request.AddParameter("version", 1);
+            request.AddParameter("email", email);
+            request.AddParameter("token", BesstService.BesstToken);
+            var response = await client.ExecuteAsync<InterfaceReturnResult>(request);
+            if (response != null && response.Data != null &&
+                response.StatusCode == HttpStatusCode.OK)
             {
-                verificationCodeResult = loginResponse.Data;
+                verificationCodeResult = response.Data;
             }
         }
         catch (Exception e)
@@ -266,25 +264,25 @@ public class LoginService : ILoginService
         InterfaceReturnResult resetResult = new InterfaceReturnResult() { Code = -1, Message = _textPasswordResetFailed };
         try
         {
-            using var loginClient = new RestClient(new RestClientOptions(BesstService.BesstApi + "user/password-reset")
+            using var client = new RestClient(new RestClientOptions(BesstService.BesstApi + "user/password-reset")
             {
                 ThrowOnAnyError = true,
-                MaxTimeout = 10000
+                MaxTimeout = BesstService.Timeout
             }).UseNewtonsoftJson(new JsonSerializerSettings()
             {
                 ContractResolver = new CamelCasePropertyNamesContractResolver()
             });
 
-            var loginRequest = new RestRequest();
-            loginRequest.Method = Method.Post;
-            loginRequest.AddParameter("code", code);
-            loginRequest.AddParameter("email", email);
-            loginRequest.AddParameter("password", password);
-            var loginResponse = await loginClient.ExecuteAsync<InterfaceReturnResult>(loginRequest);
-            if (loginResponse != null && loginResponse.Data != null &&
-                loginResponse.StatusCode == HttpStatusCode.OK)
+            var request = new RestRequest();
+            request.Method = Method.Post;
+            request.AddParameter("code", code);
+            request.AddParameter("email", email);
+            request.AddParameter("password", password);
+            var response = await client.ExecuteAsync<InterfaceReturnResult>(request);
+            if (response != null && response.Data != null &&
+                response.StatusCode == HttpStatusCode.OK)
             {
-                resetResult = loginResponse.Data;
+                resetResult = response.Data;
             }
         }
         catch (Exception e)
@@ -314,8 +312,7 @@ public class LoginService : ILoginService
             ObjectRecordInfoModel objectRecordInfoModel = new ObjectRecordInfoModel();
             objectRecordInfoModel.Guid = Guid.NewGuid();
             objectRecordInfoModel.IsSync = false;
-            long time = ConvertDateTimeToLong();
-            objectRecordLog.Time = time;
+            objectRecordLog.Time = ConvertDateTimeToLong();
             objectRecordInfoModel.ObjectRecordLog = objectRecordLog;
             objectRecordInfos.Add(objectRecordInfoModel);
 
@@ -364,7 +361,7 @@ public class LoginService : ILoginService
                 using var syncClient = new RestClient(new RestClientOptions(BesstService.BesstApi + "object-record/save")
                 {
                     ThrowOnAnyError = true,
-                    MaxTimeout = 10000
+                    MaxTimeout = BesstService.Timeout
                 })
                     .UseNewtonsoftJson(new JsonSerializerSettings()
                     {
@@ -430,43 +427,43 @@ public class LoginService : ILoginService
         try
         {
 
-            using var loginClient = new RestClient(new RestClientOptions(BesstService.BesstApi + "orgAudit/save")
+            using var client = new RestClient(new RestClientOptions(BesstService.BesstApi + "orgAudit/save")
             {
                 ThrowOnAnyError = true,
-                MaxTimeout = 10000
+                MaxTimeout = BesstService.Timeout
             }).UseNewtonsoftJson(new JsonSerializerSettings()
             {
                 ContractResolver = new CamelCasePropertyNamesContractResolver()
             });
 
-            var loginRequest = new RestRequest();
-            loginRequest.Method = Method.Post;
+            var request = new RestRequest();
+            request.Method = Method.Post;
 
-            loginRequest.AddParameter("id", 0, ParameterType.GetOrPost);//默认0
-            loginRequest.AddParameter("url", "", ParameterType.GetOrPost);//默认""
-            loginRequest.AddParameter("name", string.IsNullOrWhiteSpace(registerInfoInfo.Name) ? "" : registerInfoInfo.Name, ParameterType.GetOrPost);//名称 必传
-            loginRequest.AddParameter("type", 2, ParameterType.GetOrPost);//默认认证企业类型为2  必传
+            request.AddParameter("id", 0, ParameterType.GetOrPost);//默认0
+            request.AddParameter("url", "", ParameterType.GetOrPost);//默认""
+            request.AddParameter("name", string.IsNullOrWhiteSpace(registerInfoInfo.Name) ? "" : registerInfoInfo.Name, ParameterType.GetOrPost);//名称 必传
+            request.AddParameter("type", 2, ParameterType.GetOrPost);//默认认证企业类型为2  必传
 
-            loginRequest.AddParameter("country", string.IsNullOrWhiteSpace(registerInfoInfo.Country) ? "" : registerInfoInfo.Country, ParameterType.GetOrPost);//默认""
-            loginRequest.AddParameter("address", string.IsNullOrWhiteSpace(registerInfoInfo.Address) ? "" : registerInfoInfo.Address, ParameterType.GetOrPost);//默认""
-            loginRequest.AddParameter("postcode", string.IsNullOrWhiteSpace(registerInfoInfo.Postcode) ? "" : registerInfoInfo.Postcode, ParameterType.GetOrPost);//默认""
-            loginRequest.AddParameter("email", string.IsNullOrWhiteSpace(registerInfoInfo.Email) ? "" : registerInfoInfo.Email, ParameterType.GetOrPost);//默认""
-            loginRequest.AddParameter("phone", string.IsNullOrWhiteSpace(registerInfoInfo.Phone) ? "" : registerInfoInfo.Phone, ParameterType.GetOrPost);//默认""
-            loginRequest.AddParameter("website", string.IsNullOrWhiteSpace(registerInfoInfo.Website) ? "" : registerInfoInfo.Website, ParameterType.GetOrPost);//默认""
-            loginRequest.AddParameter("applicant", "service@vendor.example", ParameterType.GetOrPost);//默认邮箱
-            loginRequest.AddParameter("reviewer", "service@vendor.example", ParameterType.GetOrPost);//默认邮箱
-            loginRequest.AddParameter("specific_information", string.IsNullOrWhiteSpace(registerInfoInfo.Describe) ? "" : registerInfoInfo.Describe, ParameterType.GetOrPost);
-            loginRequest.AddParameter("specificInformation", string.IsNullOrWhiteSpace(registerInfoInfo.Describe) ? "" : registerInfoInfo.Describe, ParameterType.GetOrPost);
-            loginRequest.AddParameter("country_status", registerInfoInfo.CountryStatus, ParameterType.GetOrPost);
-            loginRequest.AddParameter("token", BesstService.BesstToken, ParameterType.GetOrPost);
+            request.AddParameter("country", string.IsNullOrWhiteSpace(registerInfoInfo.Country) ? "" : registerInfoInfo.Country, ParameterType.GetOrPost);//默认""
+            request.AddParameter("address", string.IsNullOrWhiteSpace(registerInfoInfo.Address) ? "" : registerInfoInfo.Address, ParameterType.GetOrPost);//默认""
+            request.AddParameter("postcode", string.IsNullOrWhiteSpace(registerInfoInfo.Postcode) ? "" : registerInfoInfo.Postcode, ParameterType.GetOrPost);//默认""
+            request.AddParameter("email", string.IsNullOrWhiteSpace(registerInfoInfo.Email) ? "" : registerInfoInfo.Email, ParameterType.GetOrPost);//默认""
+            request.AddParameter("phone", string.IsNullOrWhiteSpace(registerInfoInfo.Phone) ? "" : registerInfoInfo.Phone, ParameterType.GetOrPost);//默认""
+            request.AddParameter("website", string.IsNullOrWhiteSpace(registerInfoInfo.Website) ? "" : registerInfoInfo.Website, ParameterType.GetOrPost);//默认""
+            request.AddParameter("applicant", "service@vendor.example", ParameterType.GetOrPost);//默认邮箱
+            request.AddParameter("reviewer", "service@vendor.example", ParameterType.GetOrPost);//默认邮箱
+            request.AddParameter("specific_information", string.IsNullOrWhiteSpace(registerInfoInfo.Describe) ? "" : registerInfoInfo.Describe, ParameterType.GetOrPost);
+            request.AddParameter("specificInformation", string.IsNullOrWhiteSpace(registerInfoInfo.Describe) ? "" : registerInfoInfo.Describe, ParameterType.GetOrPost);
+            request.AddParameter("country_status", registerInfoInfo.CountryStatus, ParameterType.GetOrPost);
+            request.AddParameter("token", BesstService.BesstToken, ParameterType.GetOrPost);
 
-            loginRequest.AddParameter("invite_code",registerInfoInfo.InviteCode,ParameterType.GetOrPost);
+            request.AddParameter("invite_code",registerInfoInfo.InviteCode,ParameterType.GetOrPost);
 
-            var loginResponse = await loginClient.ExecuteAsync<RegisterReturnResult>(loginRequest);
-            if (loginResponse != null && loginResponse.Data != null &&
-                loginResponse.StatusCode == HttpStatusCode.OK)
+            var response = await client.ExecuteAsync<RegisterReturnResult>(request);
+            if (response != null && response.Data != null &&
+                response.StatusCode == HttpStatusCode.OK)
             {
-                registerResult = loginResponse.Data;
+                registerResult = response.Data;
             }
         }
         catch (Exception ex)
@@ -489,25 +486,25 @@ public class LoginService : ILoginService
 
         try
         {
-            using var loginClient = new RestClient(new RestClientOptions(BesstService.BesstApi + "invite/detail")
+            using var client = new RestClient(new RestClientOptions(BesstService.BesstApi + "invite/detail")
             {
                 ThrowOnAnyError = true,
-                MaxTimeout = 10000
+                MaxTimeout = BesstService.Timeout
             }).UseNewtonsoftJson(new JsonSerializerSettings()
             {
                 ContractResolver = new CamelCasePropertyNamesContractResolver()
             });
 
-            var loginRequest = new RestRequest();
-            loginRequest.Method = Method.Post;
-            loginRequest.AddParameter("code", code);
-            loginRequest.AddParameter("token", BesstService.BesstToken);
+            var request = new RestRequest();
+            request.Method = Method.Post;
+            request.AddParameter("code", code);
+            request.AddParameter("token", BesstService.BesstToken);
 
-            var loginResponse = await loginClient.ExecuteAsync<InviteReturnResult>(loginRequest);
-            if (loginResponse != null && loginResponse.Data != null &&
-                loginResponse.StatusCode == HttpStatusCode.OK)
+            var response = await client.ExecuteAsync<InviteReturnResult>(request);
+            if (response != null && response.Data != null &&
+                response.StatusCode == HttpStatusCode.OK)
             {
-                inviteReturn = loginResponse.Data;
+                inviteReturn = response.Data;
 
             }
         }
@@ -530,26 +527,26 @@ public class LoginService : ILoginService
 
         try
         {
-            using var loginClient = new RestClient(new RestClientOptions(BesstService.BesstApi + "orgAudit/selectAll")
+            using var client = new RestClient(new RestClientOptions(BesstService.BesstApi + "orgAudit/selectAll")
             {
                 ThrowOnAnyError = true,
-                MaxTimeout = 10000
+                MaxTimeout = BesstService.Timeout
             }).UseNewtonsoftJson(new JsonSerializerSettings()
             {
                 ContractResolver = new CamelCasePropertyNamesContractResolver()
             });
 
-            var loginRequest = new RestRequest();
-            loginRequest.Method = Method.Get;
+            var request = new RestRequest();
+            request.Method = Method.Get;
 
-            loginRequest.AddParameter("account_type", 3, ParameterType.GetOrPost);//绑定用户类型
-            loginRequest.AddParameter("token", BesstService.BesstToken, ParameterType.GetOrPost);
+            request.AddParameter("account_type", 3, ParameterType.GetOrPost);//绑定用户类型
+            request.AddParameter("token", BesstService.BesstToken, ParameterType.GetOrPost);
 
-            var loginResponse = await loginClient.ExecuteAsync<AuditorRetrunResult>(loginRequest);
-            if (loginResponse != null && loginResponse.Data != null &&
-                loginResponse.StatusCode == HttpStatusCode.OK)
+            var response = await client.ExecuteAsync<AuditorRetrunResult>(request);
+            if (response != null && response.Data != null &&
+                response.StatusCode == HttpStatusCode.OK)
             {
-                AuditorRetrunResult auditorRetrunResult = loginResponse.Data;
+                AuditorRetrunResult auditorRetrunResult = response.Data;
                 if (auditorRetrunResult.Data != null && auditorRetrunResult.Data.List != null)
                 {
                     auditorModels = auditorRetrunResult.Data.List;

@@ -142,10 +142,10 @@ public class CanReadService : ICanReadService
       // Same request as getODO, and bytes 0 to 2 carry the same odometer field.
       var request = GetCanReadRequest.dataOfHmi_1();
       var response = await _canHand.readShortLongCmd(request, 800);
-      int start = 0;
+      int discarded = 0;
       if (response.RequestStatus == REQUEST_RESULT.SUCCESS)
       {
-        var bytes = MyConverts.GetBytes(response.Data, ref start);
+        var bytes = MyConverts.GetBytes(response.Data, ref discarded);
         // Little-endian 24-bit value, for example 0x10 0x27 0x00 gives 16 + 39 * 256 = 10000. Any
         // failure returns the empty string, not "0".
         int total = bytes[0] + bytes[1] * 256 + bytes[2] * 256 * 256;
@@ -176,13 +176,10 @@ public class CanReadService : ICanReadService
     {
       var byteVols = MyConverts.HexstrToBytes(result.Data);
       // Little-endian 16-bit words follow, for example 0xF4 0x01 gives 500.
-      int val1 = byteVols[0] + byteVols[1] * 256;
-      batteryInfoData.Add("cycleLife", val1);
+      batteryInfoData.Add("cycleLife", byteVols[0] + byteVols[1] * 256);
       // Floor division by 24, for example a raw 50 gives 2.
-      int val2 = (int)Math.Floor((double)(byteVols[2] + byteVols[3] * 256) / 24);
-      batteryInfoData.Add("maxChargeInterval", val2);
-      int val3 = (int)Math.Floor((double)(byteVols[4] + byteVols[5] * 256) / 24);
-      batteryInfoData.Add("currentChargeInterval", val3);
+      batteryInfoData.Add("maxChargeInterval", (int)Math.Floor((double)(byteVols[2] + byteVols[3] * 256) / 24));
+      batteryInfoData.Add("currentChargeInterval", (int)Math.Floor((double)(byteVols[4] + byteVols[5] * 256) / 24));
     }
     //1-4（66020100）
     var batteryCellsInfo = GetCanReadRequest.batteryCellsInformation();
@@ -326,12 +323,12 @@ public class CanReadService : ICanReadService
       // Blocking 50 ms pause between the unlock and the read.
       Thread.Sleep(50);
       //读取数据
-      var result_1 = GetCanReadRequest.getAssitance();
-      var response2 = await _canHand.readShortLongCmd(result_1, 800);
-      int start = 0;
-      if (response2.RequestStatus == REQUEST_RESULT.SUCCESS && response2.Data != null)
+      var request = GetCanReadRequest.getAssitance();
+      var response = await _canHand.readShortLongCmd(request, 800);
+      int discarded = 0;
+      if (response.RequestStatus == REQUEST_RESULT.SUCCESS && response.Data != null)
       {
-        var bytes = MyConverts.GetBytes(response2.Data, ref start);
+        var bytes = MyConverts.GetBytes(response.Data, ref discarded);
         //数据解析
         if (bytes.Length < 58)
         {
@@ -339,7 +336,7 @@ public class CanReadService : ICanReadService
           return paramSetting1;
         }
         paramSetting1.State = true;
-        paramSetting1.OriginHex = response2.Data;
+        paramSetting1.OriginHex = response.Data;
         // Fields are taken by fixed offsets in the reply: byte 13 for sensor type, 15 for pulses,
         // 40 to 48 for current levels and 49 onward for speed levels.
         paramSetting1.PulseNum = Convert.ToInt32(bytes[15]);
@@ -390,12 +387,12 @@ public class CanReadService : ICanReadService
       var requestLock = GetCanWriteRequest.setPermission(permission);
       await _canWriteHand.WriteShortFrameData(requestLock, 500);
       Thread.Sleep(50);
-      var result_1 = GetCanReadRequest.getStartAngle();
-      var response2 = await _canHand.readShortLongCmd(result_1, 800);
-      int start = 0;
-      if (response2.RequestStatus == REQUEST_RESULT.SUCCESS && response2.Data != null)
+      var request = GetCanReadRequest.getStartAngle();
+      var response = await _canHand.readShortLongCmd(request, 800);
+      int discarded = 0;
+      if (response.RequestStatus == REQUEST_RESULT.SUCCESS && response.Data != null)
       {
-        var bytes = MyConverts.GetBytes(response2.Data, ref start);
+        var bytes = MyConverts.GetBytes(response.Data, ref discarded);
         //数据解析
         if (bytes.Length < 55)
         {
@@ -407,7 +404,7 @@ public class CanReadService : ICanReadService
         paramSetting2.StartAngle = MyConverts.HexStringToDec(bytes[36].ToString("X2"));
         paramSetting2.StartAcc = MyConverts.HexStringToDec(bytes[54].ToString("X2"));
         paramSetting2.State = true;
-        paramSetting2.OriginHex = response2.Data;
+        paramSetting2.OriginHex = response.Data;
       }
       else
       {
@@ -435,12 +432,12 @@ public class CanReadService : ICanReadService
       var requestLock = GetCanWriteRequest.setPermission(permission);
       await _canWriteHand.WriteShortFrameData(requestLock, 500);
       Thread.Sleep(50);
-      var result_1_1 = GetCanReadRequest.getStartAngleValue();
-      var response2_1_1 = await _canHand.readShortLongCmd(result_1_1, 800);
-      int start = 0;
-      if (response2_1_1.RequestStatus == REQUEST_RESULT.SUCCESS && response2_1_1.Data != null)
+      var request = GetCanReadRequest.getStartAngleValue();
+      var response = await _canHand.readShortLongCmd(request, 800);
+      int discarded = 0;
+      if (response.RequestStatus == REQUEST_RESULT.SUCCESS && response.Data != null)
       {
-        var bytes = MyConverts.GetBytes(response2_1_1.Data, ref start);
+        var bytes = MyConverts.GetBytes(response.Data, ref discarded);
         // Only an empty reply is caught here. A one-byte reply throws on bytes[1], is caught below
         // and also yields the empty string.
         if (bytes.Length == 0)
@@ -474,14 +471,14 @@ public class CanReadService : ICanReadService
     ODO odo = new ODO();
     try
     {
-      var result_1_1 = GetCanReadRequest.dataOfHmi_1();
-      var response2_1_1 = await _canHand.readShortLongCmd(result_1_1, 800);
-      int start = 0;
-      if (response2_1_1.RequestStatus == REQUEST_RESULT.SUCCESS)
+      var request = GetCanReadRequest.dataOfHmi_1();
+      var response = await _canHand.readShortLongCmd(request, 800);
+      int discarded = 0;
+      if (response.RequestStatus == REQUEST_RESULT.SUCCESS)
       {
         // State is set before parsing, but a parse exception resets it to false in the catch.
         odo.State = true;
-        var bytes = MyConverts.GetBytes(response2_1_1.Data, ref start);
+        var bytes = MyConverts.GetBytes(response.Data, ref discarded);
         // Odometer is bytes 0 to 2 and trip is bytes 3 to 5, both little-endian 24-bit. Max speed
         // is bytes 6 and 7, little-endian 16-bit. For example, 0xE8 0x03 0x00 gives "0003E8",
         // which is 1000.
@@ -491,7 +488,7 @@ public class CanReadService : ICanReadService
         odo.Odometer = MyConverts.HexStringToDec(odoODO_HEXStr);
         odo.Trip = MyConverts.HexStringToDec(odoTrip_HEXStr);
         odo.MaxSpeed = MyConverts.HexStringToDec(odoMaxSpeed_HEXStr);
-        odo.OriginHex = response2_1_1.Data;
+        odo.OriginHex = response.Data;
       }
       else
       {
@@ -514,15 +511,15 @@ public class CanReadService : ICanReadService
     string serviceMileStr = string.Empty;
     try
     {
-      var result_1_1 = GetCanReadRequest.hmiServiceMile(DEVICE.TOOL, DEVICE.POWERTRAIN);
-      var response2_1_1 = await _canHand.readShortLongCmd(result_1_1, 800);
+      var request = GetCanReadRequest.hmiServiceMile(DEVICE.TOOL, DEVICE.POWERTRAIN);
+      var response = await _canHand.readShortLongCmd(request, 800);
       // A non-empty reply shorter than 8 hex characters throws in Substring, and the catch then
       // returns the empty string.
-      if (response2_1_1.RequestStatus == REQUEST_RESULT.SUCCESS && response2_1_1.Data.Length > 0)
+      if (response.RequestStatus == REQUEST_RESULT.SUCCESS && response.Data.Length > 0)
       {
         // Hex characters 2 to 7 are reply bytes 1 to 3, reversed into big-endian text. The first
         // byte is skipped.
-        string serviceMileHexStr = $"{response2_1_1.Data.Substring(6, 2)}{response2_1_1.Data.Substring(4, 2)}{response2_1_1.Data.Substring(2, 2)}";
+        string serviceMileHexStr = $"{response.Data.Substring(6, 2)}{response.Data.Substring(4, 2)}{response.Data.Substring(2, 2)}";
         // Integer division by 10 drops the remainder, for example "0003E8" is 1000, which gives
         // "100".
         serviceMileStr = (Convert.ToInt64(serviceMileHexStr, 16) / 10).ToString();
@@ -560,10 +557,10 @@ public class CanReadService : ICanReadService
       Thread.Sleep(50);
       var currentLimitValueRequest = GetCanReadRequest.getAssitance();
       var currentLimitValueResult = await _canHand.readShortLongCmd(currentLimitValueRequest, 800);
-      int start = 0;
+      int discarded = 0;
       if (currentLimitValueResult.RequestStatus == REQUEST_RESULT.SUCCESS && currentLimitValueResult.Data != null)
       {
-        var bytes = MyConverts.GetBytes(currentLimitValueResult.Data, ref start);
+        var bytes = MyConverts.GetBytes(currentLimitValueResult.Data, ref discarded);
         //数据解析
         if (bytes.Length < 57)
         {
@@ -590,10 +587,10 @@ public class CanReadService : ICanReadService
       //读取-启动加速度系数/比例设置
       var startAccAndRatioRequest = GetCanReadRequest.getStartAccelerationAndAssistRatio();
       var startAccAndRatioResult = await _canHand.readShortLongCmd(startAccAndRatioRequest, 800);
-      start = 0;
+      discarded = 0;
       if (startAccAndRatioResult.RequestStatus == REQUEST_RESULT.SUCCESS && startAccAndRatioResult.Data != null)
       {
-        var bytes = MyConverts.GetBytes(startAccAndRatioResult.Data, ref start);
+        var bytes = MyConverts.GetBytes(startAccAndRatioResult.Data, ref discarded);
         //数据解析
         if (bytes.Length < 57)
         {
@@ -646,8 +643,8 @@ public class CanReadService : ICanReadService
     var gitNum = string.Empty;
     try
     {
-      var result = GetCanReadRequest.getGitNum();
-      var response = await _canHand.readShortLongCmd(result, 800);
+      var request = GetCanReadRequest.getGitNum();
+      var response = await _canHand.readShortLongCmd(request, 800);
       if (response.RequestStatus == REQUEST_RESULT.SUCCESS)
       {
         // The raw hex data string is returned without parsing.
@@ -670,8 +667,8 @@ public class CanReadService : ICanReadService
     int num = 0;
     try
     {
-      var result = GetCanReadRequest.batteryStringNum();
-      var response = await _canHand.readShortLongCmd(result, 800);
+      var request = GetCanReadRequest.batteryStringNum();
+      var response = await _canHand.readShortLongCmd(request, 800);
       if (response.RequestStatus == REQUEST_RESULT.SUCCESS)
       {
         // Only the first reply byte (two hex characters) is used as the cell count, and 0 means
@@ -696,7 +693,7 @@ public class CanReadService : ICanReadService
     {
       // Only "1" to "8" choose a request. Any other string gives null, and what follows then ends
       // in the catch with an empty list.
-      var result = strNum switch
+      var request = strNum switch
       {
         "1" => GetCanReadRequest.batteryCellsInformation("64", "02"),
         "2" => GetCanReadRequest.batteryCellsInformation("64", "03"),
@@ -708,23 +705,19 @@ public class CanReadService : ICanReadService
         "8" => GetCanReadRequest.batteryCellsInformation("64", "09"),
         _ => null
       };
-      var response = await _canHand.readShortLongCmd(result, 800);
+      var response = await _canHand.readShortLongCmd(request, 800);
       if (response.RequestStatus == REQUEST_RESULT.SUCCESS)
       {
         //数据解析
         var byteVols = MyConverts.HexstrToBytes(response.Data);
         //1.
-        var str1 = MyConverts.ByteToHexString(byteVols[1]) + MyConverts.ByteToHexString(byteVols[0]);
-        listData.Add(Convert.ToInt32(MyConverts.HexStringToDec(str1)));
+        listData.Add(Convert.ToInt32(MyConverts.HexStringToDec(MyConverts.ByteToHexString(byteVols[1]) + MyConverts.ByteToHexString(byteVols[0]))));
         //2.
-        var str2 = MyConverts.ByteToHexString(byteVols[3]) + MyConverts.ByteToHexString(byteVols[2]);
-        listData.Add(Convert.ToInt32(MyConverts.HexStringToDec(str2)));
+        listData.Add(Convert.ToInt32(MyConverts.HexStringToDec(MyConverts.ByteToHexString(byteVols[3]) + MyConverts.ByteToHexString(byteVols[2]))));
         //3.
-        var str3 = MyConverts.ByteToHexString(byteVols[5]) + MyConverts.ByteToHexString(byteVols[4]);
-        listData.Add(Convert.ToInt32(MyConverts.HexStringToDec(str3)));
+        listData.Add(Convert.ToInt32(MyConverts.HexStringToDec(MyConverts.ByteToHexString(byteVols[5]) + MyConverts.ByteToHexString(byteVols[4]))));
         //4.
-        var str4 = MyConverts.ByteToHexString(byteVols[7]) + MyConverts.ByteToHexString(byteVols[6]);
-        listData.Add(Convert.ToInt32(MyConverts.HexStringToDec(str4)));
+        listData.Add(Convert.ToInt32(MyConverts.HexStringToDec(MyConverts.ByteToHexString(byteVols[7]) + MyConverts.ByteToHexString(byteVols[6]))));
       }
     }
     catch (Exception ex)

@@ -81,7 +81,7 @@ namespace Besst.Core.Services.FirmWares
             var isCanBin = false;
 
             // 是否是错误数据
-            var isUnReasonableDate = false;
+            var isUnreasonableData = false;
 
             // 是否包含CAN固件
             if (buffer[2] > 0x80 && buffer[2] <= 0x9E)
@@ -122,9 +122,9 @@ namespace Besst.Core.Services.FirmWares
 
                 if (!isExistValue)
                 {
-                    var resultcrc = CRC16.Crc16xmodem(buffer.Skip(32).ToArray(), 0xFFFF, 0).ToString("X4");
-                    var result1 = MyConverts.ToHexString(buffer.Skip(16).Take(2).ToArray());
-                    if (!resultcrc.Equals(result1))
+                    var computedCrc = CRC16.Crc16xmodem(buffer.Skip(32).ToArray(), 0xFFFF, 0).ToString("X4");
+                    var storedCrc = MyConverts.ToHexString(buffer.Skip(16).Take(2).ToArray());
+                    if (!computedCrc.Equals(storedCrc))
                     {
                         return Task.FromResult(BinFileCheckResult.ERROR_CRC);
                     }
@@ -136,14 +136,14 @@ namespace Besst.Core.Services.FirmWares
                 {
                     if (buffer[i] != 0)
                     {
-                        isUnReasonableDate = true;
+                        isUnreasonableData = true;
                     }
                 }
             }
 
             #endregion
 
-            if (isUnReasonableDate || isNotMatchFirmwareUpload)
+            if (isUnreasonableData || isNotMatchFirmwareUpload)
             {
                 return Task.FromResult(BinFileCheckResult.ERROR_BIN_DATA);
             }
@@ -179,16 +179,16 @@ namespace Besst.Core.Services.FirmWares
             var header = buffer.Skip(0).Take(16).ToArray();
 
             // 删除头部16位
-            var buffer1 = buffer.Skip(16).Take(buffer.Length - 16).ToArray();
+            var payload = buffer.Skip(16).Take(buffer.Length - 16).ToArray();
 
             //计算效验和
-            var hexVerify = CRC16.Crc16xmodem(buffer1, 0xFFFF, 0).ToString("X4");
+            var hexVerify = CRC16.Crc16xmodem(payload, 0xFFFF, 0).ToString("X4");
 
             //数组长度
-            var ArrayLen = buffer1.Length;
+            var ArrayLen = payload.Length;
             var hexArrLen = ArrayLen.ToString("X8");
-            var self = 0;
-            var buffArrLen = MyConverts.GetBytes(hexArrLen, ref self);
+            var discarded = 0;
+            var buffArrLen = MyConverts.GetBytes(hexArrLen, ref discarded);
 
             // 长度数组倒序
             var buffArrLenNew = new byte[4];
@@ -205,10 +205,10 @@ namespace Besst.Core.Services.FirmWares
             if (buffer[2] == 0xFC)
             {
                 //Validate
-                var byte1 = MyConverts.GetBytes(
+                var validatePacket = MyConverts.GetBytes(
                     "0025000000000000000000000000000000000000000000000000000000000000000000000000000000000000000000000000000000000000000000000000000000",
-                    ref self);
-                packetList.Add(byte1);
+                    ref discarded);
+                packetList.Add(validatePacket);
             }
 
             //起始包1
@@ -217,18 +217,18 @@ namespace Besst.Core.Services.FirmWares
             {
                 hexHeaderString = "0029000009" + MyConverts.ToHexString(buffArrLenNew) + hexVerify;
             }
-            var buffHeaderStart = MyConverts.GetBytes(hexHeaderString, ref self);
+            var buffHeaderStart = MyConverts.GetBytes(hexHeaderString, ref discarded);
 
             //起始包2 最核心的一个包
-            var L1 = header.Skip(0).Take(3).ToArray();
+            var headerBytes = header.Skip(0).Take(3).ToArray();
             if (buffer[4] == 0x40)
             {
-                L1 = header.Skip(0).Take(5).ToArray();
+                headerBytes = header.Skip(0).Take(5).ToArray();
             }
-            var vs = new byte[65];
-            buffHeaderStart.CopyTo(vs, 0);
-            L1.CopyTo(vs, buffHeaderStart.Length);
-            packetList.Add(vs);
+            var startPacket = new byte[65];
+            buffHeaderStart.CopyTo(startPacket, 0);
+            headerBytes.CopyTo(startPacket, buffHeaderStart.Length);
+            packetList.Add(startPacket);
 
             //4.4.3传输数据包
             //全部数据长度
@@ -249,21 +249,21 @@ namespace Besst.Core.Services.FirmWares
 
                 var data = new byte[65];
 
-                var buff1 = buffer1.Skip(startInt).Take(endInt - startInt).ToArray();
+                var chunk = payload.Skip(startInt).Take(endInt - startInt).ToArray();
 
-                byte j11 = Convert.ToByte(i & 0xFF);
-                byte j10 = Convert.ToByte((i >> 8) & 0xFF);
-                var buff2 = MyConverts.GetBytes("0023", ref self);
+                byte seqLow = Convert.ToByte(i & 0xFF);
+                byte seqHigh = Convert.ToByte((i >> 8) & 0xFF);
+                var dataCommand = MyConverts.GetBytes("0023", ref discarded);
 
-                buff2.CopyTo(data, 0);
+                dataCommand.CopyTo(data, 0);
                 // 序列
-                data[buff2.Length + 0] = j10;
-                data[buff2.Length + 1] = j11;
+                data[dataCommand.Length + 0] = seqHigh;
+                data[dataCommand.Length + 1] = seqLow;
                 //数据包长度
-                var bufferLength = BitConverter.GetBytes(buff1.Length);
-                data[buff2.Length + 2] = bufferLength[0];
+                var bufferLength = BitConverter.GetBytes(chunk.Length);
+                data[dataCommand.Length + 2] = bufferLength[0];
                 //将新的字节数组添加进List
-                buff1.CopyTo(data, buff2.Length + 3);
+                chunk.CopyTo(data, dataCommand.Length + 3);
                 packetList.Add(data);
             }
 
@@ -271,8 +271,7 @@ namespace Besst.Core.Services.FirmWares
 
             #region --创建结束数据包--
 
-            var buffEnd = new byte[] { };
-            packetList.Add(buffEnd);
+            packetList.Add(new byte[] { });
 
             #endregion
 
@@ -299,12 +298,12 @@ namespace Besst.Core.Services.FirmWares
                         _isCanBinFile = false;
                     }
 
-                    var hadler = new HandlerFirmware();
+                    var handler = new HandlerFirmware();
 
                     // 事件注册
-                    hadler.uploadStatus += UpdateFromLocalToBeestProgress;
+                    handler.uploadStatus += UpdateFromLocalToBeestProgress;
 
-                    res = await hadler.uploadPacksAsync(binFilePacketList, binFilePacketList.Count, _isCanBinFile);
+                    res = await handler.uploadPacksAsync(binFilePacketList, binFilePacketList.Count, _isCanBinFile);
 
                     if (res == FIRMWARE_RESULT.SUCCESS)
                     {
@@ -318,16 +317,16 @@ namespace Besst.Core.Services.FirmWares
                             BSTDevice.firmwareStatusDelegate += UpdateFromBeestToFirmWareProgress;
                         }
 
-                        hadler.uploadStatus -= UpdateFromLocalToBeestProgress;
+                        handler.uploadStatus -= UpdateFromLocalToBeestProgress;
                     }
                     else
                     {
                         UpdateDownText(1, _textDownloadingFailed, firmWare.Device);
 
-                        hadler.uploadStatus -= UpdateFromLocalToBeestProgress;
+                        handler.uploadStatus -= UpdateFromLocalToBeestProgress;
                     }
 
-                    hadler = null;
+                    handler = null;
                 }
             }
             catch (Exception ex)
@@ -475,7 +474,7 @@ namespace Besst.Core.Services.FirmWares
                 using var client = new RestClient(new RestClientOptions(url)
                 {
                     ThrowOnAnyError = true,
-                    MaxTimeout = 10000,
+                    MaxTimeout = BesstService.Timeout,
                 });
 
                 client.UseNewtonsoftJson(new JsonSerializerSettings
@@ -530,7 +529,7 @@ namespace Besst.Core.Services.FirmWares
 
                     int readCount = (int)Math.Ceiling((totalLen * 1.0) / bufferSize);
 
-                    int tempCount = 0;
+                    int writtenCount = 0;
 
                     using (var fsWrite = new FileStream(binFilePath, FileMode.OpenOrCreate, FileAccess.Write))
                     {
@@ -546,13 +545,13 @@ namespace Besst.Core.Services.FirmWares
                                 break;
                             }
 
-                            var lastCount = tempCount == readCount - 1 ? response.Length - tempCount * bufferSize : bufferSize;
+                            var chunkLength = writtenCount == readCount - 1 ? response.Length - writtenCount * bufferSize : bufferSize;
 
-                            await fsWrite.WriteAsync(response, tempCount * bufferSize, lastCount);
+                            await fsWrite.WriteAsync(response, writtenCount * bufferSize, chunkLength);
 
                             var eventArgs = new UpdateCloudBinFileEventArgs()
                             {
-                                CurrentCount = ++tempCount,
+                                CurrentCount = ++writtenCount,
                                 TotalCount = readCount
                             };
 
@@ -577,7 +576,7 @@ namespace Besst.Core.Services.FirmWares
         /// </summary>
         public async Task<CloudFirmWareBinInfo?> GetBinFileFromCloud(GetBinFileRequest dto)
         {
-            CloudFirmWareBinInfo? cloudWarmFareBinInfo = null;
+            CloudFirmWareBinInfo? cloudFirmWareBinInfo = null;
 
             try
             {
@@ -587,7 +586,7 @@ namespace Besst.Core.Services.FirmWares
                 using var client = new RestClient(new RestClientOptions(binFileUrl)
                 {
                     ThrowOnAnyError = true,
-                    MaxTimeout = 10000,
+                    MaxTimeout = BesstService.Timeout,
                 });
 
                 client.UseNewtonsoftJson(new JsonSerializerSettings
@@ -613,14 +612,14 @@ namespace Besst.Core.Services.FirmWares
 
                 if (response != null && response.Data != null && response.StatusCode == HttpStatusCode.OK)
                 {
-                    cloudWarmFareBinInfo = response.Data;
+                    cloudFirmWareBinInfo = response.Data;
                 }
             }
             catch (Exception)
             {
             }
 
-            return cloudWarmFareBinInfo;
+            return cloudFirmWareBinInfo;
         }
 
 
@@ -633,13 +632,13 @@ namespace Besst.Core.Services.FirmWares
 
             try
             {
-                var sendMessUrl = $"{BesstService.BesstApi}firmware/upgrade/list?hard_ver={dto.Hard_Ver}&sn={dto.SN}&token={BesstService.BesstToken}";
+                var upgradeListUrl = $"{BesstService.BesstApi}firmware/upgrade/list?hard_ver={dto.Hard_Ver}&sn={dto.SN}&token={BesstService.BesstToken}";
 
                 //创建restClient
-                using var client = new RestClient(new RestClientOptions(sendMessUrl)
+                using var client = new RestClient(new RestClientOptions(upgradeListUrl)
                 {
                     ThrowOnAnyError = true,
-                    MaxTimeout = 10000,
+                    MaxTimeout = BesstService.Timeout,
                 });
 
                 client.UseNewtonsoftJson(new JsonSerializerSettings
@@ -657,9 +656,7 @@ namespace Besst.Core.Services.FirmWares
 
                 if (response != null && response.Data != null && response.StatusCode == HttpStatusCode.OK)
                 {
-                    var useList = response.Data.Content;
-
-                    content = useList.FirstOrDefault();
+                    content = response.Data.Content.FirstOrDefault();
                 }
             }
             catch (Exception)
@@ -940,7 +937,7 @@ namespace Besst.Core.Services.FirmWares
                 using var client = new RestClient(new RestClientOptions(url)
                 {
                     ThrowOnAnyError = true,
-                    MaxTimeout = 10000,
+                    MaxTimeout = BesstService.Timeout,
                 });
 
                 client.UseNewtonsoftJson(new JsonSerializerSettings
@@ -1070,10 +1067,10 @@ namespace Besst.Core.Services.FirmWares
         /// <summary>
         /// 更改CAN下载的状态
         /// </summary>
-        /// <param name="res"></param>
-        public void UpdateCanDownFile(bool res)
+        /// <param name="canDownFile"></param>
+        public void UpdateCanDownFile(bool canDownFile)
         {
-            _canDownFile = res;
+            _canDownFile = canDownFile;
         }
 
 
@@ -1368,7 +1365,7 @@ namespace Besst.Core.Services.FirmWares
                 var options = new RestClientOptions($"{besstApi}{emailSend}?token={besstToken}")
                 {
                     ThrowOnAnyError = true,
-                    MaxTimeout = 10000,
+                    MaxTimeout = BesstService.Timeout,
                 };
 
                 using var client = new RestClient(options);

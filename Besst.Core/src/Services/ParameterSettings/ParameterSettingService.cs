@@ -147,7 +147,7 @@ namespace Besst.Core.Services.ParameterSettings
                 var options = new RestClientOptions(strURL + resource)
                 {
                     ThrowOnAnyError = true,
-                    MaxTimeout = 10*1000,//10 seconds timeout
+                    MaxTimeout = BesstManageService.Timeout,
                 };
 
                 using var client = new RestClient(options);

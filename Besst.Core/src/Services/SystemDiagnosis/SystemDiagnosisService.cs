@@ -45,7 +45,7 @@ namespace Besst.Core.Services.SystemDiagnosis
                 var options = new RestClientOptions(BesstService.BesstApi + "error/list")
                 {
                     ThrowOnAnyError = true,
-                    MaxTimeout = 10000
+                    MaxTimeout = BesstService.Timeout
                 };
                 var client = new RestClient(options);
                 client.UseNewtonsoftJson(new JsonSerializerSettings()
@@ -169,7 +169,7 @@ namespace Besst.Core.Services.SystemDiagnosis
                 var options = new RestClientOptions(BesstService.BesstApi + "componentError/findAllByLanguage")
                 {
                     ThrowOnAnyError = true,
-                    MaxTimeout = 10000
+                    MaxTimeout = BesstService.Timeout
                 };
                 var client = new RestClient(options);
                 client.UseNewtonsoftJson(new JsonSerializerSettings()
@@ -252,7 +252,7 @@ namespace Besst.Core.Services.SystemDiagnosis
                 var options = new RestClientOptions(BesstService.BesstApi + "componentError/findAllGroupByCode")
                 {
                     ThrowOnAnyError = true,
-                    MaxTimeout = 10000
+                    MaxTimeout = BesstService.Timeout
                 };
                 var client = new RestClient(options);
                 client.UseNewtonsoftJson(new JsonSerializerSettings()
@@ -398,19 +398,19 @@ namespace Besst.Core.Services.SystemDiagnosis
                    
                     // These start empty. The vehicle is not known when saving and is resolved from
                     // the serial number during SyncReport.
-                    string v = "";
-                    string c = "";
-                    string f = "";
+                    string vehicleId = "";
+                    string comment = "";
+                    string file = "";
                     ReportInfoModel reportInfoModel = new ReportInfoModel()
                     {
                         Guid = Guid.NewGuid(),
                         CTLSN = sn,
                         CreateTime = DateTime.Now,
-                        Vehicle_Id = v,
+                        Vehicle_Id = vehicleId,
                         Report_Data = reportDataObj.ToString(),
-                        Comment = c,
+                        Comment = comment,
                         Defect = defect,
-                        File = f,
+                        File = file,
                         UserId = userModel?.UserId,
                         IsSync = false,
                         IsSyncBesst = false
@@ -418,8 +418,7 @@ namespace Besst.Core.Services.SystemDiagnosis
 
                     // SaveDiagnosisInfo returns an empty list rather than throwing, so the report
                     // is still saved if building the defect list fails.
-                    var diagnosisDatas =await SaveDiagnosisInfo(mechanicalDiagnosisInfo);
-                    reportInfoModel.DiagnosisDatas = diagnosisDatas;
+                    reportInfoModel.DiagnosisDatas = await SaveDiagnosisInfo(mechanicalDiagnosisInfo);
                     reports.Add(reportInfoModel);
                     // All reports live in one document under "ReportKey". The whole list is read,
                     // extended and written back on each save.
@@ -486,7 +485,7 @@ namespace Besst.Core.Services.SystemDiagnosis
                             var options = new RestClientOptions(BesstService.BesstApi + "vehicle/report-save")
                             {
                                 ThrowOnAnyError = false,
-                                MaxTimeout = 10000
+                                MaxTimeout = BesstService.Timeout
                             };
                             using var client = new RestClient(options);
                             client.UseNewtonsoftJson(new JsonSerializerSettings()
@@ -506,13 +505,13 @@ namespace Besst.Core.Services.SystemDiagnosis
                                 // The stored vehicle id and serial number are overwritten with the
                                 // values looked up from the cloud, so report_data matches
                                 // vehicle_id.
-                                var v = (JObject)JsonConvert.DeserializeObject(reportInfoModel.Report_Data);
+                                var reportJson = (JObject)JsonConvert.DeserializeObject(reportInfoModel.Report_Data);
                                 // Report_Data must contain a device.vehicle object. If it does
                                 // not, this indexing throws, the outer catch ends the whole sync,
                                 // and nothing is removed from the store.
-                                v["device"]["vehicle"]["id"] = bikeData.Vehicle.Id;
-                                v["device"]["vehicle"]["sn"] = bikeData.Vehicle.SN;
-                                reportData = v.ToString();
+                                reportJson["device"]["vehicle"]["id"] = bikeData.Vehicle.Id;
+                                reportJson["device"]["vehicle"]["sn"] = bikeData.Vehicle.SN;
+                                reportData = reportJson.ToString();
                             }
 
                             request.AddParameter("report_data", reportData);
@@ -522,12 +521,12 @@ namespace Besst.Core.Services.SystemDiagnosis
 
                             if (response is not null && response.Data is not null && response.StatusCode == HttpStatusCode.OK)
                             {
-                                var d = response.Data;
+                                var saveResult = response.Data;
                                 // A 200 response alone is not success; the body's Code must also
                                 // be 0 before the report is marked synced.
-                                if (d.Code == 0)
+                                if (saveResult.Code == 0)
                                 {
-                                    var report_id = d.Data.Report_Id;
+                                    var report_id = saveResult.Data.Report_Id;
                                     reportInfoModel.IsSync = true;
 
                                     //同步诊断信息  SyncDiagnosisToBesst
@@ -647,7 +646,7 @@ namespace Besst.Core.Services.SystemDiagnosis
                 var options = new RestClientOptions(api+method)
                 {
                     ThrowOnAnyError = true,
-                    MaxTimeout = 10000
+                    MaxTimeout = BesstManageService.Timeout
                 };
                 var client = new RestClient(options);
                 client.UseNewtonsoftJson(new JsonSerializerSettings()
@@ -698,7 +697,7 @@ namespace Besst.Core.Services.SystemDiagnosis
                 var options = new RestClientOptions(BesstService.BesstApi + "vehicle/bom-by-component-sn")
                 {
                     ThrowOnAnyError = true,
-                    MaxTimeout = 10000
+                    MaxTimeout = BesstService.Timeout
                 };
 
                 //Create Rest Client

@@ -121,8 +121,8 @@ namespace Besst.Core.Services.Abstractions.FirmWares
         /// <summary>
         /// 更新是否可以下载文件
         /// </summary>
-        /// <param name="res"></param>
-        void UpdateCanDownFile(bool res);
+        /// <param name="canDownFile"></param>
+        void UpdateCanDownFile(bool canDownFile);
 
         /// <summary>
         /// 保存忽略信息

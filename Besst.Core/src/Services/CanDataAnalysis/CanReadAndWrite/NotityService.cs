@@ -92,7 +92,7 @@ namespace Besst.Core.Services.CanDataAnalysis.CanReadAndWrite
                         // The total gear count is the low nibble of byte 0. For example, 0x25
                         // gives 5, and the high nibble is ignored.
                         this.Concurrent.AddOrUpdate("TotalGear", barry[0] & 0X0F, (key, oldValue) => oldValue = (barry[0] & 0X0F));
-                        this.Concurrent.AddOrUpdate("Gear", (int)barry[1], (key, oldValue) => oldValue = barry[1]);
+                        this.Concurrent.AddOrUpdate("Gear", barry[1], (key, oldValue) => oldValue = barry[1]);
                         this.Concurrent.AddOrUpdate("LightState", barry[2] & 0X01, (key, oldValue) => oldValue = (barry[2] & 0X01));
                         HMIOnline = true;
                     }
@@ -163,9 +163,9 @@ namespace Besst.Core.Services.CanDataAnalysis.CanReadAndWrite
                         // Byte 2's low nibble becomes the tenths digit. Byte 3 followed by byte
                         // 2's high nibble forms the integer part in hex. With byte2=0xB5 and
                         // byte3=0x01, "01B" is 27 and the result is 27.5.
-                        string lm = MyConverts.HexStringToDec(barry1[2].ToString("X2").Substring(1, 1).ToUpper());
-                        string ms = MyConverts.ByteToHexString(barry1[3]) + barry1[2].ToString("X2").Substring(0, 1);
-                        string WheelDiam = MyConverts.HexStringToDec(ms) + "." + lm;
+                        string tenthsDigit = MyConverts.HexStringToDec(barry1[2].ToString("X2").Substring(1, 1).ToUpper());
+                        string integerHex = MyConverts.ByteToHexString(barry1[3]) + barry1[2].ToString("X2").Substring(0, 1);
+                        string WheelDiam = MyConverts.HexStringToDec(integerHex) + "." + tenthsDigit;
                         this.Concurrent.AddOrUpdate("WheelDiam", float.Parse(WheelDiam, CultureInfo.InvariantCulture), (key, oldValue) => oldValue = float.Parse(WheelDiam, CultureInfo.InvariantCulture));
                     }
                     #endregion
@@ -231,11 +231,11 @@ namespace Besst.Core.Services.CanDataAnalysis.CanReadAndWrite
                         // Bytes 0-1 are little-endian: for "AABB" byte 1 comes first, giving "BBAA".
                         // The payload needs at least four hex characters or Substring throws.
                         string strBatCurrentHex = pack.Data.Substring(2, 2) + pack.Data.Substring(0, 2);
-                        var strHexlength = MyConverts.HexString2BinString(strBatCurrentHex);
+                        var batCurrentBin = MyConverts.HexString2BinString(strBatCurrentHex);
                         // If the binary form is shorter than 16 digits, the value is positive.
                         // Otherwise the formula turns it into a negative number. Both are scaled
                         // by 10, so 0x0096 gives 1500 and 0xFF6A gives -1500.
-                        string BatCurrent = strHexlength.Length < 16 ? (int.Parse(MyConverts.HexStringToDec(strBatCurrentHex)) * 10).ToString() : (-(~Convert.ToInt32(strBatCurrentHex, 16) + 1 + Math.Pow(2, 16)) * 10).ToString();
+                        string BatCurrent = batCurrentBin.Length < 16 ? (int.Parse(MyConverts.HexStringToDec(strBatCurrentHex)) * 10).ToString() : (-(~Convert.ToInt32(strBatCurrentHex, 16) + 1 + Math.Pow(2, 16)) * 10).ToString();
 
                         this.Concurrent.AddOrUpdate("BatCurrent", float.Parse(BatCurrent, CultureInfo.InvariantCulture), (key, oldValue) => oldValue = (float.Parse(BatCurrent, CultureInfo.InvariantCulture)));
 
