@@ -31,7 +31,7 @@ public class SettingsTests
         var opened = new List<string>();
         vm.OpenMainWindowDialog.RegisterHandler(c =>
         {
-            if (c.Input.ComponentType) opened.Add(c.Input.tabName);
+            if (c.Input.IsOpen) opened.Add(c.Input.DialogName);
             c.SetOutput("");
         });
         return opened;
@@ -147,7 +147,7 @@ public class SettingsTests
         Assert.Contains("Velrivel 2.1.0", vm.UpdateVersion);
 
         // Now: the package downloads with progress, and its signature does not match the maker's key.
-        await vm.ChangegeSetting();
+        await vm.ChangeSetting();
         await Until(() => opened.Count > 2);
         Assert.Equal(["SystemUpdateDialog", "InUpdateProgress", "ErrorDialog"], opened);
         Assert.Equal(100, vm.UpdateProcessValue);

@@ -101,7 +101,7 @@ public class SpecialFunctionsTests
         var vm = Vm();
         Assert.True(await vm.PosCalibCommand.Execute());
         Assert.Equal("Calibrate the position sensor successfully", await Result());
-        Assert.True(await vm.TorqueCliabCommand.Execute());
+        Assert.True(await vm.TorqueCalibCommand.Execute());
         Assert.Equal("Calibrate the torque successfully", await Result());
     }
 
@@ -114,7 +114,7 @@ public class SpecialFunctionsTests
         {
             Assert.False(await vm.PosCalibCommand.Execute());
             Assert.Equal("Fail to calibrate the position sensor", await Result());
-            Assert.False(await vm.TorqueCliabCommand.Execute());
+            Assert.False(await vm.TorqueCalibCommand.Execute());
             Assert.Equal("Fail to calibrate the torque", await Result());
         }
         finally { box.Fault = false; }

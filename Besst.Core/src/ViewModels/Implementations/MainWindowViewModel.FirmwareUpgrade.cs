@@ -90,7 +90,7 @@ namespace Besst.Core.ViewModels.Implementations
 
                 // A successful approval marks every code as ignored even when the ignore box is
                 // unchecked. A failed approval falls back to the user's own choice.
-                bool isStatus = applyResult || PartsNotConsistentIgnoreChecked;
+                bool isIgnored = applyResult || PartsNotConsistentIgnoreChecked;
 
                 // One record is saved per code in DataList, in order and awaited one by one. An
                 // empty DataList saves nothing.
@@ -100,8 +100,8 @@ namespace Besst.Core.ViewModels.Implementations
                     var firmwareModel = new FirmWareIngoreInfoModel()
                     {
                         Code = DataList[i],
-                        IsChecked = isStatus,
-                        CheckedTime = isStatus ? DateTime.Now : null
+                        IsChecked = isIgnored,
+                        CheckedTime = isIgnored ? DateTime.Now : null
                     };
 
                     await _firmWareService.SaveFirmWareIngoreInfo(firmwareModel);

@@ -47,7 +47,7 @@ public partial class MainWindowViewModel
     private AppCastItem updateCastItem;
     private UpgradeBesstBaseInfo upgradeVelrivelBaseInfo;
     private DispatcherTimer _syncTimer;
-    private readonly Interaction<(bool ComponentType, string tabName), string> _openMainWindowDialog = new();
+    private readonly Interaction<(bool IsOpen, string DialogName), string> _openMainWindowDialog = new();
     private readonly Interaction<string, DialogResult> _confirm = new();
     private readonly Subject<Unit> _cancel = new();
     private Action<string> InviteCodeSelect;
@@ -82,7 +82,7 @@ public partial class MainWindowViewModel
 
     public ViewModelActivator Activator { get; } = new();
 
-    public Interaction<(bool ComponentType, string tabName), string> OpenMainWindowDialog => _openMainWindowDialog;
+    public Interaction<(bool IsOpen, string DialogName), string> OpenMainWindowDialog => _openMainWindowDialog;
     public Interaction<string, DialogResult> Confirm => _confirm;
     public ISettingsViewModel Settings => settingsViewModel;
 

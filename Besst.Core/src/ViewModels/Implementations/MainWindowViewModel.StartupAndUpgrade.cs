@@ -160,12 +160,12 @@ namespace Besst.Core.ViewModels.Implementations
             {
                 // Only the "SystemUpdateCode" entry controls this prompt; an entry that is
                 // unchecked or has no CheckedTime leaves the prompt shown.
-                var songModel = res.FirstOrDefault(x => x.Code == "SystemUpdateCode");
-                if (songModel != null && songModel.IsChecked)
+                var systemUpdateIgnore = res.FirstOrDefault(x => x.Code == "SystemUpdateCode");
+                if (systemUpdateIgnore != null && systemUpdateIgnore.IsChecked)
                 {
-                    if (songModel.CheckedTime != null)
+                    if (systemUpdateIgnore.CheckedTime != null)
                     {
-                        var checkTime = songModel.CheckedTime.Value;
+                        var checkTime = systemUpdateIgnore.CheckedTime.Value;
                         // The ignore lasts seven days from the moment it was saved; for example,
                         // ignored on the 1st at 10:00, the prompt returns from the 8th at 10:00.
                         bool isNeedCheck = checkTime.AddDays(7) <= DateTime.Now;
@@ -189,7 +189,7 @@ namespace Besst.Core.ViewModels.Implementations
             }
         }
 
-        public async Task ChangegeSetting()
+        public async Task ChangeSetting()
         {
             ResetType = 0;
 

@@ -124,7 +124,7 @@ namespace Besst.Core.ViewModels.Interfaces
         /// <summary>
         /// 打开某一个界面
         /// </summary>
-        Interaction<(bool ComponentType, string tabName), string> OpenMainWindowDialog { get; }
+        Interaction<(bool IsOpen, string DialogName), string> OpenMainWindowDialog { get; }
         #endregion
 
         #region-child view

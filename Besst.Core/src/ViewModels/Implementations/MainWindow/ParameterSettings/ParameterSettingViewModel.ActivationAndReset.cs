@@ -48,22 +48,22 @@ public partial class ParameterSettingViewModel : ViewModelBase, IParameterSettin
             // the min-then-restore pass.
             Thread.Sleep(200);
 
-            var value = speedLimit.Value;
+            var speedLimitValue = speedLimit.Value;
             // Each shown value is set to its minimum and then restored to its own value, so the
             // stored Value always changes and a change notification fires even when the final
             // value is unchanged. The readings come from XML copies, so the writes here cannot
             // alter what is restored.
             SpeedLimits.FirstOrDefault(x => x.IsShow).Value = (int)speedLimit.Min;
-            SpeedLimits.FirstOrDefault(x => x.IsShow).Value = value;
-            var value1 = assistPower.Value;
+            SpeedLimits.FirstOrDefault(x => x.IsShow).Value = speedLimitValue;
+            var assistPowerValue = assistPower.Value;
             AssistPowers.FirstOrDefault(x => x.IsShow).Value = (int)assistPower.Min;
-            AssistPowers.FirstOrDefault(x => x.IsShow).Value = value1;
-            var value2 = assistRatio.Value;
+            AssistPowers.FirstOrDefault(x => x.IsShow).Value = assistPowerValue;
+            var assistRatioValue = assistRatio.Value;
             AssistRatioes.FirstOrDefault(x => x.IsShow).Value = (int)assistRatio.Min;
-            AssistRatioes.FirstOrDefault(x => x.IsShow).Value = value2;
-            var value3 = startAcceleration.Value;
+            AssistRatioes.FirstOrDefault(x => x.IsShow).Value = assistRatioValue;
+            var startAccelerationValue = startAcceleration.Value;
             StartAccelerationes.FirstOrDefault(x => x.IsShow).Value = (int)startAcceleration.Min;
-            StartAccelerationes.FirstOrDefault(x => x.IsShow).Value = value3;
+            StartAccelerationes.FirstOrDefault(x => x.IsShow).Value = startAccelerationValue;
         });
         Task.Run(() =>
         {
@@ -90,10 +90,10 @@ public partial class ParameterSettingViewModel : ViewModelBase, IParameterSettin
         public static T DeepCopyObjectByXml(T obj)
         {
             var createStream = new MemoryStream();
-            var xsz = new XmlSerializer(typeof(T));
-            xsz.Serialize(createStream, obj);
+            var serializer = new XmlSerializer(typeof(T));
+            serializer.Serialize(createStream, obj);
             createStream.Seek(0, SeekOrigin.Begin);
-            var newObj = xsz.Deserialize(createStream);
+            var newObj = serializer.Deserialize(createStream);
             createStream.Close();
             createStream.Dispose();
             return (T)newObj;

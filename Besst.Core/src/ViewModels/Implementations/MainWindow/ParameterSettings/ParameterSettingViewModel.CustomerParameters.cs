@@ -65,7 +65,7 @@ public partial class ParameterSettingViewModel : ViewModelBase, IParameterSettin
                 int.TryParse(node.GetAttribute("Controller").ToString(), out int controller);
                 double.TryParse(node.GetAttribute("Min").ToString(), out double min);
                 double.TryParse(node.GetAttribute("Max").ToString(), out double max);
-                AssistRatio analysisData = new AssistRatio()
+                AssistRatio newLevel = new AssistRatio()
                 {
                     Index = index,
                     Controller = controller,
@@ -80,7 +80,7 @@ public partial class ParameterSettingViewModel : ViewModelBase, IParameterSettin
                 AssistRatio? find = AssistRatioes.FirstOrDefault(x => x.Index == index);
                 if (find is null)
                 {
-                    AssistRatioes.Add(analysisData);
+                    AssistRatioes.Add(newLevel);
                 }
                 else
                 {
@@ -111,26 +111,26 @@ public partial class ParameterSettingViewModel : ViewModelBase, IParameterSettin
                 // Matched by Controller, not Index, and only the first match is taken. A valid
                 // gear with no XML entry is skipped, leaving fewer visible levels than
                 // validGearCount.
-                AssistRatio? progressInfo = AssistRatioes.FirstOrDefault(x => x.Controller == validGear);
-                if (progressInfo is null)
+                AssistRatio? level = AssistRatioes.FirstOrDefault(x => x.Controller == validGear);
+                if (level is null)
                 {
                     continue;
                 }
                 else
                 {
-                    int oldIndex = progressInfo.Index;
-                    progressInfo.IsShow = true;
+                    int oldIndex = level.Index;
+                    level.IsShow = true;
 
                     // The label follows the position in the valid gear list, so the third valid
                     // gear is "Level 3" whatever its Index or Controller.
                     string name = $"Level {j + 1}";
-                    progressInfo.Name = name;
+                    level.Name = name;
 
                     // Each visible level gets an equal whole-pixel share. For example, 600 across
                     // 4 levels gives 150, and 600 across 7 levels gives floor(85.71) = 85. The
                     // divisor counts every valid gear, including any skipped above.
-                    progressInfo.Width = Convert.ToInt32(Math.Floor(_assistRatioWidth / (validGearCount * 1f)));
-                    UseAssistRatioes.Add(progressInfo);
+                    level.Width = Convert.ToInt32(Math.Floor(_assistRatioWidth / (validGearCount * 1f)));
+                    UseAssistRatioes.Add(level);
                 }
             }
         }
@@ -174,7 +174,7 @@ public partial class ParameterSettingViewModel : ViewModelBase, IParameterSettin
                 int.TryParse(node.GetAttribute("Controller").ToString(), out int controller);
                 double.TryParse(node.GetAttribute("Min").ToString(), out double min);
                 double.TryParse(node.GetAttribute("Max").ToString(), out double max);
-                StartAcceleration analysisData = new StartAcceleration()
+                StartAcceleration newLevel = new StartAcceleration()
                 {
                     Index = index,
                     Controller = controller,
@@ -188,7 +188,7 @@ public partial class ParameterSettingViewModel : ViewModelBase, IParameterSettin
                 StartAcceleration? find = StartAccelerationes.FirstOrDefault(x => x.Index == index);
                 if (find is null)
                 {
-                    StartAccelerationes.Add(analysisData);
+                    StartAccelerationes.Add(newLevel);
                 }
                 else
                 {
@@ -212,22 +212,22 @@ public partial class ParameterSettingViewModel : ViewModelBase, IParameterSettin
             for (int j = 0; j < validGearCount; j++)
             {
                 int validGear = validGears[j];
-                StartAcceleration? progressInfo = StartAccelerationes.FirstOrDefault(x => x.Controller == validGear);
-                if (progressInfo is null)
+                StartAcceleration? level = StartAccelerationes.FirstOrDefault(x => x.Controller == validGear);
+                if (level is null)
                 {
                     continue;
                 }
                 else
                 {
-                    int oldIndex = progressInfo.Index;
-                    progressInfo.IsShow = true;
+                    int oldIndex = level.Index;
+                    level.IsShow = true;
 
                     string name = $"Level {j + 1}";
-                    progressInfo.Name = name;
+                    level.Name = name;
 
                     // Width example: 500 across 5 levels gives 100 each.
-                    progressInfo.Width = Convert.ToInt32(Math.Floor(_startAcceleration / (validGearCount * 1f)));
-                    UseStartAccelerationes.Add(progressInfo);
+                    level.Width = Convert.ToInt32(Math.Floor(_startAcceleration / (validGearCount * 1f)));
+                    UseStartAccelerationes.Add(level);
                 }
             }
         }
@@ -267,17 +267,17 @@ public partial class ParameterSettingViewModel : ViewModelBase, IParameterSettin
             _customerParameter = customerParamSetting;
             for (int j = 0; j < AssistRatioes.Count; j++)
             {
-                AssistRatio analysisData = AssistRatioes[j];
+                AssistRatio level = AssistRatioes[j];
                 // Properties are matched by list position, so AssistRatioes[0] reads AssistRatio1,
                 // whatever its Index. A missing or empty property gives 0.
                 JProperty? item = json.Property($"AssistRatio{j+1}");
                 if (item is null)
                 {
-                    analysisData.Value = 0;
+                    level.Value = 0;
                     // Setting OldValue equal to Value makes every level count as unchanged until
                     // the user edits it. SetCustomerParam relies on this to decide whether to
                     // write a log entry.
-                    analysisData.OldValue = 0;
+                    level.OldValue = 0;
                 }
                 else
                 {
@@ -285,65 +285,65 @@ public partial class ParameterSettingViewModel : ViewModelBase, IParameterSettin
                     {
                         // A value that does not parse as int gives 0.
                         int.TryParse(item.Value.ToString(),out int itemValue);
-                        analysisData.Value=itemValue;
-                        analysisData.OldValue = itemValue;
+                        level.Value=itemValue;
+                        level.OldValue = itemValue;
                     }
                     else
                     {
-                        analysisData.Value = 0;
-                        analysisData.OldValue=0;
+                        level.Value = 0;
+                        level.OldValue=0;
                     }
                 }
             }
 
             for (int j = 0; j < StartAccelerationes.Count; j++)
             {
-                StartAcceleration analysisData = StartAccelerationes[j];
+                StartAcceleration level = StartAccelerationes[j];
                 JProperty? item = json.Property($"StartAcceleration{j+1}");
                 if (item is null)
                 {
-                    analysisData.Value = 0;
-                    analysisData.OldValue = 0;
+                    level.Value = 0;
+                    level.OldValue = 0;
                 }
                 else
                 {
                     if (item.HasValues)
                     {
                         int.TryParse(item.Value.ToString(),out int itemValue);
-                        analysisData.Value=itemValue;
-                        analysisData.OldValue=itemValue;
+                        level.Value=itemValue;
+                        level.OldValue=itemValue;
                     }
                     else
                     {
-                        analysisData.Value = 0;
-                        analysisData.OldValue = 0;
+                        level.Value = 0;
+                        level.OldValue = 0;
                     }
                 }
             }
             
             for (int j = 0; j < AssistPowers.Count; j++)
             {
-                AssistPower analysisData = AssistPowers[j];
+                AssistPower level = AssistPowers[j];
                 // Assist power levels are read from properties named CurrentLevel1, CurrentLevel2
                 // and so on.
                 JProperty? item = json.Property($"CurrentLevel{j+1}");
                 if (item is null)
                 {
-                    analysisData.Value = 0;
-                    analysisData.OldValue = 0;
+                    level.Value = 0;
+                    level.OldValue = 0;
                 }
                 else
                 {
                     if (item.HasValues)
                     {
                         int.TryParse(item.Value.ToString(),out int itemValue);
-                        analysisData.Value=itemValue;
-                        analysisData.OldValue=itemValue;
+                        level.Value=itemValue;
+                        level.OldValue=itemValue;
                     }
                     else
                     {
-                        analysisData.Value = 0;
-                        analysisData.OldValue = 0;
+                        level.Value = 0;
+                        level.OldValue = 0;
                     }
                 }
             }
@@ -417,8 +417,8 @@ public partial class ParameterSettingViewModel : ViewModelBase, IParameterSettin
                     // Position j in the visible list is paired with the full list by Index. The
                     // loop count is the number of IsShow entries, so the visible list must hold at
                     // least that many items.
-                    AssistPower analysisProgress = UseAssistPowers.Items.ToArray()[j];
-                    int index = analysisProgress.Index;
+                    AssistPower shownLevel = UseAssistPowers.Items.ToArray()[j];
+                    int index = shownLevel.Index;
                     
                     AssistPower? find = AssistPowers.FirstOrDefault(x => x.Index == index);
                     if (find is null)
@@ -426,7 +426,7 @@ public partial class ParameterSettingViewModel : ViewModelBase, IParameterSettin
                         continue;
                     }
 
-                    find.Value = analysisProgress.Value;
+                    find.Value = shownLevel.Value;
                 }
             }
             
@@ -438,8 +438,8 @@ public partial class ParameterSettingViewModel : ViewModelBase, IParameterSettin
                 List<StartAcceleration> showStartAccelerationes = accelerationes.Where(x => x.IsShow).ToList();
                 for (int j = 0; j < startAccelerationCount; j++)
                 {
-                    StartAcceleration analysisProgress = UseStartAccelerationes.Items.ToArray()[j];
-                    int index = analysisProgress.Index;
+                    StartAcceleration shownLevel = UseStartAccelerationes.Items.ToArray()[j];
+                    int index = shownLevel.Index;
                     
                     StartAcceleration? find = StartAccelerationes.FirstOrDefault(x => x.Index == index);
                     if (find is null)
@@ -447,7 +447,7 @@ public partial class ParameterSettingViewModel : ViewModelBase, IParameterSettin
                         continue;
                     }
 
-                    find.Value = analysisProgress.Value;
+                    find.Value = shownLevel.Value;
                 }
             }
 
@@ -459,8 +459,8 @@ public partial class ParameterSettingViewModel : ViewModelBase, IParameterSettin
                 List<AssistRatio> showAssistRatioes = ratioes.Where(x => x.IsShow).ToList();
                 for (int j = 0; j < assistRatioCount; j++)
                 {
-                    AssistRatio analysisProgress = UseAssistRatioes.Items.ToArray()[j];
-                    int index = analysisProgress.Index;
+                    AssistRatio shownLevel = UseAssistRatioes.Items.ToArray()[j];
+                    int index = shownLevel.Index;
                     
                     AssistRatio? find = AssistRatioes.FirstOrDefault(x => x.Index == index);
                     if (find is null)
@@ -468,7 +468,7 @@ public partial class ParameterSettingViewModel : ViewModelBase, IParameterSettin
                         continue;
                     }
 
-                    find.Value = analysisProgress.Value;
+                    find.Value = shownLevel.Value;
                 }
             }
 
@@ -510,14 +510,14 @@ public partial class ParameterSettingViewModel : ViewModelBase, IParameterSettin
             };
             
             //记录日志
-            int count1 = AssistPowers.Count(x => x.Value != x.OldValue);
+            int modifiedAssistPowersCount = AssistPowers.Count(x => x.Value != x.OldValue);
             // A level counts as changed when Value differs from the OldValue set by the last read.
-            int count2 = AssistRatioes.Count(x => x.Value != x.OldValue);
-            int count3 = StartAccelerationes.Count(x => x.Value != x.OldValue);
+            int modifiedAssistRatioesCount = AssistRatioes.Count(x => x.Value != x.OldValue);
+            int modifiedStartAccelerationesCount = StartAccelerationes.Count(x => x.Value != x.OldValue);
 
             // The log entry is saved before the bus write, so an edit is recorded even if the
             // write then fails.
-            if (count1 > 0 || count2 > 0 || count3 > 0)
+            if (modifiedAssistPowersCount > 0 || modifiedAssistRatioesCount > 0 || modifiedStartAccelerationesCount > 0)
             {
                 ObjectRecordLog log = new ObjectRecordLog();
                 log.SN = sn;
@@ -528,34 +528,34 @@ public partial class ParameterSettingViewModel : ViewModelBase, IParameterSettin
                 recordData["old"] = new JObject();
                 for (int j = 0; j < AssistRatioes.Count; j++)
                 {
-                    AssistRatio analysisData = AssistRatioes[j];
-                    recordData["old"][$"AssistRatio{j+1}"]=analysisData.OldValue;
+                    AssistRatio level = AssistRatioes[j];
+                    recordData["old"][$"AssistRatio{j+1}"]=level.OldValue;
                 }
                 for (int j = 0; j < StartAccelerationes.Count; j++)
                 {
-                    StartAcceleration analysisData = StartAccelerationes[j];
-                    recordData["old"][$"StartAcceleration{j+1}"]=analysisData.OldValue;
+                    StartAcceleration level = StartAccelerationes[j];
+                    recordData["old"][$"StartAcceleration{j+1}"]=level.OldValue;
                 }
                 for (int j = 0; j < AssistPowers.Count; j++)
                 {
-                    AssistPower analysisData = AssistPowers[j];
-                    recordData["old"][$"AssistPower{j+1}"]=analysisData.OldValue;
+                    AssistPower level = AssistPowers[j];
+                    recordData["old"][$"AssistPower{j+1}"]=level.OldValue;
                 }
                 recordData["new"] = new JObject();
                 for (int j = 0; j < AssistRatioes.Count; j++)
                 {
-                    AssistRatio analysisData = AssistRatioes[j];
-                    recordData["new"][$"AssistRatio{j+1}"]=analysisData.Value;
+                    AssistRatio level = AssistRatioes[j];
+                    recordData["new"][$"AssistRatio{j+1}"]=level.Value;
                 }
                 for (int j = 0; j < StartAccelerationes.Count; j++)
                 {
-                    StartAcceleration analysisData = StartAccelerationes[j];
-                    recordData["new"][$"StartAcceleration{j+1}"]=analysisData.Value;
+                    StartAcceleration level = StartAccelerationes[j];
+                    recordData["new"][$"StartAcceleration{j+1}"]=level.Value;
                 }
                 for (int j = 0; j < AssistPowers.Count; j++)
                 {
-                    AssistPower analysisData = AssistPowers[j];
-                    recordData["new"][$"AssistPower{j+1}"]=analysisData.Value;
+                    AssistPower level = AssistPowers[j];
+                    recordData["new"][$"AssistPower{j+1}"]=level.Value;
                 }
                 log.Data = recordData.ToString();
                 await _appSession!.SaveObjectRecord(log);

@@ -43,7 +43,7 @@ public partial class ParameterSettingViewModel
     /// 导入：执行一次
     /// </summary>
     /// <returns></returns>
-    private async Task<string> DisPlayInfoDialogMessageImportAsync()
+    private async Task<string> ImportCustomerParamAsync()
     {
         // Only the import button stays active while the import runs.
         ImportCustomerActive = true;
@@ -56,10 +56,10 @@ public partial class ParameterSettingViewModel
         {
             var defaultPath = string.Empty;
             // Returns the import folder remembered from an earlier import.
-            var ordPath = await _parameterSettingService.GetImportFilePathFromDB();
-            if (ordPath != null && !string.IsNullOrWhiteSpace(ordPath.Path))
+            var savedPath = await _parameterSettingService.GetImportFilePathFromDB();
+            if (savedPath != null && !string.IsNullOrWhiteSpace(savedPath.Path))
             {
-                defaultPath = ordPath.Path;
+                defaultPath = savedPath.Path;
             }
             else
             {
@@ -137,26 +137,26 @@ public partial class ParameterSettingViewModel
                     foreach (var item in xn.SelectNodes("Item"))
                     {
                         var child = (XmlElement)item;
-                        var ord = child.GetAttribute("Name").ToString();//助力模式编号
+                        var name = child.GetAttribute("Name").ToString();//助力模式编号
                         // A missing or unparsable Value or Index becomes 0, so such an item lands
                         // in slot 0.
                         float.TryParse(child.GetAttribute("Value").ToString(), out float val);//助力构数
                         int.TryParse(child.GetAttribute("Index").ToString(), out int idx);//助力模式的编号
                         // Name is matched by substring, and only Index 0–9 is accepted to stay
                         // inside the ten level slots.
-                        if (ord.Contains("AssistPower") && idx <= 9)
+                        if (name.Contains("AssistPower") && idx <= 9)
                         {
                             AssistPowers[idx].Value = Convert.ToInt32(val);
                         }
-                        if (ord.Contains("StartAcceleration") && idx <= 9)
+                        if (name.Contains("StartAcceleration") && idx <= 9)
                         {
                             StartAccelerationes[idx].Value = Convert.ToInt32(val);
                         }
-                        if (ord.Contains("AssistRatio") && idx <= 9)
+                        if (name.Contains("AssistRatio") && idx <= 9)
                         {
                             AssistRatioes[idx].Value = Convert.ToInt32(val);
                         }
-                        if (ord.Contains("RatioUpperLimit") && idx <= 9)
+                        if (name.Contains("RatioUpperLimit") && idx <= 9)
                         {
                             // RatioUpperLimit is a single value, so the index only has to pass the
                             // range check.
@@ -231,7 +231,7 @@ public partial class ParameterSettingViewModel
     /// 导出：执行一次
     /// </summary>
     /// <returns></returns>
-    private async Task<string> DisPlayInfoDialogMessageExportAsync()
+    private async Task<string> ExportParamAsync()
     {
         // Only the export button stays active during the export.
         ExportActive = true;
@@ -246,10 +246,10 @@ public partial class ParameterSettingViewModel
             // any dialog opens.
             if (IsHandInput && IsShowTip) return _textSetFailed;
             var defaultPath = string.Empty;
-            var ordPath = await _parameterSettingService.GetExportFilePathFromDB();
-            if (ordPath != null && !string.IsNullOrWhiteSpace(ordPath.Path))
+            var savedPath = await _parameterSettingService.GetExportFilePathFromDB();
+            if (savedPath != null && !string.IsNullOrWhiteSpace(savedPath.Path))
             {
-                defaultPath = ordPath.Path;
+                defaultPath = savedPath.Path;
             }
             else
             {
@@ -313,26 +313,26 @@ public partial class ParameterSettingViewModel
                     var listSpList = spList.Where(x => x.IsShow == true).ToList();
                     for (int spInd = 0; spInd < spLen; spInd++)
                     {
-                        // Index is treated as 1-based here, since a hidden index sd is written to
-                        // list position sd - 1.
+                        // Index is treated as 1-based here, since a hidden index hiddenIndex is
+                        // written to list position hiddenIndex - 1.
                         var cur = listSpList[spInd].Index;/// 1
                         var curPreInd = spInd == 0 ? 0 : listSpList[spInd - 1].Index;///0
                         if (cur - curPreInd > 1)///得到非当前模式的值
                         {
-                            var curSpV = listSpList[spInd].Value;
-                            var curSPreV = spInd == 0 ? 0 : listSpList[spInd - 1].Value;
-                            var pDif = (curSpV - curSPreV) / (cur - curPreInd);
-                            int picy = 1;
-                            for (int sd = curPreInd + 1; sd < cur; sd++)
+                            var currentValue = listSpList[spInd].Value;
+                            var previousValue = spInd == 0 ? 0 : listSpList[spInd - 1].Value;
+                            var step = (currentValue - previousValue) / (cur - curPreInd);
+                            int levelOffset = 1;
+                            for (int hiddenIndex = curPreInd + 1; hiddenIndex < cur; hiddenIndex++)
                             {
                                 // Worked example with hidden indices: visible items at Index 2
                                 // (value 10) and Index 5 (value 40). The first gap uses previous
-                                // index 0 and value 0, so pDif = 10/2 = 5 and slot 0 gets 5. The
-                                // next gap gets pDif = (40-10)/3 = 10, so slots 2 and 3 get 20 and
+                                // index 0 and value 0, so step = 10/2 = 5 and slot 0 gets 5. The
+                                // next gap gets step = (40-10)/3 = 10, so slots 2 and 3 get 20 and
                                 // 30.
-                                var added = curSPreV + picy * pDif;
-                                picy++;
-                                SpeedLimits[sd - 1].Value = added;
+                                var added = previousValue + levelOffset * step;
+                                levelOffset++;
+                                SpeedLimits[hiddenIndex - 1].Value = added;
                             }
                         }
                     }
@@ -348,20 +348,20 @@ public partial class ParameterSettingViewModel
                         var curPreInd = apInd == 0 ? 0 : listApList[apInd - 1].Index;///0
                         if (cur - curPreInd > 1)///得到非当前模式的值
                         {
-                            var curSpV = listApList[apInd].Value;
-                            var curSPreV = apInd == 0 ? 0 : listApList[apInd - 1].Value;
-                            var pDif = (curSpV - curSPreV) / (cur - curPreInd);
-                            int picy = 1;
-                            for (int sd = curPreInd + 1; sd < cur; sd++)
+                            var currentValue = listApList[apInd].Value;
+                            var previousValue = apInd == 0 ? 0 : listApList[apInd - 1].Value;
+                            var step = (currentValue - previousValue) / (cur - curPreInd);
+                            int levelOffset = 1;
+                            for (int hiddenIndex = curPreInd + 1; hiddenIndex < cur; hiddenIndex++)
                             {
-                                var max = AssistPowers[sd - 1].Max;
-                                var added = curSPreV + picy * pDif;
+                                var max = AssistPowers[hiddenIndex - 1].Max;
+                                var added = previousValue + levelOffset * step;
                                 // Interpolated power is capped at the slot's Max. Speed limits
                                 // above have no such cap.
                                 if (added > max)
                                     added = (int)max;
-                                picy++;
-                                AssistPowers[sd - 1].Value = added;
+                                levelOffset++;
+                                AssistPowers[hiddenIndex - 1].Value = added;
                             }
                         }
                     }
@@ -406,18 +406,18 @@ public partial class ParameterSettingViewModel
                 root.AppendChild(wheel);
                 XmlElement cir = xmlDoc.CreateElement("Item");
                 cir.SetAttribute("Name", $"Circumference");
-                var v = "-999";
+                var circumferenceValue = "-999";
                 // A hand-entered circumference is written as typed. Otherwise the selected entry's
                 // name is used.
                 if (IsHandInput)
                 {
-                    v = HandInput;
+                    circumferenceValue = HandInput;
                 }
                 else
                 {
-                    v = SelectedCircumference != null ? SelectedCircumference.Name.ToString() : "-999";
+                    circumferenceValue = SelectedCircumference != null ? SelectedCircumference.Name.ToString() : "-999";
                 }
-                cir.SetAttribute("Value", v);
+                cir.SetAttribute("Value", circumferenceValue);
                 cir.SetAttribute("Index", "-999");
                 root.AppendChild(cir);
 

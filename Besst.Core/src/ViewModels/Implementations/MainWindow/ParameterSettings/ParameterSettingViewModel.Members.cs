@@ -158,11 +158,11 @@ public partial class ParameterSettingViewModel : IActivatableViewModel
         };
         this.WhenAnyValue(x => x.HandInput, x => x.SelectedWheelSize, (handInput, _) => handInput).Subscribe(x => OnSelectedWheelSizeChanged(x));
 
-        ReadCommand = ReactiveCommand.CreateFromObservable(BuicReadCommandIObservable);
-        ReadCommand.IsExecuting.Subscribe(BuicReadCommandIsExecuting);
-        ReadCommand.Subscribe(BuicReadCommandNext);
-        WriteCommand = ReactiveCommand.CreateFromObservable(BuicWriteCommandIObservable);
-        WriteCommand.Subscribe(BuicWriteCommandNext);
+        ReadCommand = ReactiveCommand.CreateFromObservable(BasicReadCommandIObservable);
+        ReadCommand.IsExecuting.Subscribe(BasicReadCommandIsExecuting);
+        ReadCommand.Subscribe(BasicReadCommandNext);
+        WriteCommand = ReactiveCommand.CreateFromObservable(BasicWriteCommandIObservable);
+        WriteCommand.Subscribe(BasicWriteCommandNext);
         ReadCustomerParamCommand = ReactiveCommand.CreateFromObservable(ReadCustomerCommand);
         ReadCustomerParamCommand.IsExecuting.Subscribe(ReadCustomerCommandIsExecuting);
         ReadCustomerParamCommand.Subscribe(ReadCustomerCommandNext);
@@ -170,9 +170,9 @@ public partial class ParameterSettingViewModel : IActivatableViewModel
         WriteCustomerParamCommand.Subscribe(WriteCustomerCommandNext);
         ImportParamCommand = ReactiveCommand.CreateFromTask(ImportCommand);
         ImportParamCommand.Subscribe(DisPlayInfoDialogMessageImport);
-        ExportCommand = ReactiveCommand.CreateFromTask(DisPlayInfoDialogMessageExportAsync);
+        ExportCommand = ReactiveCommand.CreateFromTask(ExportParamAsync);
         ExportCommand.Subscribe(DisPlayInfoDialogMessageExport);
-        ImportCustomerParamCommand = ReactiveCommand.CreateFromTask(DisPlayInfoDialogMessageImportAsync);
+        ImportCustomerParamCommand = ReactiveCommand.CreateFromTask(ImportCustomerParamAsync);
         ImportCustomerParamCommand.Subscribe(DisPlayInfoDialogMessageImportResult);
         ExportCustomerParamCommand = ReactiveCommand.CreateFromTask(OnExportCommand);
         ExportCustomerParamCommand.Subscribe(OnExportCommandResult);

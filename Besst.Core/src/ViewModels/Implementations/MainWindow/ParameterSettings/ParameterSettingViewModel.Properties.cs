@@ -339,9 +339,9 @@ public partial class ParameterSettingViewModel : ViewModelBase, IValidatableView
             XmlDocument docs = new XmlDocument();
             docs.Load(path);
             XmlNode xmlInch = docs.SelectSingleNode("InchInfo");
-            foreach (XmlNode nodeMailbox in xmlInch.SelectNodes("InchTypes"))
+            foreach (XmlNode inchTypesNode in xmlInch.SelectNodes("InchTypes"))
             {
-                XmlElement node = (XmlElement)nodeMailbox;
+                XmlElement node = (XmlElement)inchTypesNode;
                 // Invariant culture makes "26.5" read the same under any locale. A bad attribute
                 // throws, so the rest of the file is skipped, but sizes read before it stay.
                 double index = double.Parse(node.GetAttribute("Index").ToString(), CultureInfo.InvariantCulture);

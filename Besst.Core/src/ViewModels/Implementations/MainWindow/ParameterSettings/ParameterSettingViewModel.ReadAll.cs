@@ -20,29 +20,29 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
         /// SelectedParamNum is 0. IsSuccess covers only the first three reads and ignores the
         /// customer read.
         /// </summary>
-        public async Task<ReadOrWriteParameterResult> ReadAllParamInfo2(CancellationToken ct)
+        public async Task<ReadOrWriteParameterResult> ReadDealerParamsAsync(CancellationToken ct)
         {
             await this.InitParameterSettingForRead();
             bool getGlobalParamN = await this.GetParamInfo1(ct);
             bool getStartAngle = await this.GetStartAngleAsync(ct);
-            // A wheel write within the last 4500 ms makes GetWheel run with useRdWhole true. Older
-            // or absent writes pass false, e.g. a write 5000 ms ago gives span1 5000 and false.
-            double span1 = (DateTime.Now - this.LastWriteWeelTime).TotalMilliseconds;
-            bool useRdWhole = true;
-            if (span1 > 4500)
+            // A wheel write within the last 4500 ms makes GetWheel run with isInTime true. Older
+            // or absent writes pass false, e.g. a write 5000 ms ago gives msSinceWheelWrite 5000 and false.
+            double msSinceWheelWrite = (DateTime.Now - this.LastWriteWeelTime).TotalMilliseconds;
+            bool isInTime = true;
+            if (msSinceWheelWrite > 4500)
             {
-                useRdWhole = false;
+                isInTime = false;
             }
-            bool getWeelC = await this.GetWheel(useRdWhole, ct);
+            bool getWheel = await this.GetWheel(isInTime, ct);
             if ((this.SelectedParamNum == 0) && (!ct.IsCancellationRequested) && (this.IsShowIndependentControl))
             {
                 // TakeUntil(_cancel) ends the wait when _cancel fires, separately from ct.
                 await this.ReadCustomerParamCommand.Execute().TakeUntil(this._cancel);
             }
-            this.readOrWriteParameterResult.IsSuccess = getGlobalParamN && getStartAngle && getWeelC;
+            this.readOrWriteParameterResult.IsSuccess = getGlobalParamN && getStartAngle && getWheel;
             return readOrWriteParameterResult;
         }
-        public async Task<ReadOrWriteParameterResult> ReadAllParamInfo1(CancellationToken ct)
+        public async Task<ReadOrWriteParameterResult> ReadCustomerParamsAsync(CancellationToken ct)
         {
             // GetCustomerParamInfo gets default instead of ct, so cancelling does not stop this
             // read.

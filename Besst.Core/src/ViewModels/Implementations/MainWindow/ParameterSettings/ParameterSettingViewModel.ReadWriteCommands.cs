@@ -185,7 +185,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
         /// 驾驶者设置、隐藏设置、动力设置
         /// </summary>
         /// <returns></returns>
-        private IObservable<ReadOrWriteParameterResult?> BuicReadCommandIObservable()
+        private IObservable<ReadOrWriteParameterResult?> BasicReadCommandIObservable()
         {
             // Runs as an observable that TakeUntil(_cancel) cuts short. The "active" flags mark
             // the running operation as true and every other button state as false.
@@ -204,7 +204,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                     Message = "",
                 };
                 // Read on the caller's thread: the read sets the page's lists and selections.
-                var res = await ReadAllParamInfo2(ct);
+                var res = await ReadDealerParamsAsync(ct);
                 return res;
             }).TakeUntil(_cancel);
         }
@@ -212,7 +212,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
         /// 驾驶者设置、隐藏设置、动力设置，执行中，弹框提示
         /// </summary>
         /// <param name="isExecuting"></param>
-        private async void BuicReadCommandIsExecuting(bool isExecuting)
+        private async void BasicReadCommandIsExecuting(bool isExecuting)
         {
             if (isExecuting)
             {
@@ -225,7 +225,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
         /// 驾驶者设置、隐藏设置、动力设置，获取结果
         /// </summary>
         /// <param name="x"></param>
-        private async void BuicReadCommandNext(ReadOrWriteParameterResult x)
+        private async void BasicReadCommandNext(ReadOrWriteParameterResult x)
         {
             // The firmware authorization check runs in the background. The result dialog does not
             // wait for it.
@@ -271,9 +271,9 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                     Message = "",
                 };
 
-                // The success flag comes from ReadAllParamInfo1, which fills the shared result
+                // The success flag comes from ReadCustomerParamsAsync, which fills the shared result
                 // object; like the dealer read it runs on the caller's thread.
-                var res = await ReadAllParamInfo1(ct);
+                var res = await ReadCustomerParamsAsync(ct);
                 return res;
             }).TakeUntil(_cancel);
         }
@@ -324,7 +324,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
         /// 驾驶者设置、隐藏设置、动力设置，执行命令处理
         /// </summary>
         /// <returns></returns>
-        private IObservable<ReadOrWriteParameterResult?> BuicWriteCommandIObservable()
+        private IObservable<ReadOrWriteParameterResult?> BasicWriteCommandIObservable()
         {
             return Observable.StartAsync(async ct =>
             {
@@ -336,7 +336,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                 ExportActive = !WriteActive;
 
                 // Writing requires a login. A null result means the login prompt was shown
-                // instead, and BuicWriteCommandNext skips null, so no result dialog appears.
+                // instead, and BasicWriteCommandNext skips null, so no result dialog appears.
                 if (LoginState == LoginState.OffLine)
                 {
                     await OpenDialog?.Invoke(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel { Identity = "PreUserLoginDialog", Model = "ParameterSetting" }));
@@ -414,7 +414,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
         /// 驾驶者设置、隐藏设置、动力设置，执行结果
         /// </summary>
         /// <param name="x"></param>
-        private async void BuicWriteCommandNext(ReadOrWriteParameterResult? x)
+        private async void BasicWriteCommandNext(ReadOrWriteParameterResult? x)
         {
             if (x != null)
             {
@@ -666,14 +666,14 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                                 var circumferenceList = WheelSizeCircumferenceDic[SelectedWheelSize];
                                 if (circumferenceList != null)
                                 {
-                                    var res1 = circumferenceList.FirstOrDefault(x => x.Value == value);
+                                    var matchedCircumference = circumferenceList.FirstOrDefault(x => x.Value == value);
                                     // The first circumference is used when the value isn't in the
                                     // list.
-                                    if (res1 == null)
+                                    if (matchedCircumference == null)
                                     {
-                                        res1 = circumferenceList.FirstOrDefault();
+                                        matchedCircumference = circumferenceList.FirstOrDefault();
                                     }
-                                    SelectedCircumference = res1;
+                                    SelectedCircumference = matchedCircumference;
                                     CircumferenceMin = circumferenceList.OrderBy(x => x.Value).FirstOrDefault();
                                     CircumferenceMax = circumferenceList.OrderByDescending(x => x.Value).FirstOrDefault();
                                     // The hand-input text always takes the raw file value, even
@@ -691,23 +691,23 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                                 // deleted. Zero gets float.MaxValue as its sort index, so it lands
                                 // at the end of the reordered list. For example, 25, 0, 32 sorts
                                 // as 25, 32, 0.
-                                var res2 = RateLimitings.FirstOrDefault(x => x.Value == value);
-                                if (res2 == null)
+                                var matchedRateLimiting = RateLimitings.FirstOrDefault(x => x.Value == value);
+                                if (matchedRateLimiting == null)
                                 {
-                                    var r2 = new RateLimiting()
+                                    var newRateLimiting = new RateLimiting()
                                     {
                                         Index = value == 0 ? float.MaxValue : value,
                                         Value = value,
                                         Name = value == 0 ? _resource.GetString(_textZeroSpeed) : value.ToString(CultureInfo.InvariantCulture),
                                         IsValid = false,//不可以删除
                                     };
-                                    RateLimitings.Add(r2);
+                                    RateLimitings.Add(newRateLimiting);
                                     RateLimitings = new ObservableCollection<RateLimiting>(RateLimitings.OrderBy(x => x.Index).ToList());
-                                    SelectedRateLimiting = r2;
+                                    SelectedRateLimiting = newRateLimiting;
                                 }
                                 else
                                 {
-                                    SelectedRateLimiting = res2;
+                                    SelectedRateLimiting = matchedRateLimiting;
                                 }
                             }
                         }

@@ -121,11 +121,11 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                             {
                                 // Values in a run can rise faster than a lower Max allows, so each
                                 // level is checked on its own.
-                                double currnetMax = AssistPowers[j - 1].Max;
+                                double currentMax = AssistPowers[j - 1].Max;
                                 int noCurrentAssistPowerValue = prevAssistPowerValue + num * consGap;
-                                if (noCurrentAssistPowerValue > currnetMax)
+                                if (noCurrentAssistPowerValue > currentMax)
                                 {
-                                    noCurrentAssistPowerValue = (int)currnetMax;
+                                    noCurrentAssistPowerValue = (int)currentMax;
                                 }
                                 num++;
                                 AssistPowers[j - 1].Value = noCurrentAssistPowerValue;
@@ -490,11 +490,11 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
             {
                 _inRateLimitingWhitelists = false;
                 _currentMaxRateLimiting = PrimitiveMaxRateLimiting;
-                _adjustRateLimitings.ForEach(new Action<RateLimiting>((RateLimiting a) =>
+                _adjustRateLimitings.ForEach(new Action<RateLimiting>((RateLimiting addedRateLimiting) =>
                 {
-                    if (SelectedRateLimiting != a)
+                    if (SelectedRateLimiting != addedRateLimiting)
                     {
-                        RateLimitings.Remove(a);
+                        RateLimitings.Remove(addedRateLimiting);
                     }
                     return;
                 }));
@@ -515,7 +515,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                     // the zero-speed option is last this starts at 0, but existing values are
                     // skipped.
                     int minRateLimiting = (int)Math.Min(rateLimitingTemp[rateLimitingTemp.Count - 1].Value, 25);
-                    bool ifFlag = false;
+                    bool anyAdded = false;
                     for (int i = minRateLimiting; i <= _currentMaxRateLimiting; i++)
                     {
                         if (RateLimitings.FirstOrDefault(x => x.Value.Equals(i)) == null)
@@ -531,12 +531,12 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                             // back out.
                             _adjustRateLimitings.Add(rateLimiting);
                             RateLimitings.Add(rateLimiting);
-                            ifFlag = true;
+                            anyAdded = true;
                         }
                     }
                     // The list is rebuilt only when something was added, so the collection
                     // instance stays the same otherwise.
-                    if (ifFlag)
+                    if (anyAdded)
                     {
                         RateLimitings = new ObservableCollection<RateLimiting>(RateLimitings.OrderBy(x => x.Index).ToList());
                     }

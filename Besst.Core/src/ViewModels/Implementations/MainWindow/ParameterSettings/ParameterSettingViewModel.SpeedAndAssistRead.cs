@@ -393,7 +393,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                     var item = this.SpeedLimits[i];
                     // The property is picked by list position (SpeedLevel1, SpeedLevel2…), not by
                     // the item's Index. So the list order must match the controller's field order.
-                    var prop = @jObj.Property($"SpeedLevel{i + 1}");
+                    var prop = jObj.Property($"SpeedLevel{i + 1}");
 
                     if (prop == null)
                     {
@@ -406,7 +406,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                     if (prop.HasValues)
                     {
                         // A value that is not an integer also becomes 0.
-                        int.TryParse(@prop.Value.ToString(), out int value);
+                        int.TryParse(prop.Value.ToString(), out int value);
                         item.Value = value;
                         item.OldValue = value;
                         continue;
@@ -422,7 +422,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                     var item = this.AssistPowers[i];
                     // Assist levels map to CurrentLevel1, CurrentLevel2… by list position, the
                     // same as speed levels.
-                    var prop = @jObj.Property($"CurrentLevel{i + 1}");
+                    var prop = jObj.Property($"CurrentLevel{i + 1}");
 
                     if (prop == null)
                     {
@@ -434,7 +434,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                     {
                         // A value that is not an integer becomes 0 for both the current and old
                         // value.
-                        int.TryParse(@prop.Value.ToString(), out int value);
+                        int.TryParse(prop.Value.ToString(), out int value);
                         item.Value = value;
                         item.OldValue = value;
                         continue;

@@ -328,7 +328,7 @@ public partial class SpecialFunctionsViewModel : ViewModelBase, ISpecialFunction
         #endregion
 
         #region Torque
-        this.TorqueCliabCommand = ReactiveCommand.CreateFromObservable(() => Observable.StartAsync(async ct =>
+        this.TorqueCalibCommand = ReactiveCommand.CreateFromObservable(() => Observable.StartAsync(async ct =>
         {
             return await Task.Run(async () =>
             {
@@ -337,7 +337,7 @@ public partial class SpecialFunctionsViewModel : ViewModelBase, ISpecialFunction
         }).TakeUntil(_cancel)
         );
         
-        this.TorqueCliabCommand.IsExecuting.Subscribe( async isExecuting =>
+        this.TorqueCalibCommand.IsExecuting.Subscribe( async isExecuting =>
         {
             if (isExecuting)
             {
@@ -345,7 +345,7 @@ public partial class SpecialFunctionsViewModel : ViewModelBase, ISpecialFunction
             }                 
         });
 
-        this.TorqueCliabCommand.ObserveOn(RxApp.MainThreadScheduler).Subscribe(async x => {
+        this.TorqueCalibCommand.ObserveOn(RxApp.MainThreadScheduler).Subscribe(async x => {
             var isSuccess = x;
             await CloseDialog?.Invoke(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel()));
             string txt = isSuccess ? this._textTorqueSuccessfully : this._textTorqueFailed;
@@ -400,7 +400,7 @@ public partial class SpecialFunctionsViewModel : ViewModelBase, ISpecialFunction
     #endregion
     
     #region Torque
-    public ReactiveCommand<Unit, bool> TorqueCliabCommand { get; }
+    public ReactiveCommand<Unit, bool> TorqueCalibCommand { get; }
     #endregion
     public ReactiveCommand<Unit, Unit> CancelCommand { get; }
     
@@ -536,8 +536,8 @@ public partial class SpecialFunctionsViewModel : ViewModelBase, ISpecialFunction
                 }
                 else
                 {
-                    double mileage = Double.Parse(val, CultureInfo.InvariantCulture);
-                    if (mileage < 0 || mileage > 9999)
+                    double passwordNumber = Double.Parse(val, CultureInfo.InvariantCulture);
+                    if (passwordNumber < 0 || passwordNumber > 9999)
                     {
                         result.Message = _textNewPassword;
                     }
