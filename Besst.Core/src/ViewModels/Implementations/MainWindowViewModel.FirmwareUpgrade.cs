@@ -82,10 +82,10 @@ namespace Besst.Core.ViewModels.Implementations
                 if (applyResult)
                 {
                     /*申请成功发送邮件*/
-                    Task.Run(new Func<Task>(async () =>
+                    Task.Run(async () =>
                     {
                         await _firmWareService.SendEmailByFirmwareApply();
-                    }));
+                    });
                 }
 
                 // A successful approval marks every code as ignored even when the ignore box is

@@ -126,7 +126,7 @@ namespace Besst.Core.ViewModels.Implementations {
             BackItemCommand = ReactiveCommand.CreateFromTask(async () =>
             {
                 var dialogName = await _openMainWindowDialog.Handle((false, ""));
-                ((IObserver<Unit>)_cancel).OnNext(default(Unit));
+                _cancel.OnNext(default(Unit));
             });
 
 

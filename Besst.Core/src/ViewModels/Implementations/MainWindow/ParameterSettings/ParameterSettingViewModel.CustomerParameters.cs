@@ -612,7 +612,7 @@ public partial class ParameterSettingViewModel : ViewModelBase, IParameterSettin
                 }
                 // TryAdd keeps the first Item for a repeated gear and ignores later ones. The
                 // float key matches the lookup by _totalGear.
-                _validGearDic.TryAdd((float)gear,controller);
+                _validGearDic.TryAdd(gear,controller);
             }
         }
         catch (Exception earg)

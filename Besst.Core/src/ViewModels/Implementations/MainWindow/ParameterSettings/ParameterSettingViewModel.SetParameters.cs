@@ -490,14 +490,14 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
             {
                 _inRateLimitingWhitelists = false;
                 _currentMaxRateLimiting = PrimitiveMaxRateLimiting;
-                _adjustRateLimitings.ForEach(new Action<RateLimiting>((RateLimiting addedRateLimiting) =>
+                _adjustRateLimitings.ForEach((RateLimiting addedRateLimiting) =>
                 {
                     if (SelectedRateLimiting != addedRateLimiting)
                     {
                         RateLimitings.Remove(addedRateLimiting);
                     }
                     return;
-                }));
+                });
                 _adjustRateLimitings.Clear();
             }
             else

@@ -265,7 +265,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                             // The available width is split evenly and rounded down. For example, a
                             // width of 300 across 4 levels gives 75 each, and 7 levels give 42
                             // each.
-                            item.Width = Convert.ToInt32(Math.Floor((double)(this._speedLimitWidth / (count * 1f))));
+                            item.Width = Convert.ToInt32(Math.Floor(this._speedLimitWidth / (count * 1f)));
                             this.UseSpeedLimits.Add(item);
                         }
                     }
@@ -353,7 +353,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                             var name = $"Level {i + 1}";
                             item.Name = name;
                             // The even split rounds down, so 300 across 7 levels gives 42 each.
-                            item.Width = Convert.ToInt32(Math.Floor((double)(this._assistPowerWidth / (count * 1f))));
+                            item.Width = Convert.ToInt32(Math.Floor(this._assistPowerWidth / (count * 1f)));
                             this.UseAssistPowers.Add(item);
                         }
                     }
@@ -449,7 +449,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                 // Pulses per degree of pedal rotation. For example, a PulseNum of 36 gives 36 /
                 // 360 = 0.1 pulses per degree. The division is done in double, so a PulseNum below
                 // 360 still gives a fraction rather than 0.
-                StartupAngleConversion = (double)(pulseNum / Convert.ToDouble(360, CultureInfo.InvariantCulture));
+                StartupAngleConversion = pulseNum / Convert.ToDouble(360, CultureInfo.InvariantCulture);
                 // The full range is 0 to 360 degrees. Only sensor types 1 and 4 raise the minimum.
                 this.StartupAngle.Max = 360;
                 this.StartupAngle.Min = 0;
