@@ -177,11 +177,6 @@ namespace Besst.Core.ViewModels.Implementations
         {
             // The open dialog is closed before the download starts.
             await _openMainWindowDialog.Handle((false, ""));
-            var downloadUpgradeResult = new DownloadUpgradeResult
-            {
-                IsSuccess = false,
-                Message = ""
-            };
             // Runs the download on a thread-pool thread. The token only stops the task if it is
             // cancelled before the task starts; it is not passed into DownloadUpgradePackageAsync.
             return await Task.Run(() => DownloadUpgrade(), ct);

@@ -53,8 +53,7 @@ namespace Besst.Core.ViewModels.Implementations
             }
             else
             {
-                var modelError = "Fail";
-                await OnOpenDialog(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel { Identity = DialogIdentityConsts.Error, Message = modelError, IsNeedClose = true }));
+                await OnOpenDialog(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel { Identity = DialogIdentityConsts.Error, Message = "Fail", IsNeedClose = true }));
                 return;
             }
         }
@@ -215,8 +214,7 @@ namespace Besst.Core.ViewModels.Implementations
             {
                 // ResetType moves from 0 to 2 only when there is no update item to download.
                 ResetType = 2;
-                var modelError = "Fail";
-                await OnOpenDialog(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel { Identity = DialogIdentityConsts.Error, Message = modelError, IsNeedClose = true }));
+                await OnOpenDialog(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel { Identity = DialogIdentityConsts.Error, Message = "Fail", IsNeedClose = true }));
             }
         }
     }

@@ -93,7 +93,7 @@ namespace Besst.Core.ViewModels.Implementations {
                 try
                 {
                     await Task.Delay(TimeSpan.FromSeconds(AutoCloseTime));
-                    var dialogName = await _openMainWindowDialog.Handle((false, ""));
+                    await _openMainWindowDialog.Handle((false, ""));
 
                     if (ResetType == 1)
                     {
@@ -105,7 +105,7 @@ namespace Besst.Core.ViewModels.Implementations {
                         }
                         await SetUserLoginInfoWhenReset();
 
-                        var user = await _openMainWindowDialog.Handle((true, "UserLoginDialog"));
+                        await _openMainWindowDialog.Handle((true, "UserLoginDialog"));
                         return;
                     }
                     else if (ResetType == 2)
@@ -125,7 +125,7 @@ namespace Besst.Core.ViewModels.Implementations {
 
             BackItemCommand = ReactiveCommand.CreateFromTask(async () =>
             {
-                var dialogName = await _openMainWindowDialog.Handle((false, ""));
+                await _openMainWindowDialog.Handle((false, ""));
                 _cancel.OnNext(default(Unit));
             });
 
@@ -133,7 +133,7 @@ namespace Besst.Core.ViewModels.Implementations {
 
             SpecialFunctionsCancelCommand = ReactiveCommand.CreateFromTask(async () =>
             {
-                    var dialogName = await _openMainWindowDialog.Handle((false, ""));
+                    await _openMainWindowDialog.Handle((false, ""));
 
                     if (Model == "SpecialFunction")
                     {
@@ -157,18 +157,18 @@ namespace Besst.Core.ViewModels.Implementations {
             ShowPrecautionsDialogCommand = ReactiveCommand.CreateFromTask(async () =>
             {
 
-                var dialogName = await _openMainWindowDialog.Handle((false, ""));
+                await _openMainWindowDialog.Handle((false, ""));
 
-                var name = await _openMainWindowDialog.Handle((true, "PrecautionsDialog"));
+                await _openMainWindowDialog.Handle((true, "PrecautionsDialog"));
             });
 
             ShowRegisterDialogCommand = ReactiveCommand.CreateFromTask(async () =>
             {
-                var dialogName = await _openMainWindowDialog.Handle((true, "RegisterDialog"));
+                await _openMainWindowDialog.Handle((true, "RegisterDialog"));
             });
             ShowOnLineDialogCommand = ReactiveCommand.CreateFromTask(async () =>
             {
-                var dialogName = await _openMainWindowDialog.Handle((true, "OnLineDialog"));
+                await _openMainWindowDialog.Handle((true, "OnLineDialog"));
             });
 
             
@@ -294,7 +294,7 @@ namespace Besst.Core.ViewModels.Implementations {
             {
                 if (LoginState == LoginState.OnLine)
                 {
-                    var dialogName = await _openMainWindowDialog.Handle((true, "OnLineDialog"));
+                    await _openMainWindowDialog.Handle((true, "OnLineDialog"));
                 }
             }
             await ParameterSetting.AdjustRateLimitingAsync(UserName);

@@ -211,9 +211,8 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
 
                     xmlDocument.Save(result);
 
-                    var directoryName = Path.GetDirectoryName(result);
                     // The chosen folder is stored so the next export starts there.
-                    await _parameterSettingService.SetExportFilePathToDB(directoryName);
+                    await _parameterSettingService.SetExportFilePathToDB(Path.GetDirectoryName(result));
                     // An empty message signals success to the result handler.
                     msg= "";
 
@@ -363,8 +362,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                             // ascending. If none is larger, IndexOf returns -1 and the clamp puts
                             // it at the front, e.g. 2300 with entries 2100 and 2200 is inserted at
                             // 0.
-                            var result = Circumferences.FirstOrDefault(x => x.Value > handInput);
-                            int index = Circumferences.IndexOf(result);
+                            int index = Circumferences.IndexOf(Circumferences.FirstOrDefault(x => x.Value > handInput));
                             var newCircumference = new Circumference()
                             {
                                 Name = handInput,

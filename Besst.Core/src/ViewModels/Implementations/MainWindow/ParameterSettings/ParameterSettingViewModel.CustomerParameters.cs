@@ -123,8 +123,7 @@ public partial class ParameterSettingViewModel : ViewModelBase, IParameterSettin
 
                     // The label follows the position in the valid gear list, so the third valid
                     // gear is "Level 3" whatever its Index or Controller.
-                    string name = $"Level {j + 1}";
-                    level.Name = name;
+                    level.Name = $"Level {j + 1}";
 
                     // Each visible level gets an equal whole-pixel share. For example, 600 across
                     // 4 levels gives 150, and 600 across 7 levels gives floor(85.71) = 85. The
@@ -222,8 +221,7 @@ public partial class ParameterSettingViewModel : ViewModelBase, IParameterSettin
                     int oldIndex = level.Index;
                     level.IsShow = true;
 
-                    string name = $"Level {j + 1}";
-                    level.Name = name;
+                    level.Name = $"Level {j + 1}";
 
                     // Width example: 500 across 5 levels gives 100 each.
                     level.Width = Convert.ToInt32(Math.Floor(_startAcceleration / (validGearCount * 1f)));

@@ -165,8 +165,7 @@ public partial class ParameterSettingViewModel
                     }
                     // The folder is remembered only after a successful import, so the next dialog
                     // opens there.
-                    var impDir = Path.GetDirectoryName(path);
-                    await _parameterSettingService.SetImportFilePathToDB(impDir);
+                    await _parameterSettingService.SetImportFilePathToDB(Path.GetDirectoryName(path));
                 }
                 else
                 {
@@ -429,8 +428,7 @@ public partial class ParameterSettingViewModel
 
                 // The folder is remembered only after the file has been saved.
                 xmlDoc.Save(result);
-                var expFilePath = Path.GetDirectoryName(result);
-                await _parameterSettingService.SetExportFilePathToDB(expFilePath);
+                await _parameterSettingService.SetExportFilePathToDB(Path.GetDirectoryName(result));
             }
             else
             {

@@ -82,8 +82,7 @@ public partial class ParameterSettingViewModel : ViewModelBase, IValidatableView
                 // An empty list leaves the selection, min and max null.
                 if (Circumferences != null)
                 {
-                    var items = Circumferences.FirstOrDefault();
-                    SelectedCircumference = items;
+                    SelectedCircumference = Circumferences.FirstOrDefault();
                     CircumferenceMin = Circumferences.OrderBy(x => x.Value).FirstOrDefault();
                     CircumferenceMax = Circumferences.OrderByDescending(x => x.Value).FirstOrDefault();
                 }
@@ -388,8 +387,7 @@ public partial class ParameterSettingViewModel : ViewModelBase, IValidatableView
                 if (WheelSizeCircumferenceDic.ContainsKey(SelectedWheelSize))
                 {
                     var circumferences = WheelSizeCircumferenceDic[SelectedWheelSize];
-                    var items = circumferences.FirstOrDefault();
-                    SelectedCircumference = items;
+                    SelectedCircumference = circumferences.FirstOrDefault();
                     CircumferenceMin = circumferences.OrderBy(x => x.Value).FirstOrDefault();
                     CircumferenceMax = circumferences.OrderByDescending(x => x.Value).FirstOrDefault();
                 }

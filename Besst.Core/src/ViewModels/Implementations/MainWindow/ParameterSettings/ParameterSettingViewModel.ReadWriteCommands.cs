@@ -198,14 +198,8 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                 ImportActive = !ReadActive;
                 ExportActive = !ReadActive;
 
-                var readOrWriteParameterResult = new ReadOrWriteParameterResult()
-                {
-                    IsSuccess = false,
-                    Message = "",
-                };
                 // Read on the caller's thread: the read sets the page's lists and selections.
-                var res = await ReadDealerParamsAsync(ct);
-                return res;
+                return await ReadDealerParamsAsync(ct);
             }).TakeUntil(_cancel);
         }
         /// <summary>
@@ -265,16 +259,9 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                 ImportCustomerActive = !ReadCustomerActive;
                 ExportCustomerActive = !ReadCustomerActive;
 
-                var readOrWriteParameterResult = new ReadOrWriteParameterResult()
-                {
-                    IsSuccess = false,
-                    Message = "",
-                };
-
                 // The success flag comes from ReadCustomerParamsAsync, which fills the shared result
                 // object; like the dealer read it runs on the caller's thread.
-                var res = await ReadCustomerParamsAsync(ct);
-                return res;
+                return await ReadCustomerParamsAsync(ct);
             }).TakeUntil(_cancel);
         }
 
@@ -349,7 +336,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                     Message = "",
                 };
 
-                var res = await Task.Run(async () =>
+                return await Task.Run(async () =>
                 {
                     //如果手动输入的文本检测有提示，则不允许下发
                     if ((IsHandInput && IsShowTip))
@@ -405,8 +392,6 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                     return readOrWriteParameterResult;
 
                 }, ct);
-
-                return res;
 
             }).TakeUntil(_cancel);
         }
@@ -471,7 +456,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                     Message = "",
                 };
 
-                var res = await Task.Run(async () =>
+                return await Task.Run(async () =>
                 {
                     var deviceBasic = await _canReadService.ReadDeviceBasicInfo(DEVICE.漪控);
                     // Same placeholder serial fallback as the basic write.
@@ -481,8 +466,6 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                     return readOrWriteParameterResult;
 
                 }, ct);
-
-                return res;
 
             }).TakeUntil(_cancel);
         }
@@ -655,8 +638,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                                 // The wheel size is matched by comparing Inch exactly as a float.
                                 // With no match, SelectedWheelSize becomes null, and the
                                 // Circumference lookup that follows then throws.
-                                var resSelectedWheelSize = WheelSizes.FirstOrDefault(x => x.Inch == value);
-                                SelectedWheelSize = resSelectedWheelSize;
+                                SelectedWheelSize = WheelSizes.FirstOrDefault(x => x.Inch == value);
                             }
                             if (name == "Circumference")
                             {
@@ -713,8 +695,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                         }
                         // The file's folder is remembered only after a successful device-matched
                         // import, and becomes the starting folder next time.
-                        var newPath = Path.GetDirectoryName(filePathNow);
-                        await _parameterSettingService.SetImportFilePathToDB(newPath);
+                        await _parameterSettingService.SetImportFilePathToDB(Path.GetDirectoryName(filePathNow));
                     }
                     else
                     {

@@ -260,8 +260,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                         if (item != null)
                         {
                             item.IsShow = true;
-                            var name = $"Level {i + 1}";
-                            item.Name = name;
+                            item.Name = $"Level {i + 1}";
                             // The available width is split evenly and rounded down. For example, a
                             // width of 300 across 4 levels gives 75 each, and 7 levels give 42
                             // each.
@@ -350,8 +349,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                         if (item != null)
                         {
                             item.IsShow = true;
-                            var name = $"Level {i + 1}";
-                            item.Name = name;
+                            item.Name = $"Level {i + 1}";
                             // The even split rounds down, so 300 across 7 levels gives 42 each.
                             item.Width = Convert.ToInt32(Math.Floor(this._assistPowerWidth / (count * 1f)));
                             this.UseAssistPowers.Add(item);
