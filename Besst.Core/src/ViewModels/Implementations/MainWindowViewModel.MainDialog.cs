@@ -74,7 +74,7 @@ public partial class MainWindowViewModel : ReactiveValidationObject, IMainWindow
         if (isNeedClose)
         {
             // A null AutoCloseTime falls back to 4; a given value such as 2 is kept as 2.
-            AutoCloseTime = autoCloseTime != null ? (double)(autoCloseTime) : 4;
+            AutoCloseTime = autoCloseTime != null ? (double)(autoCloseTime) : DialogIdentityConsts.AutoCloseTime;
             AutoCloseDialogCommand.Execute().Subscribe();
         }
     }

@@ -514,7 +514,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                     // end at 25 and the user's maximum is 32, the options 26 to 32 are added. When
                     // the zero-speed option is last this starts at 0, but existing values are
                     // skipped.
-                    int minRateLimiting = (int)Math.Min(rateLimitingTemp[rateLimitingTemp.Count - 1].Value, 25);
+                    int minRateLimiting = (int)Math.Min(rateLimitingTemp[rateLimitingTemp.Count - 1].Value, PrimitiveMaxRateLimiting);
                     bool anyAdded = false;
                     for (int i = minRateLimiting; i <= _currentMaxRateLimiting; i++)
                     {
