@@ -29,7 +29,7 @@ using ILogger = Microsoft.Extensions.Logging.ILogger;
 namespace Besst.Core.ViewModels.Implementations;
 
 /// <summary>
-/// The services, state and commands the other pieces of the main window view model use.
+/// The services, state and commands the other partial files of MainWindowViewModel use.
 /// </summary>
 public partial class MainWindowViewModel
 {

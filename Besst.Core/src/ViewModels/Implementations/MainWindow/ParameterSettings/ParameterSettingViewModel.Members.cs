@@ -24,7 +24,7 @@ using ReactiveUI.Validation.Contexts;
 namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings;
 
 /// <summary>
-/// The services, state and events the other pieces of the parameter setting view model use.
+/// The services, state and events the other partial files of ParameterSettingViewModel use.
 /// </summary>
 public partial class ParameterSettingViewModel : IActivatableViewModel
 {
