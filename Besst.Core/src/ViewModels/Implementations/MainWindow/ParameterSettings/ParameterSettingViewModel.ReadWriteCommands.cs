@@ -185,7 +185,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
         /// 驾驶者设置、隐藏设置、动力设置
         /// </summary>
         /// <returns></returns>
-        private IObservable<ReadOrWriteParameterResult?> BuicReadCommandIObservable()
+        private IObservable<ReadOrWriteParameterResult?> BasicReadCommandIObservable()
         {
             // Runs as an observable that TakeUntil(_cancel) cuts short. The "active" flags mark
             // the running operation as true and every other button state as false.
@@ -198,21 +198,15 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                 ImportActive = !ReadActive;
                 ExportActive = !ReadActive;
 
-                var readOrWriteParameterResult = new ReadOrWriteParameterResult()
-                {
-                    IsSuccess = false,
-                    Message = "",
-                };
                 // Read on the caller's thread: the read sets the page's lists and selections.
-                var res = await ReadAllParamInfo2(ct);
-                return res;
+                return await ReadDealerParamsAsync(ct);
             }).TakeUntil(_cancel);
         }
         /// <summary>
         /// 驾驶者设置、隐藏设置、动力设置，执行中，弹框提示
         /// </summary>
         /// <param name="isExecuting"></param>
-        private async void BuicReadCommandIsExecuting(bool isExecuting)
+        private async void BasicReadCommandIsExecuting(bool isExecuting)
         {
             if (isExecuting)
             {
@@ -225,7 +219,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
         /// 驾驶者设置、隐藏设置、动力设置，获取结果
         /// </summary>
         /// <param name="x"></param>
-        private async void BuicReadCommandNext(ReadOrWriteParameterResult x)
+        private async void BasicReadCommandNext(ReadOrWriteParameterResult x)
         {
             // The firmware authorization check runs in the background. The result dialog does not
             // wait for it.
@@ -265,16 +259,9 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                 ImportCustomerActive = !ReadCustomerActive;
                 ExportCustomerActive = !ReadCustomerActive;
 
-                var readOrWriteParameterResult = new ReadOrWriteParameterResult()
-                {
-                    IsSuccess = false,
-                    Message = "",
-                };
-
-                // The success flag comes from ReadAllParamInfo1, which fills the shared result
+                // The success flag comes from ReadCustomerParamsAsync, which fills the shared result
                 // object; like the dealer read it runs on the caller's thread.
-                var res = await ReadAllParamInfo1(ct);
-                return res;
+                return await ReadCustomerParamsAsync(ct);
             }).TakeUntil(_cancel);
         }
 
@@ -324,7 +311,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
         /// 驾驶者设置、隐藏设置、动力设置，执行命令处理
         /// </summary>
         /// <returns></returns>
-        private IObservable<ReadOrWriteParameterResult?> BuicWriteCommandIObservable()
+        private IObservable<ReadOrWriteParameterResult?> BasicWriteCommandIObservable()
         {
             return Observable.StartAsync(async ct =>
             {
@@ -336,7 +323,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                 ExportActive = !WriteActive;
 
                 // Writing requires a login. A null result means the login prompt was shown
-                // instead, and BuicWriteCommandNext skips null, so no result dialog appears.
+                // instead, and BasicWriteCommandNext skips null, so no result dialog appears.
                 if (LoginState == LoginState.OffLine)
                 {
                     await OpenDialog?.Invoke(this, new BesstEventArgs<MainDialogModel>(new MainDialogModel { Identity = "PreUserLoginDialog", Model = "ParameterSetting" }));
@@ -349,7 +336,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                     Message = "",
                 };
 
-                var res = await Task.Run(async () =>
+                return await Task.Run(async () =>
                 {
                     //如果手动输入的文本检测有提示，则不允许下发
                     if ((IsHandInput && IsShowTip))
@@ -406,15 +393,13 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
 
                 }, ct);
 
-                return res;
-
             }).TakeUntil(_cancel);
         }
         /// <summary>
         /// 驾驶者设置、隐藏设置、动力设置，执行结果
         /// </summary>
         /// <param name="x"></param>
-        private async void BuicWriteCommandNext(ReadOrWriteParameterResult? x)
+        private async void BasicWriteCommandNext(ReadOrWriteParameterResult? x)
         {
             if (x != null)
             {
@@ -471,7 +456,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                     Message = "",
                 };
 
-                var res = await Task.Run(async () =>
+                return await Task.Run(async () =>
                 {
                     var deviceBasic = await _canReadService.ReadDeviceBasicInfo(DEVICE.漪控);
                     // Same placeholder serial fallback as the basic write.
@@ -481,8 +466,6 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                     return readOrWriteParameterResult;
 
                 }, ct);
-
-                return res;
 
             }).TakeUntil(_cancel);
         }
@@ -655,8 +638,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                                 // The wheel size is matched by comparing Inch exactly as a float.
                                 // With no match, SelectedWheelSize becomes null, and the
                                 // Circumference lookup that follows then throws.
-                                var resSelectedWheelSize = WheelSizes.FirstOrDefault(x => x.Inch == value);
-                                SelectedWheelSize = resSelectedWheelSize;
+                                SelectedWheelSize = WheelSizes.FirstOrDefault(x => x.Inch == value);
                             }
                             if (name == "Circumference")
                             {
@@ -666,14 +648,14 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                                 var circumferenceList = WheelSizeCircumferenceDic[SelectedWheelSize];
                                 if (circumferenceList != null)
                                 {
-                                    var res1 = circumferenceList.FirstOrDefault(x => x.Value == value);
+                                    var matchedCircumference = circumferenceList.FirstOrDefault(x => x.Value == value);
                                     // The first circumference is used when the value isn't in the
                                     // list.
-                                    if (res1 == null)
+                                    if (matchedCircumference == null)
                                     {
-                                        res1 = circumferenceList.FirstOrDefault();
+                                        matchedCircumference = circumferenceList.FirstOrDefault();
                                     }
-                                    SelectedCircumference = res1;
+                                    SelectedCircumference = matchedCircumference;
                                     CircumferenceMin = circumferenceList.OrderBy(x => x.Value).FirstOrDefault();
                                     CircumferenceMax = circumferenceList.OrderByDescending(x => x.Value).FirstOrDefault();
                                     // The hand-input text always takes the raw file value, even
@@ -691,30 +673,29 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                                 // deleted. Zero gets float.MaxValue as its sort index, so it lands
                                 // at the end of the reordered list. For example, 25, 0, 32 sorts
                                 // as 25, 32, 0.
-                                var res2 = RateLimitings.FirstOrDefault(x => x.Value == value);
-                                if (res2 == null)
+                                var matchedRateLimiting = RateLimitings.FirstOrDefault(x => x.Value == value);
+                                if (matchedRateLimiting == null)
                                 {
-                                    var r2 = new RateLimiting()
+                                    var newRateLimiting = new RateLimiting()
                                     {
                                         Index = value == 0 ? float.MaxValue : value,
                                         Value = value,
                                         Name = value == 0 ? _resource.GetString(_textZeroSpeed) : value.ToString(CultureInfo.InvariantCulture),
                                         IsValid = false,//不可以删除
                                     };
-                                    RateLimitings.Add(r2);
+                                    RateLimitings.Add(newRateLimiting);
                                     RateLimitings = new ObservableCollection<RateLimiting>(RateLimitings.OrderBy(x => x.Index).ToList());
-                                    SelectedRateLimiting = r2;
+                                    SelectedRateLimiting = newRateLimiting;
                                 }
                                 else
                                 {
-                                    SelectedRateLimiting = res2;
+                                    SelectedRateLimiting = matchedRateLimiting;
                                 }
                             }
                         }
                         // The file's folder is remembered only after a successful device-matched
                         // import, and becomes the starting folder next time.
-                        var newPath = Path.GetDirectoryName(filePathNow);
-                        await _parameterSettingService.SetImportFilePathToDB(newPath);
+                        await _parameterSettingService.SetImportFilePathToDB(Path.GetDirectoryName(filePathNow));
                     }
                     else
                     {

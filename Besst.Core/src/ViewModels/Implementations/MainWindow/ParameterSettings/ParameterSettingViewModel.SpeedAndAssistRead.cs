@@ -260,12 +260,11 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                         if (item != null)
                         {
                             item.IsShow = true;
-                            var name = $"Level {i + 1}";
-                            item.Name = name;
+                            item.Name = $"Level {i + 1}";
                             // The available width is split evenly and rounded down. For example, a
                             // width of 300 across 4 levels gives 75 each, and 7 levels give 42
                             // each.
-                            item.Width = Convert.ToInt32(Math.Floor((double)(this._speedLimitWidth / (count * 1f))));
+                            item.Width = Convert.ToInt32(Math.Floor(this._speedLimitWidth / (count * 1f)));
                             this.UseSpeedLimits.Add(item);
                         }
                     }
@@ -350,10 +349,9 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                         if (item != null)
                         {
                             item.IsShow = true;
-                            var name = $"Level {i + 1}";
-                            item.Name = name;
+                            item.Name = $"Level {i + 1}";
                             // The even split rounds down, so 300 across 7 levels gives 42 each.
-                            item.Width = Convert.ToInt32(Math.Floor((double)(this._assistPowerWidth / (count * 1f))));
+                            item.Width = Convert.ToInt32(Math.Floor(this._assistPowerWidth / (count * 1f)));
                             this.UseAssistPowers.Add(item);
                         }
                     }
@@ -393,7 +391,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                     var item = this.SpeedLimits[i];
                     // The property is picked by list position (SpeedLevel1, SpeedLevel2…), not by
                     // the item's Index. So the list order must match the controller's field order.
-                    var prop = @jObj.Property($"SpeedLevel{i + 1}");
+                    var prop = jObj.Property($"SpeedLevel{i + 1}");
 
                     if (prop == null)
                     {
@@ -406,7 +404,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                     if (prop.HasValues)
                     {
                         // A value that is not an integer also becomes 0.
-                        int.TryParse(@prop.Value.ToString(), out int value);
+                        int.TryParse(prop.Value.ToString(), out int value);
                         item.Value = value;
                         item.OldValue = value;
                         continue;
@@ -422,7 +420,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                     var item = this.AssistPowers[i];
                     // Assist levels map to CurrentLevel1, CurrentLevel2… by list position, the
                     // same as speed levels.
-                    var prop = @jObj.Property($"CurrentLevel{i + 1}");
+                    var prop = jObj.Property($"CurrentLevel{i + 1}");
 
                     if (prop == null)
                     {
@@ -434,7 +432,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                     {
                         // A value that is not an integer becomes 0 for both the current and old
                         // value.
-                        int.TryParse(@prop.Value.ToString(), out int value);
+                        int.TryParse(prop.Value.ToString(), out int value);
                         item.Value = value;
                         item.OldValue = value;
                         continue;
@@ -449,7 +447,7 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                 // Pulses per degree of pedal rotation. For example, a PulseNum of 36 gives 36 /
                 // 360 = 0.1 pulses per degree. The division is done in double, so a PulseNum below
                 // 360 still gives a fraction rather than 0.
-                StartupAngleConversion = (double)(pulseNum / Convert.ToDouble(360, CultureInfo.InvariantCulture));
+                StartupAngleConversion = pulseNum / Convert.ToDouble(360, CultureInfo.InvariantCulture);
                 // The full range is 0 to 360 degrees. Only sensor types 1 and 4 raise the minimum.
                 this.StartupAngle.Max = 360;
                 this.StartupAngle.Min = 0;

@@ -121,11 +121,11 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                             {
                                 // Values in a run can rise faster than a lower Max allows, so each
                                 // level is checked on its own.
-                                double currnetMax = AssistPowers[j - 1].Max;
+                                double currentMax = AssistPowers[j - 1].Max;
                                 int noCurrentAssistPowerValue = prevAssistPowerValue + num * consGap;
-                                if (noCurrentAssistPowerValue > currnetMax)
+                                if (noCurrentAssistPowerValue > currentMax)
                                 {
-                                    noCurrentAssistPowerValue = (int)currnetMax;
+                                    noCurrentAssistPowerValue = (int)currentMax;
                                 }
                                 num++;
                                 AssistPowers[j - 1].Value = noCurrentAssistPowerValue;
@@ -490,14 +490,14 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
             {
                 _inRateLimitingWhitelists = false;
                 _currentMaxRateLimiting = PrimitiveMaxRateLimiting;
-                _adjustRateLimitings.ForEach(new Action<RateLimiting>((RateLimiting a) =>
+                _adjustRateLimitings.ForEach((RateLimiting addedRateLimiting) =>
                 {
-                    if (SelectedRateLimiting != a)
+                    if (SelectedRateLimiting != addedRateLimiting)
                     {
-                        RateLimitings.Remove(a);
+                        RateLimitings.Remove(addedRateLimiting);
                     }
                     return;
-                }));
+                });
                 _adjustRateLimitings.Clear();
             }
             else
@@ -514,8 +514,8 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                     // end at 25 and the user's maximum is 32, the options 26 to 32 are added. When
                     // the zero-speed option is last this starts at 0, but existing values are
                     // skipped.
-                    int minRateLimiting = (int)Math.Min(rateLimitingTemp[rateLimitingTemp.Count - 1].Value, 25);
-                    bool ifFlag = false;
+                    int minRateLimiting = (int)Math.Min(rateLimitingTemp[rateLimitingTemp.Count - 1].Value, PrimitiveMaxRateLimiting);
+                    bool anyAdded = false;
                     for (int i = minRateLimiting; i <= _currentMaxRateLimiting; i++)
                     {
                         if (RateLimitings.FirstOrDefault(x => x.Value.Equals(i)) == null)
@@ -531,12 +531,12 @@ namespace Besst.Core.ViewModels.Implementations.MainWindow.ParameterSettings
                             // back out.
                             _adjustRateLimitings.Add(rateLimiting);
                             RateLimitings.Add(rateLimiting);
-                            ifFlag = true;
+                            anyAdded = true;
                         }
                     }
                     // The list is rebuilt only when something was added, so the collection
                     // instance stays the same otherwise.
-                    if (ifFlag)
+                    if (anyAdded)
                     {
                         RateLimitings = new ObservableCollection<RateLimiting>(RateLimitings.OrderBy(x => x.Index).ToList());
                     }

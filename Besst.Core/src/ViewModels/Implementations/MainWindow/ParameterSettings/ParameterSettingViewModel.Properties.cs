@@ -82,8 +82,7 @@ public partial class ParameterSettingViewModel : ViewModelBase, IValidatableView
                 // An empty list leaves the selection, min and max null.
                 if (Circumferences != null)
                 {
-                    var items = Circumferences.FirstOrDefault();
-                    SelectedCircumference = items;
+                    SelectedCircumference = Circumferences.FirstOrDefault();
                     CircumferenceMin = Circumferences.OrderBy(x => x.Value).FirstOrDefault();
                     CircumferenceMax = Circumferences.OrderByDescending(x => x.Value).FirstOrDefault();
                 }
@@ -339,9 +338,9 @@ public partial class ParameterSettingViewModel : ViewModelBase, IValidatableView
             XmlDocument docs = new XmlDocument();
             docs.Load(path);
             XmlNode xmlInch = docs.SelectSingleNode("InchInfo");
-            foreach (XmlNode nodeMailbox in xmlInch.SelectNodes("InchTypes"))
+            foreach (XmlNode inchTypesNode in xmlInch.SelectNodes("InchTypes"))
             {
-                XmlElement node = (XmlElement)nodeMailbox;
+                XmlElement node = (XmlElement)inchTypesNode;
                 // Invariant culture makes "26.5" read the same under any locale. A bad attribute
                 // throws, so the rest of the file is skipped, but sizes read before it stay.
                 double index = double.Parse(node.GetAttribute("Index").ToString(), CultureInfo.InvariantCulture);
@@ -388,8 +387,7 @@ public partial class ParameterSettingViewModel : ViewModelBase, IValidatableView
                 if (WheelSizeCircumferenceDic.ContainsKey(SelectedWheelSize))
                 {
                     var circumferences = WheelSizeCircumferenceDic[SelectedWheelSize];
-                    var items = circumferences.FirstOrDefault();
-                    SelectedCircumference = items;
+                    SelectedCircumference = circumferences.FirstOrDefault();
                     CircumferenceMin = circumferences.OrderBy(x => x.Value).FirstOrDefault();
                     CircumferenceMax = circumferences.OrderByDescending(x => x.Value).FirstOrDefault();
                 }
